@@ -1,0 +1,65 @@
+using SeldaDex.Basics;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+/// <summary>
+/// Option row whose arrow shows when it is selected or hovered.
+/// </summary>
+public class ArrowSelectItem : BaseItem
+{
+    private Image itemArrow;
+
+    private TextBox itemText;
+
+    private string contentText;
+
+    private bool selectFlag;
+
+    protected override void ItemLoadViews()
+    {
+        itemArrow = FindComponent<Image>("Arrow");
+        itemText = FindComponent<TextBox>("TextBox");
+    }
+
+    protected override void ItemPostLoad()
+    {
+        base.ItemPostLoad();
+        itemArrow.gameObject.SetActive(false);
+    }
+
+    public void SetupContent(string content, bool isSelect = false)
+    {
+        contentText = content;
+        selectFlag = isSelect;
+    }
+
+    public override void UpdateViews()
+    {
+        itemText.text = contentText;
+        // The arrow is only switched on here, never off, so clearing the selection needs a hover
+        // exit to hide it.
+        if (selectFlag)
+        {
+            itemArrow.gameObject.SetActive(true);
+        }
+    }
+
+    public override void OnPointerEnter(PointerEventData eventData)
+    {
+        base.OnPointerEnter(eventData);
+        // Hover does not change a selected item, so its arrow stays visible.
+        if (!selectFlag)
+        {
+            itemArrow.gameObject.SetActive(true);
+        }
+    }
+
+    public override void OnPointerExit(PointerEventData eventData)
+    {
+        base.OnPointerExit(eventData);
+        if (!selectFlag)
+        {
+            itemArrow.gameObject.SetActive(false);
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using SeldaDex.Enum;
+using SeldaDex.Events;
+using SeldaDex.Modifiers;
+using SeldaDex.Networks;
+using SeldaDex.Services;
+using SeldaDex.Utils;
+using UnityEngine;
+
+public class MBarlogRobot : BaseMonsterRobot
+{
+    protected override float GetSpeedMultiplier()
+    {
+        // Fixed at 1, ignoring any multiplier the base class would give.
+        return 1f;
+    }
+}
