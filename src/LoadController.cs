@@ -6,13 +6,11 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.U2D;
 using UnityEngine.UI;
-using SeldaDex.Systems;
 using SeldaDex.Services;
 using SeldaDex.Basics;
 using SeldaDex.Components;
 using SeldaDex.AudioManagement;
 using SeldaDex.SceneManagement;
-using SeldaDex.StreamAssetsManagement;
 
 /// 加载场景控制器，加载场景逻辑层
 public class LoadController : BaseObject
@@ -340,7 +338,7 @@ public class LoadController : BaseObject
         // An empty ID loads no map and leaves mapService as it was.
         if(!string.IsNullOrEmpty(introID))
         {
-            MapSaveData mapSaveData = persistData.GetStageMapData(introID);
+            StageMapData mapSaveData = persistData.GetStageMapData(introID);
             mapService.LoadMap(mapSaveData);
         }
 

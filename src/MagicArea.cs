@@ -15,6 +15,12 @@ public class MagicArea : MonoBehaviour {
         Shockwave,
     }
 
+    public enum PhyMagicEffect {
+        None,
+        Restrain,
+        Stun,
+    }
+
     private ResourceURI areaEffectRes;
 
     private ParticleController areaEffect;

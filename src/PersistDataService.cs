@@ -339,6 +339,7 @@ public class PersistDataService : EmptyService {
         if (monsterTemplates == null) {
             monsterTemplates = new Dictionary<int, MonsterBaseData>();
         }
+        LogUtils.LogNotice(string.Format("Monster templates loaded: {0}", monsterTemplates.Count));
     }
 
     public void LoadStageMapIntroData(string json) {
@@ -360,6 +361,7 @@ public class PersistDataService : EmptyService {
         if (stageEventScripts == null) {
             stageEventScripts = new Dictionary<string, string>();
         }
+        LogUtils.LogNotice(string.Format("Stage event scripts loaded: {0}", stageEventScripts.Count));
     }
 
     /// <summary>
@@ -368,6 +370,7 @@ public class PersistDataService : EmptyService {
     /// </summary>
     public void LoadStageMapData(string json) {
         StageMapData mapData = JsonConvert.DeserializeObject<StageMapData>(json);
+        LogUtils.LogNotice(string.Format("Stage map loaded: {0} {1}", mapData.stageType, mapData.stageIdentifier));
         if (mapData.stageType == "Guide") {
             guideMapDatas[mapData.stageIdentifier] = mapData;
         }

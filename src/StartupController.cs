@@ -1,10 +1,9 @@
 using UnityEngine;
 using DG.Tweening;
 using SeldaDex.Basics;
-using SeldaDex.Framework.CodeMachine.LuaMachine;
+using SeldaDex.Framework.CodeMachine;
 using UnityEngine.UI;
 using SeldaDex.Components;
-using SeldaDex.StreamAssetsManagement;
 using SeldaDex.Services.Broadcast;
 using SeldaDex.SceneManagement;
 using SeldaDex.AudioManagement;

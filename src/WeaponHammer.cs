@@ -1,6 +1,5 @@
 using UnityEngine;
 using SeldaDex;
-using SeldaDex.LevelSystem;
 using SeldaDex.Services;
 
 public class WeaponHammer : BaseCloseWeapon
@@ -66,7 +65,7 @@ public class WeaponHammer : BaseCloseWeapon
             Vector2 dir = (Vector2)(target.transform.position - weaponOwner.transform.position);
             target.GetComponent<IPhysics>()?.ImposeForce(dir.normalized, 2);
             // The stun is applied on both hits, so a target caught in the cone receives it twice.
-            target.GetComponent<IPhysics>()?.ImposeStatus((int)VaryItem.ItemStatus.Stun);
+            target.GetComponent<IPhysics>()?.ImposeStatus(PhysicsStateConfigs.P_STAT_KNOCKDOWN);
             IBody body = target.GetComponent<IBody>();
             body?.TakeHit(weaponType, weaponElement, true);
             body?.TakeDamage(weaponElement, magicEnhance, GetDamage(), GetDamageSource());
@@ -83,7 +82,7 @@ public class WeaponHammer : BaseCloseWeapon
         {
             Vector2 dir = (Vector2)(target.transform.position - weaponOwner.transform.position);
             target.GetComponent<IPhysics>()?.ImposeForce(dir.normalized, 2);
-            target.GetComponent<IPhysics>()?.ImposeStatus((int)VaryItem.ItemStatus.Stun);
+            target.GetComponent<IPhysics>()?.ImposeStatus(PhysicsStateConfigs.P_STAT_KNOCKDOWN);
             IBody body = target.GetComponent<IBody>();
             body?.TakeHit(weaponType, weaponElement, false);
             body?.TakeDamage(weaponElement, magicEnhance, GetDamage(), GetDamageSource());

@@ -1,6 +1,5 @@
 using SeldaDex.Framework.CodeMachine;
 using SeldaDex.Services;
-using SeldaDex.Services.Interface;
 
 namespace SeldaDex
 {

@@ -1,0 +1,10 @@
+public enum ENUM_DAMAGE_SOURCE {
+    PLAYER,
+    MONSTER,
+    STAGE,
+    REACTION,
+    AOE_PLAYER,
+    AOE_MONSTER,
+    DOT_BUFF,
+    PHY_FORCE
+}

@@ -1,0 +1,5 @@
+public enum ENUM_PICKUP_TYPE {
+    HEAL_PACKAGE,
+    MAGIC_ESSENCE,
+    COMMON_MATERIAL
+}

@@ -1,0 +1,5 @@
+public enum ENUM_ROBOT_STRATEGY {
+    IDLE,
+    WANDER,
+    PATROL
+}

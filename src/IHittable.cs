@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>A stage object that reacts to being struck.</summary>
+public interface IHittable {
+    void TakeHit(GameObject src);
+}

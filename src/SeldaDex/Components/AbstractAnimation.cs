@@ -1,0 +1,42 @@
+using System;
+
+using DG.Tweening;
+
+namespace SeldaDex.Components {
+    /// <summary>
+    /// A tween-driven animation: Play kills a running sequence, builds a new one through
+    /// InitiateAnimation and calls back before and after it.
+    /// </summary>
+    public abstract class AbstractAnimation {
+        protected float durationTime;
+        protected Sequence animSequence;
+
+        public void SetupDuration(float seconds) {
+            this.durationTime = seconds;
+        }
+
+        protected abstract void InitiateAnimation(bool isForward);
+
+        protected virtual void OnBeforeAnimate() { }
+
+        protected virtual void OnAfterAnimate() { }
+
+        public void Play(bool isForward, Action onAfter = null, Action onBefore = null) {
+            Stop(false);
+            onBefore?.Invoke();
+            OnBeforeAnimate();
+            InitiateAnimation(isForward);
+            animSequence.OnComplete(() => {
+                OnAfterAnimate();
+                onAfter?.Invoke();
+            });
+        }
+
+        /// <summary>Stops the running sequence; with complete, it jumps to its end first.</summary>
+        public void Stop(bool complete) {
+            if (animSequence != null && animSequence.IsActive()) {
+                animSequence.Kill(complete);
+            }
+        }
+    }
+}

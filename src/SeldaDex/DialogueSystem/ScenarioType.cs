@@ -1,0 +1,7 @@
+namespace SeldaDex.DialogueSystem {
+    /// <summary>Node type codes; nodes store them as plain ints.</summary>
+    public static class ScenarioType {
+        public const int SAY = 0;
+        public const int DECISION = 1;
+    }
+}

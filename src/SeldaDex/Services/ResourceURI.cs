@@ -1,0 +1,22 @@
+namespace SeldaDex.Services {
+    /// <summary>Where an asset comes from: a loaded asset bundle or the built-in Resources.</summary>
+    public enum ResourceType {
+        Build_in,
+        Asset_Bundle
+    }
+
+    /// <summary>Names an asset and where to load it from.</summary>
+    public class ResourceURI {
+        public string resPath;
+        public ResourceType resType;
+
+        public ResourceURI(string resPath, ResourceType resType) {
+            this.resPath = resPath;
+            this.resType = resType;
+        }
+
+        public override string ToString() {
+            return string.Format("{0}://{1}", resType, resPath);
+        }
+    }
+}

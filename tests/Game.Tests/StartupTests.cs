@@ -1,0 +1,37 @@
+using System.Linq;
+using Host;
+using SeldaDex.Services;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class StartupTests
+    {
+        /// <summary>The start: start-up screen, loading scene with the three packages read, then the menu.</summary>
+        [Fact]
+        public void StartReachesMenuWithDataLoaded()
+        {
+            TestSetup.FreshDataFolder();
+            SceneTable.Register();
+            EngineHost.StartScene(SceneTable.FirstScene);
+            for (int i = 0; i < 20 * 30 && EngineHost.ActiveSceneName != "MenuScene"; i++) EngineHost.RunFrame();
+            EngineHost.RunFrame();
+
+            Assert.Equal("MenuScene", EngineHost.ActiveSceneName);
+            PersistDataService persist = GameSystem.Instance.persistData;
+            Assert.True(persist.isMonsterTemplateLoaded && persist.isStageEventIntroLoaded && persist.isStageMapDataLoaded);
+            Assert.Equal(27, persist.monsterTemplates.Count);
+            Assert.Equal("API:ChangeLeftWeapon(1)", persist.GetEventScript("GuideWeapon"));
+            Assert.Equal("Guide", persist.GetStageMapData(persist.GetGuideStage()).stageType);
+            string[] buttons = EngineHost.ActiveObjects().Where(o => o.GetComponent<Button>() != null).Select(o => o.name).ToArray();
+            Assert.Equal(new[] { "StartGameButton", "StartRandomButton", "StartGuideButton", "SetupGameButton", "QuitGameButton" }, buttons);
+
+            // The first run writes the default settings, which the next start reads back.
+            var saved = GameSystem.GetPlayerPrefs<GameSystem.GameConfiguration>("GameConfiguration");
+            Assert.Equal(2, saved.inputType);
+            Assert.Equal(4, saved.musicVolume);
+        }
+    }
+}
