@@ -95,7 +95,7 @@ public class GameOptionWindow : ViewWindow
         // check volume select
         musicVolumeGroup.SetToggleSelected(GameSystem.Instance.gameConfigs.musicVolume, true);
         effectVolumeGroup.SetToggleSelected(GameSystem.Instance.gameConfigs.effectVolume, true);
-        transparentGroup.SetToggleSelected(GameSystem.Instance.gameConfigs.uiTrasparent, true);
+        transparentGroup.SetToggleSelected(GameSystem.Instance.gameConfigs.uiTrasparent - 1, true);
     }
 
     protected override void OnBeforeShow()

@@ -164,8 +164,11 @@ public class MenuView : BaseView {
 
     #region private input manager function
     void UpdateInputManager() {
-
-        
+        // Keyboard and gamepad both read the named axes and buttons of KeyboardInput; the virtual
+        // stick exists only on the stage.
+        if (GameSystem.IsCurrentKeyboard() || GameSystem.IsCurrentGamePad()) {
+            InputManager.Instance.SetupPlayerInput(new KeyboardInput(Camera.main));
+        }
     }
     #endregion
 

@@ -729,6 +729,7 @@ public class StageMapService : EmptyService{
     public void LoadMap(StageMapData data){
         mapData = data;
         CompileMapObjects();
+        LogUtils.LogNotice(string.Format("Stage map set: {0} {1}, {2} objects", data.stageType, data.stageIdentifier, data.mapObjects.Count));
     }
 
     /// <summary>

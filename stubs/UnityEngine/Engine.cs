@@ -57,10 +57,10 @@ namespace UnityEngine
             PlayerPrefs.Save();
         }
 
-        /// <summary>Clears every live object and the frame clock (for a fresh start in one process).</summary>
+        /// <summary>Drops a pending scene load, the quit request and the time scale (for a fresh
+        /// StartScene in one process; objects kept with DontDestroyOnLoad stay).</summary>
         public static void Reset()
         {
-            foreach (GameObject go in Engine.LiveObjects().Where(o => o.transform.parent == null).ToList()) Engine.DestroyNow(go);
             Engine.destroyQueue.Clear();
             Engine.pendingLoad = null;
             Engine.quitRequested = false;
@@ -345,7 +345,16 @@ namespace UnityEngine
             while (stack.Count > 0)
             {
                 IEnumerator top = stack.Peek();
-                if (!top.MoveNext())
+                bool more;
+                try { more = top.MoveNext(); }
+                catch (Exception e)
+                {
+                    // As in Unity: the error is logged and the coroutine ends.
+                    Debug.LogException(e);
+                    stack.Clear();
+                    break;
+                }
+                if (!more)
                 {
                     stack.Pop();
                     continue;

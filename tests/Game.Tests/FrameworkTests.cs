@@ -86,9 +86,10 @@ namespace Game.Tests
         public void GameConfigurationChangesAreSavedOnlyWhenUpdated()
         {
             TestSetup.FreshDataFolder();
+            GameSystem.Instance.ChangeMusicVolume(3);
             GameSystem.Instance.UpdateGameConfiguration();
             GameSystem.Instance.ChangeMusicVolume(1);
-            Assert.Equal(4, GameSystem.GetPlayerPrefs<GameSystem.GameConfiguration>("GameConfiguration").musicVolume);
+            Assert.Equal(3, GameSystem.GetPlayerPrefs<GameSystem.GameConfiguration>("GameConfiguration").musicVolume);
 
             GameSystem.Instance.UpdateGameConfiguration();
             Assert.Equal(1, GameSystem.GetPlayerPrefs<GameSystem.GameConfiguration>("GameConfiguration").musicVolume);

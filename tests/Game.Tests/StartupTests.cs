@@ -1,5 +1,4 @@
 using System.Linq;
-using Host;
 using SeldaDex.Services;
 using UnityEngine;
 using UnityEngine.UI;
@@ -13,11 +12,7 @@ namespace Game.Tests
         [Fact]
         public void StartReachesMenuWithDataLoaded()
         {
-            TestSetup.FreshDataFolder();
-            SceneTable.Register();
-            EngineHost.StartScene(SceneTable.FirstScene);
-            for (int i = 0; i < 20 * 30 && EngineHost.ActiveSceneName != "MenuScene"; i++) EngineHost.RunFrame();
-            EngineHost.RunFrame();
+            Play.ToMenu();
 
             Assert.Equal("MenuScene", EngineHost.ActiveSceneName);
             PersistDataService persist = GameSystem.Instance.persistData;

@@ -6,8 +6,8 @@ using SeldaDex.Services.Events;
 
 namespace SeldaDex.Views {
     /// <summary>
-    /// A window: registered with WindowManager when it awakes, then hidden until requested. When
-    /// shown it holds the request's parameters as callback data; DismissWindow hides it and sends
+    /// A window: registered with WindowManager when it awakes, then hidden until requested. A show
+    /// runs BeforeWindowShow, BeforeUpdate and UpdateViews, OnBeforeShow, OnAfterShow; it holds the request's parameters as callback data; DismissWindow hides it and sends
     /// what is left of that data back to the requester as a "CallbackWindow" event.
     /// </summary>
     public class ViewWindow : BaseView {
@@ -30,19 +30,32 @@ namespace SeldaDex.Views {
             transform.SetAsLastSibling();
             gameObject.SetActive(true);
             BeforeWindowShow();
+            RefreshViews();
             OnBeforeShow();
+            OnAfterShow();
         }
 
-        /// <summary>Reads the request's parameters; runs before OnBeforeShow.</summary>
+        /// <summary>Reads the request's parameters; runs before the first update of the views.</summary>
         protected virtual void BeforeWindowShow() { }
 
         protected virtual void OnBeforeShow() { }
 
+        protected virtual void OnAfterShow() { }
+
+        protected virtual void OnAfterHide() { }
+
+        protected virtual void BeforeUpdate() { }
+
         public virtual void UpdateViews() { }
+
+        private void RefreshViews() {
+            BeforeUpdate();
+            UpdateViews();
+        }
 
         /// <summary>Refreshes the views on the next frame.</summary>
         protected void NotifyUpdate() {
-            ExecuteNext(UpdateViews);
+            ExecuteNext(RefreshViews);
         }
 
         protected T ExcludeCallbackData<T>(string key) {
@@ -62,6 +75,7 @@ namespace SeldaDex.Views {
 
         protected void DismissWindow() {
             WindowManager.HideWindow(this);
+            OnAfterHide();
             EventMessage message = new EventMessage(EventType.Callback, "CallbackWindow", callbackData);
             message.PutExtra("WindowIdentifier", identifier.ObjectID);
             callbackData = new Dictionary<string, object>();

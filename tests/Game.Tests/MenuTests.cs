@@ -1,0 +1,114 @@
+using System.Collections.Generic;
+using SeldaDex.InputManagement;
+using SeldaDex.Services;
+using SeldaDex.Services.Events;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class MenuTests
+    {
+        static GameSystem.GameConfiguration Saved() => GameSystem.GetPlayerPrefs<GameSystem.GameConfiguration>("GameConfiguration");
+
+        [Theory]
+        [InlineData("StartGameButton", "TheaterScene", "Normal")]
+        [InlineData("StartRandomButton", "TheaterScene", "Random")]
+        public void StartButtonsGoThroughLoadingToTheTheater(string button, string scene, string loadType)
+        {
+            Play.ToMenu();
+            Play.Do("click " + button);
+            Assert.True(Play.RunUntil(() => EngineHost.ActiveSceneName == scene, 10));
+            Assert.Equal(loadType, GameSystem.Instance.GetSceneLoadExtra("StageLoadType"));
+            Assert.Equal(loadType == "Random", GameSystem.Instance.isRandomGame);
+        }
+
+        [Fact]
+        public void GuideButtonLoadsTheGuideMapIntoTheStage()
+        {
+            Play.ToMenu();
+            Play.Do("click StartGuideButton");
+            Assert.True(Play.RunUntil(() => EngineHost.ActiveSceneName == "StageScene", 10));
+            Assert.Equal("Guide", GameSystem.Instance.mapService.mapData.stageType);
+        }
+
+        [Fact]
+        public void QuitButtonFadesOutAndQuits()
+        {
+            Play.ToMenu();
+            Play.Do("click QuitGameButton");
+            Assert.True(Play.RunUntil(() => EngineHost.QuitRequested, 3));
+        }
+
+        [Fact]
+        public void OptionsApplyAtOnceButAreSavedOnlyOnConfirm()
+        {
+            Play.ToMenu();
+            int before = Saved().musicVolume;
+            Play.Do("click SetupGameButton");
+            Play.Do("click MusicLevel1");
+            Play.Do("click TransparentLevel2");
+            Assert.Equal(1, GameSystem.Instance.gameConfigs.musicVolume);
+            Assert.Equal(before, Saved().musicVolume);
+
+            Play.Do("click ConfirmButton");
+            Assert.Equal(1, Saved().musicVolume);
+            Assert.Equal(2, Saved().uiTrasparent);
+            Assert.False(GameObject.Find("GameOptionWindow"));
+
+            // Reopened (after the menu's button cooldown), the window shows the saved levels.
+            Play.Wait(3);
+            Play.Do("click SetupGameButton");
+            Assert.True(GameObject.Find("TransparentLevel2").GetComponent<UnityEngine.UI.Toggle>().isOn);
+            Play.Do("click MusicLevel4");
+            Play.Do("click ConfirmButton");
+        }
+
+        [Fact]
+        public void OptionsForceASavedKeyboardSettingToTheVirtualStick()
+        {
+            GameSystem.Instance.ChangeInputType(0);
+            GameSystem.Instance.UpdateGameConfiguration();
+            Play.ToMenu();
+            Play.Do("click SetupGameButton");
+            Assert.Equal(2, GameSystem.Instance.gameConfigs.inputType);
+            Assert.Equal(2, Saved().inputType);
+            Play.Do("click ConfirmButton");
+        }
+
+        [Fact]
+        public void GamepadMovesTheMenuSelection()
+        {
+            GameSystem.Instance.ChangeInputType(1);
+            Play.ToMenu();
+            Assert.Equal("StartGameButton", EventSystem.current.currentSelectedGameObject.name);
+
+            var down = new SimpleInput.AxisInput("Vertical") { value = -1 };
+            down.StartTracking();
+            Play.Wait(0.5f);
+            down.StopTracking();
+            GameSystem.Instance.ChangeInputType(2);
+            Assert.Equal("StartRandomButton", EventSystem.current.currentSelectedGameObject.name);
+        }
+
+        [Fact]
+        public void WindowCallbacksAreRoutedByWindowIdentifier()
+        {
+            Play.ToMenu();
+            var processor = new WindowCallbackProcessor();
+            var results = new List<string>();
+            processor.RegisterWindowCallback("ConfirmWindow", e => results.Add("confirm:" + e.GetExtra<bool>("ConfirmResult")));
+            processor.RegisterWindowCallback("NoticeWindow", e => results.Add("notice"));
+            GameSystem.Instance.eventService.RegisterReceiver("TestRequester", processor.ProcessEvent);
+
+            WindowUtils.RequestConfirmWindow("TestRequester", "确定？", null);
+            Play.Wait(0.1f);
+            Assert.Equal("确定？", GameObject.Find("ConfirmWindow").GetComponentInChildren<UnityEngine.UI.Text>().text);
+            Play.Do("click ConfirmButton");
+            processor.ProcessEvent(new EventMessage(EventType.Common, "CallbackWindow"));
+
+            Assert.Equal(new[] { "confirm:True" }, results);
+        }
+    }
+}
