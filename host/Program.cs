@@ -10,7 +10,9 @@ namespace Host
     /// <summary>
     /// Plays the part of the Unity player: starts the first scene and runs frames at a fixed step.
     /// Typed commands, one a line: wait SECONDS, click NAME, pick NAME N, down NAME, up NAME,
-    /// drag NAME X Y, show, quit. Game time moves only with "wait" (and one frame after each command).
+    /// drag NAME X Y, show, quit. NAME is an object's name or the tail of its path ("Box/Selector"),
+    /// with "#N" for the N-th of several. Game time moves only with "wait" (and one frame after each
+    /// other command).
     /// </summary>
     public static class Program
     {
@@ -44,14 +46,14 @@ namespace Host
                     for (int i = 0; i < frames && !EngineHost.QuitRequested; i++) EngineHost.RunFrame();
                     return $"> waited {seconds}s, scene {EngineHost.ActiveSceneName}";
                 case "click":
-                    var selectable = EngineHost.ActiveObjects().Where(o => o.name == name)
+                    var selectable = EngineHost.Find(name)
                         .Select(o => (Component)o.GetComponent<Button>() ?? o.GetComponent<Toggle>()).FirstOrDefault(c => c != null);
                     if (selectable == null) return $"> no active button or toggle '{name}'";
                     ((UnityEngine.EventSystems.IPointerClickHandler)selectable).OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
                     EngineHost.RunFrame();
                     return $"> clicked {name}";
                 case "pick":
-                    var dropdown = EngineHost.ActiveObjects().Where(o => o.name == name).Select(o => o.GetComponent<Dropdown>()).FirstOrDefault(d => d != null);
+                    var dropdown = EngineHost.Find(name).Select(o => o.GetComponent<Dropdown>()).FirstOrDefault(d => d != null);
                     if (dropdown == null) return $"> no active dropdown '{name}'";
                     dropdown.value = int.Parse(words[2]);
                     EngineHost.RunFrame();

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>Small helpers, each callable as an extension or as a plain static call.</summary>
@@ -50,6 +51,15 @@ public static class ExtraFunctions {
 
     public static T FindComponent<T>(this Component root, string childPath) {
         return FindComponent<T>(root.gameObject, childPath);
+    }
+
+    /// <summary>Adds a listener for one pointer event to the object's EventTrigger.</summary>
+    public static void SetupEventTrigger(this GameObject go, Action<BaseEventData> callback, EventTriggerType type) {
+        EventTrigger trigger = go.GetComponent<EventTrigger>() ?? go.AddComponent<EventTrigger>();
+        EventTrigger.Entry entry = new EventTrigger.Entry();
+        entry.eventID = type;
+        entry.callback.AddListener(data => callback(data));
+        trigger.triggers.Add(entry);
     }
 
     public static void SetLayer(this GameObject go, string layerName) {

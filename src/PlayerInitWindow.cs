@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using SeldaDex.Services.Events;
 using SeldaDex.Services.Broadcast;
-using SeldaDex.Audio;
 using SeldaDex.Components;
 using SeldaDex.Utils;
 using SeldaDex.Basics;

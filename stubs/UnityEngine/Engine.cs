@@ -34,12 +34,28 @@ namespace UnityEngine
 
         public static string PathOf(GameObject go) => go.transform.parent == null ? go.name : PathOf(go.transform.parent.gameObject) + "/" + go.name;
 
-        /// <summary>Sends a pointer event to the handlers on an on-screen control.</summary>
+        /// <summary>The active objects a host name picks: NAME or a path tail "A/NAME", and "NAME#N"
+        /// for the N-th (from 0) of several.</summary>
+        public static List<GameObject> Find(string name)
+        {
+            int index = -1;
+            int hash = name.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(name.Substring(hash + 1), out int n)) { index = n; name = name.Substring(0, hash); }
+            var found = ActiveObjects().Where(o => { string p = PathOf(o); return p == name || p.EndsWith("/" + name); }).ToList();
+            if (index >= 0) return index < found.Count ? new List<GameObject> { found[index] } : new List<GameObject>();
+            return found;
+        }
+
+        /// <summary>The pointer on an on-screen control: "down" and "up" also hold and let go the
+        /// mouse button; "drag" moves it by (x, y) from where it was pressed.</summary>
         public static bool Pointer(string name, string kind, Vector2 position)
         {
-            GameObject go = ActiveObjects().FirstOrDefault(o => o.name == name);
+            GameObject go = Find(name).FirstOrDefault();
             if (go == null) return false;
-            var data = new EventSystems.PointerEventData(EventSystems.EventSystem.current) { position = position, pressPosition = position };
+            if (kind != "drag") Input.SetPointer(kind == "down", position);
+            var data = new EventSystems.PointerEventData(EventSystems.EventSystem.current) { position = Vector2.zero, pressPosition = Vector2.zero };
+            if (kind == "drag") foreach (var h in go.components.OfType<EventSystems.IBeginDragHandler>().ToList()) h.OnBeginDrag(data);
+            data.position = position;
             foreach (Component c in go.components.ToArray())
             {
                 if (kind == "down" && c is EventSystems.IPointerDownHandler d) d.OnPointerDown(data);

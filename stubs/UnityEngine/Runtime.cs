@@ -122,13 +122,26 @@ namespace UnityEngine
 
     public enum KeyCode { None, Return, Escape, Space, Mouse0, Mouse1 }
 
-    /// <summary>There is no keyboard or mouse: only the host's pointer moves mousePosition.</summary>
+    /// <summary>There is no keyboard: the mouse is the host's pointer (its down and up commands).</summary>
     public static class Input
     {
         public static Vector3 mousePosition;
-        public static bool GetMouseButton(int button) => false;
-        public static bool GetMouseButtonDown(int button) => false;
-        public static bool GetMouseButtonUp(int button) => false;
+        static bool mouseHeld;
+        static int pressFrame = -1, releaseFrame = -1;
+
+        internal static void SetPointer(bool held, Vector2 position)
+        {
+            mousePosition = position;
+            if (held != mouseHeld)
+            {
+                if (held) pressFrame = Time.frameCount + 1; else releaseFrame = Time.frameCount + 1;
+            }
+            mouseHeld = held;
+        }
+
+        public static bool GetMouseButton(int button) => button == 0 && mouseHeld;
+        public static bool GetMouseButtonDown(int button) => button == 0 && pressFrame == Time.frameCount;
+        public static bool GetMouseButtonUp(int button) => button == 0 && releaseFrame == Time.frameCount;
         public static bool GetKey(KeyCode key) => false;
         public static bool GetKeyDown(KeyCode key) => false;
         public static float GetAxis(string name) => 0;

@@ -71,6 +71,30 @@ namespace UnityEngine.EventSystems
         public virtual bool IsActive() => isActiveAndEnabled;
     }
 
+    public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag }
+
+    /// <summary>Calls the entries registered for the pointer events it receives.</summary>
+    public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler
+    {
+        public class TriggerEvent : UnityEngine.Events.UnityEvent<BaseEventData> { }
+        public class Entry
+        {
+            public EventTriggerType eventID = EventTriggerType.PointerClick;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+        public List<Entry> triggers = new List<Entry>();
+
+        void Execute(EventTriggerType id, BaseEventData data)
+        {
+            foreach (Entry e in triggers.ToList()) if (e.eventID == id) e.callback.Invoke(data);
+        }
+        public void OnPointerEnter(PointerEventData d) => Execute(EventTriggerType.PointerEnter, d);
+        public void OnPointerExit(PointerEventData d) => Execute(EventTriggerType.PointerExit, d);
+        public void OnPointerDown(PointerEventData d) => Execute(EventTriggerType.PointerDown, d);
+        public void OnPointerUp(PointerEventData d) => Execute(EventTriggerType.PointerUp, d);
+        public void OnPointerClick(PointerEventData d) => Execute(EventTriggerType.PointerClick, d);
+    }
+
     /// <summary>Keeps the selected object; there is no pointer over any UI in the host.</summary>
     public class EventSystem : UIBehaviour
     {

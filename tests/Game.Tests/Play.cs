@@ -25,6 +25,25 @@ namespace Game.Tests
             Wait(1.5f);
         }
 
+        /// <summary>From a fresh menu through the loading scene into the theater's first line.</summary>
+        public static void ToTheater()
+        {
+            ToMenu();
+            Do("click StartGameButton");
+            RunUntil(() => EngineHost.ActiveSceneName == "TheaterScene", 10);
+            Wait(2);
+        }
+
+        /// <summary>The player's click on the conversation: a press held for one frame.</summary>
+        public static void Confirm()
+        {
+            Do("down ConversationArea");
+            Do("up ConversationArea");
+            Wait(0.3f);
+        }
+
+        public static string TextOf(string name) => GameObject.Find(name).GetComponent<UnityEngine.UI.Text>().text;
+
         public static string Do(string command) => Program.Run(command.Split(' '));
 
         public static void Wait(float seconds) => Do($"wait {seconds}");

@@ -11,6 +11,10 @@ namespace SeldaDex.Components {
         protected float durationTime;
         protected Sequence animSequence;
 
+        public bool IsPlaying {
+            get { return animSequence != null && animSequence.IsActive(); }
+        }
+
         public void SetupDuration(float seconds) {
             this.durationTime = seconds;
         }

@@ -7,8 +7,9 @@ using SeldaDex.Services.Events;
 namespace SeldaDex.Views {
     /// <summary>
     /// A window: registered with WindowManager when it awakes, then hidden until requested. A show
-    /// runs BeforeWindowShow, BeforeUpdate and UpdateViews, OnBeforeShow, OnAfterShow; it holds the request's parameters as callback data; DismissWindow hides it and sends
-    /// what is left of that data back to the requester as a "CallbackWindow" event.
+    /// runs BeforeWindowShow, BeforeUpdate and UpdateViews, OnBeforeShow and OnAfterShow, and holds
+    /// the request's parameters as callback data; DismissWindow hides it and sends what is left of
+    /// that data back to the requester as a "CallbackWindow" event.
     /// </summary>
     public class ViewWindow : BaseView {
         public string viewName;
@@ -31,32 +32,11 @@ namespace SeldaDex.Views {
             gameObject.SetActive(true);
             BeforeWindowShow();
             RefreshViews();
-            OnBeforeShow();
-            OnAfterShow();
+            ShowView(true);
         }
 
         /// <summary>Reads the request's parameters; runs before the first update of the views.</summary>
         protected virtual void BeforeWindowShow() { }
-
-        protected virtual void OnBeforeShow() { }
-
-        protected virtual void OnAfterShow() { }
-
-        protected virtual void OnAfterHide() { }
-
-        protected virtual void BeforeUpdate() { }
-
-        public virtual void UpdateViews() { }
-
-        private void RefreshViews() {
-            BeforeUpdate();
-            UpdateViews();
-        }
-
-        /// <summary>Refreshes the views on the next frame.</summary>
-        protected void NotifyUpdate() {
-            ExecuteNext(RefreshViews);
-        }
 
         protected T ExcludeCallbackData<T>(string key) {
             object value;
@@ -74,8 +54,8 @@ namespace SeldaDex.Views {
         }
 
         protected void DismissWindow() {
+            HideView(true);
             WindowManager.HideWindow(this);
-            OnAfterHide();
             EventMessage message = new EventMessage(EventType.Callback, "CallbackWindow", callbackData);
             message.PutExtra("WindowIdentifier", identifier.ObjectID);
             callbackData = new Dictionary<string, object>();

@@ -1,0 +1,317 @@
+using SeldaDex.Basics;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace SeldaDex.Widgets
+{
+    /// <summary>
+    /// Vertical list with one placeholder per item; only items near the viewport hold live
+    /// objects.
+    /// </summary>
+    public class ComplexVerticalListView : BaseComplexListView
+    {
+        public float spacing = 0f;                  //间距
+
+        protected float listHeight = 0f;                 //滚动条整体宽度
+        protected float viewportHeight = 0f;
+        protected float lastSliderPosition = 0f;    //上一帧滚动条位置
+        protected float currSliderPosition = 0f;    //当前滚动条位置
+
+        protected override void InitializeContainer()
+        {
+            Vector2 pivot = new Vector2(0f, 1f);
+
+            viewportHeight = scrollRect.viewport.rect.height;
+
+            contentRoot.anchorMin = pivot;
+            contentRoot.anchorMax = Vector2.one;
+            contentRoot.pivot = pivot;
+
+            // init cache root object
+            GameObject objectRoot = new GameObject("ObjectCacheRoot");
+            cacheRoot = objectRoot.transform;
+            cacheRoot.SetParent(contentRoot.parent);
+            cacheRoot.localPosition = Vector3.zero;
+            cacheRoot.localScale = Vector3.one;
+
+            // init slider root object
+            GameObject sliderObject = new GameObject("SliderRootObject");
+            sliderRoot = sliderObject.AddComponent<RectTransform>();
+            sliderRoot.SetParent(contentRoot);
+            sliderRoot.localScale = Vector3.one;
+            sliderRoot.localPosition = Vector3.zero;
+            sliderRoot.anchorMin = pivot;
+            sliderRoot.anchorMax = Vector2.one;
+            sliderRoot.pivot = pivot;
+            sliderRoot.anchoredPosition = Vector2.zero;
+            sliderRoot.sizeDelta = Vector2.zero;
+
+            // 锁定在垂直方向
+            scrollRect.horizontal = false;
+            scrollRect.vertical = true;
+
+            // 添加 VerticalLayoutGroup 用于管理滚动条内部元素
+            VerticalLayoutGroup sliderLayout = sliderRoot.gameObject.AddComponent<VerticalLayoutGroup>();
+            // Top and bottom padding stay zero because the vertical offset comes from moving
+            // sliderRoot.
+            sliderLayout.padding = new RectOffset(paddingOffset.left, paddingOffset.right, 0, 0);
+            sliderLayout.spacing = spacing;
+            sliderLayout.childForceExpandWidth = true;
+            sliderLayout.childControlHeight = true;
+            sliderLayout.childControlWidth = true;
+
+            ContentSizeFitter filter = sliderRoot.gameObject.AddComponent<ContentSizeFitter>();
+            filter.verticalFit = ContentSizeFitter.FitMode.PreferredSize;
+
+            PutSliderIntoPosition(paddingOffset.top);
+            lastSliderPosition = 0f;
+        }
+
+        protected override void UpdateRecycle()
+        {
+            if (baseAdapter != null && baseAdapter.GetCount() > 0)
+            {
+                currSliderPosition = contentRoot.anchoredPosition.y;
+                if (currSliderPosition > lastSliderPosition)
+                {
+                    // slider position move down
+                    if (activeDeque.PeekTail().itemIndex < baseAdapter.GetCount() - 1 &&
+                        placeholderList[activeDeque.PeekTail().itemIndex].itemOffset < currSliderPosition + viewportHeight)
+                    {
+                        // Keep one extra item past the bottom edge as a buffer, clamped to the last
+                        // index.
+                        int targetIndex = FindIndexByPosition(currSliderPosition + viewportHeight);
+                        targetIndex = Mathf.Min(targetIndex + 1, baseAdapter.GetCount() - 1);
+                        for (int i = activeDeque.PeekTail().itemIndex + 1; i <= targetIndex; i++)
+                        {
+                            GetSingleItemByIndex(i, false);
+                        }
+                    }
+
+                    // The next item's offset lying above the scroll position means the head item
+                    // is fully out of view.
+                    if (activeDeque.PeekHead().itemIndex >= 0 && placeholderList[activeDeque.PeekHead().itemIndex + 1].itemOffset < currSliderPosition)
+                    {
+                        // recycle prev items
+                        int targetIndex = FindIndexByPosition(currSliderPosition);
+                        targetIndex = Mathf.Max(targetIndex - 1, 0);
+                        for (int i = activeDeque.PeekHead().itemIndex; i < targetIndex; i++)
+                        {
+                            PutItemIntoCache(activeDeque.DequeueHead());
+                        }
+
+                        // The layout group places children from sliderRoot's origin, so the slider
+                        // must sit at the new head item's offset.
+                        PutSliderIntoPosition(placeholderList[targetIndex].itemOffset);
+                    }
+                }
+                else if (currSliderPosition < lastSliderPosition)
+                {
+                    // slider position move up
+                    if (activeDeque.PeekHead().itemIndex > 0 && placeholderList[activeDeque.PeekHead().itemIndex + 1].itemOffset > currSliderPosition)
+                    {
+                        // fill the blank
+                        int targetIndex = FindIndexByPosition(currSliderPosition);
+                        targetIndex = Mathf.Max(targetIndex - 1, 0);
+                        // Goes backwards with head insertion so the deque stays in ascending index
+                        // order.
+                        for (int i = activeDeque.PeekHead().itemIndex - 1; i >= targetIndex; i--)
+                        {
+                            GetSingleItemByIndex(i, true);
+                        }
+
+                        PutSliderIntoPosition(placeholderList[targetIndex].itemOffset);
+                    }
+
+                    if (activeDeque.PeekTail().itemIndex < baseAdapter.GetCount() && placeholderList[activeDeque.PeekTail().itemIndex].itemOffset > currSliderPosition + viewportHeight)
+                    {
+                        // recycle subsequent items
+                        int targetIndex = FindIndexByPosition(currSliderPosition + viewportHeight);
+                        targetIndex = Mathf.Min(targetIndex + 1, baseAdapter.GetCount() - 1);
+                        // One tail removal per index from the tail item down to the buffer item
+                        // after the visible range.
+                        for (int i = activeDeque.PeekTail().itemIndex; i >= targetIndex + 1; i--)
+                        {
+                            PutItemIntoCache(activeDeque.DequeueTail());
+                        }
+                    }
+                }
+
+                lastSliderPosition = currSliderPosition;
+            }
+        }
+
+        protected override void UpdateSlider()
+        {
+            // Items before headIndex keep their live objects and are rebound in place; from
+            // headIndex on they are recycled and created again.
+            int headIndex = ResetSlider();
+            if (baseAdapter != null && baseAdapter.GetCount() > 0)
+            {
+                if (lastSliderPosition > listHeight - viewportHeight)
+                {
+                    // The data shrank so the old scroll position lies past the new end; rebuild
+                    // from the item visible at the bottom.
+                    int index = FindIndexByPosition(listHeight - viewportHeight);
+                    for (int i = headIndex; i < baseAdapter.GetCount(); i++)
+                    {
+                        PutItemIntoCache(activeDeque.DequeueTail());
+                    }
+                    // Trims the tail so the kept objects, rebound from index onward, stay within
+                    // the item count.
+                    for (int i = index + activeDeque.Count; i >= baseAdapter.GetCount(); i--)
+                    {
+                        PutItemIntoCache(activeDeque.DequeueTail());
+                    }
+                    for (int i = index; i < baseAdapter.GetCount(); i++)
+                    {
+                        // Rebinds the object at deque position i - index instead of taking a new
+                        // one from the cache.
+                        if (i < headIndex && (i - index) < activeDeque.Count)
+                        {
+                            RecycleItem item = activeDeque[i - index];
+                            item.itemIndex = i;
+                            item.itemObject = baseAdapter.GetObject(item.itemObject, i);
+                        }
+                        else
+                        {
+                            GetSingleItemByIndex(i, false);
+                        }
+                    }
+
+                    // move slider to target position
+                    PutSliderIntoPosition(placeholderList[index].itemOffset);
+
+                    return;
+                }
+                else
+                {
+                    // find current view port visit item start & end index
+                    int startItemIndex = FindIndexByPosition(lastSliderPosition);
+                    int endItemIndex = FindIndexByPosition(lastSliderPosition + viewportHeight);
+
+                    // prev recycle head temp
+                    startItemIndex = Mathf.Max(startItemIndex - 1, 0);
+                    endItemIndex = Mathf.Min(endItemIndex + 1, baseAdapter.GetCount() - 1);
+
+                    // Drops one tail object per index from headIndex to endItemIndex; those
+                    // indices are created again below.
+                    for (int i = headIndex; i <= endItemIndex; i++)
+                    {
+                        PutItemIntoCache(activeDeque.DequeueTail());
+                    }
+
+                    // update current slider position
+                    for (int i = startItemIndex; i <= endItemIndex; i++)
+                    {
+                        // Rebinds the object at deque position i - startItemIndex in place.
+                        if (i < headIndex && (i - startItemIndex) < activeDeque.Count)
+                        {
+                            RecycleItem item = activeDeque[i - startItemIndex];
+                            item.itemIndex = i;
+                            item.itemObject = baseAdapter.GetObject(item.itemObject, i);
+                        }
+                        else
+                        {
+                            GetSingleItemByIndex(i, false);
+                        }
+                    }
+
+                    return;
+                }
+
+            }
+
+            // update empty list, recycle all items into cache
+            int count = activeDeque.Count;
+            for (int i = 0; i < count; i++)
+            {
+                PutItemIntoCache(activeDeque.DequeueTail());
+            }
+
+
+            PutSliderIntoPosition(paddingOffset.top);
+            lastSliderPosition = 0f;
+        }
+
+        /// <summary>
+        /// Callers keep index below GetCount(); unlike the grid version there is no bound check
+        /// here.
+        /// </summary>
+        protected virtual void GetSingleItemByIndex(int index, bool head)
+        {
+            int objectType = baseAdapter.GetObjectType(index);
+            RecycleItem item = TakeItemFromCache(objectType);
+            item.itemIndex = index;
+            item.itemObject = baseAdapter.GetObject(item.itemObject, item.itemIndex);
+            PutItemIntoSlider(item, head);
+            if (head)
+            {
+                activeDeque.EnqueueHead(item);
+            }
+            else
+            {
+                activeDeque.EnqueueTail(item);
+            }
+        }
+
+        protected virtual int ResetSlider()
+        {
+            // -1 marks that no differing index has been found yet.
+            int headIndex = -1;
+            // This list collects the new placeholders while placeholderList still holds the
+            // previous ones for comparison, until the swap below.
+            List<RecycleItemPlaceHolder> oldPlaceholderList = new List<RecycleItemPlaceHolder>();
+            listHeight = 0;
+
+            if (baseAdapter != null)
+            {
+                listHeight += paddingOffset.top;
+                for (int i = 0; i < baseAdapter.GetCount(); i++)
+                {
+                    // save item into placeholder list for performance
+                    RecycleItemPlaceHolder itemPlaceHolder = new RecycleItemPlaceHolder();
+                    itemPlaceHolder.itemSize = baseAdapter.GetObjectSize(i);
+                    // Top edge of the item, e.g. top padding 20, sizes 100 and 80, spacing 10
+                    // gives 20, 130.
+                    itemPlaceHolder.itemOffset = listHeight;
+                    // First index present in both lists whose itemType differs.
+                    if (i < placeholderList.Count && headIndex < 0 && placeholderList[i].itemType != itemPlaceHolder.itemType)
+                    {
+                        headIndex = i;
+                    }
+                    listHeight += itemPlaceHolder.itemSize;
+                    listHeight += spacing;
+                    oldPlaceholderList.Add(itemPlaceHolder);
+                }
+                listHeight += paddingOffset.bottom;
+                if (headIndex < 0)
+                {
+                    // No difference found: every index is reusable, so headIndex equals the item
+                    // count.
+                    headIndex = oldPlaceholderList.Count;
+                }                                    
+            }
+
+            // resize slider
+            Vector2 size = contentRoot.sizeDelta;
+            size.y = listHeight;
+            // Anchors stretch horizontally, so a zero x delta matches the parent width.
+            size.x = 0;
+            contentRoot.sizeDelta = size;
+
+            placeholderList = oldPlaceholderList;
+
+            return headIndex;
+        }
+
+        protected override void PutSliderIntoPosition(float targetOffset)
+        {
+            Vector2 anchoredPosition = sliderRoot.anchoredPosition;
+            // Rows go down from the top, so a larger offset is a lower position.
+            anchoredPosition.y = -targetOffset;
+            sliderRoot.anchoredPosition = anchoredPosition;
+        }
+    }
+}
