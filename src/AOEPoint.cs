@@ -218,7 +218,7 @@ public class AOEPoint : MonoBehaviour
             if (GlobalConfigs.CheckMonsterTag(coll.tag))
             {
                 // 敌我范围过滤
-                if (aoeSource != (int)BattleMgr.Faction.Enemy)
+                if (aoeSource != GlobalConfigs.ENUM_DAMAGE_SOURCE_MONSTER)
                 {
                     tBody = coll.GetComponent<IBody>();
                     tPhysics = coll.GetComponent<IPhysics>();
@@ -228,7 +228,7 @@ public class AOEPoint : MonoBehaviour
             else if (GlobalConfigs.CheckPlayerTag(coll.tag))
             {
                 // 敌我范围过滤
-                if (aoeSource != (int)BattleMgr.Faction.Hero)
+                if (aoeSource != GlobalConfigs.ENUM_DAMAGE_SOURCE_PLAYER)
                 {
                     tBody = coll.GetComponent<IBody>();
                     tPhysics = coll.GetComponent<IPhysics>();
@@ -312,24 +312,24 @@ public class AOEPoint : MonoBehaviour
     // 获得伤害来源，排除自身伤害（目前暂不排除）
     protected virtual int GetDamageSource()
     {
-        // A negative source maps to Unknown. Hero maps to Friendly, Enemy maps to Enemy, and any
-        // other non-negative value maps to Skill.
+        // A negative source gives -1 (unknown). A player source gives AOE_PLAYER, a monster source
+        // AOE_MONSTER, and any other non-negative value STAGE.
         if (aoeSource >= 0)
         {
-            if (aoeSource == (int)BattleMgr.Faction.Hero)
+            if (aoeSource == GlobalConfigs.ENUM_DAMAGE_SOURCE_PLAYER)
             {
-                return (int)BattleMgr.DamageSource.Friendly;
+                return GlobalConfigs.ENUM_DAMAGE_SOURCE_AOE_PLAYER;
             }
-            else if (aoeSource == (int)BattleMgr.Faction.Enemy)
+            else if (aoeSource == GlobalConfigs.ENUM_DAMAGE_SOURCE_MONSTER)
             {
-                return (int)BattleMgr.DamageSource.Enemy;
+                return GlobalConfigs.ENUM_DAMAGE_SOURCE_AOE_MONSTER;
             }
             else
             {
-                return (int)BattleMgr.DamageSource.Skill;
+                return GlobalConfigs.ENUM_DAMAGE_SOURCE_STAGE;
             }
         }
-        return (int)BattleMgr.DamageSource.Unknown;
+        return -1;
     }
 
     // 检查类型

@@ -1,9 +1,6 @@
 using UnityEngine;
 using SeldaDex.Services;
 using SeldaDex.AudioManagement;
-using SeldaDex.CharacterSystem.CB;
-using SeldaDex.CharacterSystem.NPC.NPCExtra;
-using SeldaDex.CharacterSystem.NPC;
 
 /// <summary>
 /// Grenade that flies straight, explodes on first contact or when its lifetime ends, and damages

@@ -1,8 +1,5 @@
 using UnityEngine;
-using SeldaDex.Services.Log;
 using SeldaDex.Services;
-using SeldaDex.CharacterSystem.CB;
-using SeldaDex.CharacterSystem.NPC.NPCExtra;
 using SeldaDex.AudioManagement;
 
 /// <summary>

@@ -1165,7 +1165,7 @@ public class PlayerController : BaseCharacterController, IOverwhelming
             case 3:
                 // Type 3 goes through the full magic path so the magic shield and resist apply.
                 // Other types hit health directly.
-                TakeDamage(0, 0, dmg, (int)ElementAttribute.BattleMark.MAGIC);
+                TakeDamage(0, 0, dmg, GlobalConfigs.ENUM_DAMAGE_SOURCE_DOT_BUFF);
                 break;
         }
     }

@@ -1,5 +1,3 @@
-using SeldaDex.CharacterSystem.CB;
-using SeldaDex.CharacterSystem.NPC.NPCExtra;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using SeldaDex;
-using SeldaDex.LevelSystem;
 using SeldaDex.Services;
 
 public class WeaponAbyssSword : BaseCloseWeapon
@@ -57,7 +56,7 @@ public class WeaponAbyssSword : BaseCloseWeapon
     protected override void HitTarget(GameObject target)
     {
         // Player- and monster-tagged targets get a hit reaction and damage. Anything else goes
-        // through IDestructible, and only the direct hit plays the structure sound.
+        // through IHittable, and only the direct hit plays the structure sound.
         if (GlobalConfigs.CheckPlayerTag(target.tag) || GlobalConfigs.CheckMonsterTag(target.tag))
         {
             IBody body = target.GetComponent<IBody>();
@@ -67,7 +66,7 @@ public class WeaponAbyssSword : BaseCloseWeapon
         }
         else
         {
-            target.GetComponent<IDestructible>()?.TakeHit(weaponOwner);
+            target.GetComponent<IHittable>()?.TakeHit(weaponOwner);
             GameSystem.PlaySFX("ClaymoreHitStructure");
         }
     }
@@ -82,7 +81,7 @@ public class WeaponAbyssSword : BaseCloseWeapon
         }
         else
         {
-            target.GetComponent<IDestructible>()?.TakeHit(weaponOwner);
+            target.GetComponent<IHittable>()?.TakeHit(weaponOwner);
         }
     }
 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using SeldaDex;
-using SeldaDex.LevelSystem;
 using SeldaDex.Services;
 
 public class WeaponCerberusClaw : BaseCloseWeapon

@@ -1,5 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine): camera, renderers and audio. Placeholders only: they
 // keep the values they are given and draw or play nothing.
+using System;
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public class Camera : Behaviour
@@ -35,6 +38,7 @@ namespace UnityEngine
         public Sprite sprite;
         public Color color = Color.white;
         public bool flipX, flipY;
+        public Vector2 size = Vector2.one;
     }
 
     public class AudioSource : Behaviour
@@ -60,5 +64,97 @@ namespace UnityEngine
         public bool isPlaying => playing && Time.time - startTime < duration;
         public void Play() { playing = true; startTime = Time.time; }
         public void Stop() => playing = false;
+    }
+
+    public struct AnimatorStateInfo
+    {
+        public int fullPathHash;
+        public bool IsName(string name) => Animator.StringToHash(name) == fullPathHash;
+    }
+
+    /// <summary>
+    /// Plays no clips. It keeps its parameters, and instead of an animator controller it takes
+    /// "parameter>Layer.State" transitions: setting that trigger, or that bool to true, enters the
+    /// state, and as there is no clip the state ends at once (on the next frame, unless speed is 0)
+    /// and the animator goes back to its default state.
+    /// </summary>
+    public class Animator : Behaviour
+    {
+        public float speed = 1;
+        public string defaultState = "BaseLayer.Idle";
+        public string[] transitions = new string[0];
+        public RuntimeAnimatorController runtimeAnimatorController;
+        readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
+        readonly Dictionary<int, float> floats = new Dictionary<int, float>();
+        readonly Dictionary<int, int> ints = new Dictionary<int, int>();
+        int currentState;
+        int enteredFrame;
+
+        /// <summary>FNV-1a, the same in every run.</summary>
+        public static int StringToHash(string name)
+        {
+            unchecked
+            {
+                uint h = 2166136261;
+                foreach (char c in name) { h ^= c; h *= 16777619; }
+                return (int)h;
+            }
+        }
+
+        int Current => currentState != 0 ? currentState : StringToHash(defaultState);
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) => new AnimatorStateInfo { fullPathHash = Current };
+
+        void Enter(int parameter)
+        {
+            foreach (string t in transitions)
+            {
+                string[] parts = t.Split('>');
+                if (parts.Length == 2 && StringToHash(parts[0].Trim()) == parameter)
+                {
+                    currentState = StringToHash(parts[1].Trim());
+                    enteredFrame = Time.frameCount;
+                }
+            }
+        }
+
+        public void Play(string stateName) { currentState = StringToHash(stateName); enteredFrame = Time.frameCount; }
+
+        void Update()
+        {
+            if (currentState != 0 && speed > 0 && Time.frameCount > enteredFrame) currentState = 0;
+        }
+
+        public void SetTrigger(int id) => Enter(id);
+        public void SetTrigger(string name) => Enter(StringToHash(name));
+        public void ResetTrigger(int id) { }
+        public void SetBool(int id, bool value)
+        {
+            bool was = GetBool(id);
+            bools[id] = value;
+            if (value && !was) Enter(id);
+        }
+        public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
+        public bool GetBool(int id) => bools.TryGetValue(id, out bool v) && v;
+        public bool GetBool(string name) => GetBool(StringToHash(name));
+        public void SetFloat(int id, float value) => floats[id] = value;
+        public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);
+        public float GetFloat(int id) => floats.TryGetValue(id, out float v) ? v : 0;
+        public void SetInteger(int id, int value) => ints[id] = value;
+        public void SetInteger(string name, int value) => SetInteger(StringToHash(name), value);
+    }
+
+    public class LineRenderer : Renderer
+    {
+        public float startWidth = 1, endWidth = 1;
+        public Color startColor = Color.white, endColor = Color.white;
+        public int positionCount = 2;
+        Vector3[] positions = new Vector3[2];
+        public void SetPosition(int index, Vector3 position)
+        {
+            if (index >= positions.Length) Array.Resize(ref positions, index + 1);
+            positions[index] = position;
+        }
+        public Vector3 GetPosition(int index) => positions[index];
     }
 }

@@ -27,7 +27,7 @@ namespace UnityEngine
             if (d < 1e-15f) return 0;
             return (float)(Math.Acos(Mathf.Clamp(Dot(a, b) / d, -1, 1)) * Mathf.Rad2Deg);
         }
-        public static float SignedAngle(Vector2 a, Vector2 b) => Angle(a, b) * Math.Sign(a.x * b.y - a.y * b.x);
+        public static float SignedAngle(Vector2 a, Vector2 b) => Angle(a, b) * Mathf.Sign(a.x * b.y - a.y * b.x);
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
         public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
@@ -250,7 +250,7 @@ namespace UnityEngine
         public static implicit operator int(LayerMask m) => m.value;
         public static implicit operator LayerMask(int v) => new LayerMask { value = v };
         /// <summary>Layer names come from the table the host registers (Unity's project settings).</summary>
-        public static int NameToLayer(string name) => Array.IndexOf(Engine.LayerNames, name);
+        public static int NameToLayer(string name) => Engine.LayerOf(name);
         public static string LayerToName(int layer) => layer >= 0 && layer < Engine.LayerNames.Length ? Engine.LayerNames[layer] : "";
         public static int GetMask(params string[] names)
         {

@@ -1,6 +1,7 @@
 using System;
 using Host;
 using UnityEngine;
+using UnityEngine;
 
 namespace Game.Tests
 {
@@ -43,6 +44,34 @@ namespace Game.Tests
         }
 
         public static string TextOf(string name) => GameObject.Find(name).GetComponent<UnityEngine.UI.Text>().text;
+
+        /// <summary>A fresh empty arena with the stage bundles loaded and keyboard input to feed.</summary>
+        public static void ToArena()
+        {
+            ToMenu();
+            foreach (string bundle in new[] { "stagevfxbundle.ab", "stageobjectbundle.ab", "stagecharacterbundle.ab", "tilepalettebundle.ab" })
+            {
+                GameSystem.Instance.assetService.LoadBundleLocal(System.IO.Path.Combine(Application.streamingAssetsPath, bundle));
+            }
+            EngineHost.RegisterScene("CombatArena", System.IO.Path.Combine(AppContext.BaseDirectory, "Scenes", "CombatArena.layout"));
+            EngineHost.StartScene("CombatArena");
+            GameSystem.Instance.ChangeInputType(0);
+            InputManager.Instance.SetupPlayerInput(new KeyboardInput(Camera.main));
+        }
+
+        /// <summary>Puts the mouse (the aim of keyboard input) over a point of the world.</summary>
+        public static void AimAt(Vector2 world) => Input.mousePosition = Camera.main.WorldToScreenPoint(world);
+
+        /// <summary>Holds a named button of the input for some seconds.</summary>
+        public static void Hold(string button, float seconds)
+        {
+            var input = new SeldaDex.InputManagement.SimpleInput.ButtonInput(button) { value = true };
+            input.StartTracking();
+            Wait(seconds);
+            input.value = false;
+            Wait(0.1f);
+            input.StopTracking();
+        }
 
         public static string Do(string command) => Program.Run(command.Split(' '));
 

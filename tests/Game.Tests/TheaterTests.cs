@@ -73,6 +73,8 @@ namespace Game.Tests
         [Fact]
         public void InitWindowConfirmStoresTheChoiceAndEntersTheStage()
         {
+            // The window starts at the choices of the last run.
+            GameSystem.Instance.dynamicData.ResetPlayerData();
             Play.ToTheater();
             Assert.True(ClickThrough(0, () => GameObject.Find("PlayerInitWindow") != null));
             Play.Wait(3);

@@ -10,7 +10,8 @@ namespace SeldaDex.Services {
         public string resPath;
         public ResourceType resType;
 
-        public ResourceURI(string resPath, ResourceType resType) {
+        /// <summary>An asset of the loaded bundles unless a type is given.</summary>
+        public ResourceURI(string resPath, ResourceType resType = ResourceType.Asset_Bundle) {
             this.resPath = resPath;
             this.resType = resType;
         }
