@@ -9,6 +9,9 @@ public class AreaIndicator : MonoBehaviour
 {
     public const int ENUM_ARAE_TYPE_CIRCLE = 0;
     public const int ENUM_ARAE_TYPE_FAN = 1;
+    // The melee swing area is the fan.
+    public const int TYPE_CIRCLE = ENUM_ARAE_TYPE_CIRCLE;
+    public const int TYPE_BOX = ENUM_ARAE_TYPE_FAN;
 
     public SpriteRenderer areaBG;
 

@@ -1,11 +1,9 @@
 using System;
 using DG.Tweening;
-using SeldaDex.ObjectManagement;
+using SeldaDex;
 using SeldaDex.Utils;
 using UnityEngine;
 using UnityEngine.UI;
-using UniRx;
-using UniRx.Triggers;
 
 // ********************************
 // 怪物控制器：所有怪物的基础行为实现，怪物动画继承自此类。

@@ -37,6 +37,21 @@ public static class ExtraFunctions {
         return collection.FirstOrDefault();
     }
 
+    /// <summary>The last element, or the default of an empty list.</summary>
+    public static T GetLast<T>(this List<T> list) {
+        return list.Count > 0 ? list[list.Count - 1] : default(T);
+    }
+
+    /// <summary>Puts the elements in a random order.</summary>
+    public static void Shuffle<T>(this IList<T> list) {
+        for (int i = list.Count - 1; i > 0; i--) {
+            int j = UnityEngine.Random.Range(0, i + 1);
+            T temp = list[i];
+            list[i] = list[j];
+            list[j] = temp;
+        }
+    }
+
     /// <summary>Makes callback the button's only click listener.</summary>
     public static void SetupButtonListener(this Button button, Action callback) {
         button.onClick.RemoveAllListeners();

@@ -1,6 +1,5 @@
 using UnityEngine;
 using SeldaDex.Services;
-using SeldaDex.Modifiers;
 using SeldaDex.Utils;
 using System.Collections.Generic;
 using DG.Tweening;

@@ -1,7 +1,6 @@
 using SeldaDex.Services;
 using SeldaDex.Utils;
 using UnityEngine;
-using UnityEngine.UIElements;
 
 /// <summary>
 /// Boss that is immune to element 3, takes reduced physical damage and ignores knockback and

@@ -1,6 +1,5 @@
 using UnityEngine;
 using SeldaDex.Services;
-using SeldaDex.Modifiers;
 using DG.Tweening;
 using SeldaDex.Utils;
 

@@ -1,7 +1,3 @@
-using SeldaDex.Enum;
-using SeldaDex.Events;
-using SeldaDex.Modifiers;
-using SeldaDex.Networks;
 using SeldaDex.Services;
 using SeldaDex.Utils;
 using UnityEngine;

@@ -9,6 +9,9 @@ using UnityEngine;
 /// the avatar.
 /// </summary>
 public class PhysicStatus : MonoBehaviour {
+    // 麻痹 (rooted) and 石化 (petrified).
+    public const int PALSY = PhysicsStateConfigs.P_STAT_ROOTED;
+    public const int PARALYZE = PhysicsStateConfigs.P_STAT_FIXED;
 
     public SpriteRenderer avatarSprite;
     public SpriteRenderer maskSprite;

@@ -6,6 +6,10 @@ namespace SeldaDex.Utils {
             Debug.Log(message);
         }
 
+        public static void LogWarning(string message) {
+            Debug.LogWarning(message);
+        }
+
         public static void LogError(string message) {
             Debug.LogError(message);
         }
