@@ -57,6 +57,36 @@ namespace Game.Tests
             EngineHost.StartScene("CombatArena");
             GameSystem.Instance.ChangeInputType(0);
             InputManager.Instance.SetupPlayerInput(new KeyboardInput(Camera.main));
+            Wait(0.1f);
+        }
+
+        /// <summary>The player actor with these weapons, registered with the character manager.</summary>
+        public static PlayerController SpawnPlayer(Vector2 at, int leftWeapon, int leftElement = 0)
+        {
+            DynamicDataService data = GameSystem.Instance.dynamicData;
+            data.ResetPlayerData();
+            data.ChangeLeftWeapon(leftWeapon);
+            data.ChangeLeftElement(leftElement);
+            GameObject player = GameSystem.CreateObject(new SeldaDex.Services.ResourceURI("PlayerActor"));
+            player.transform.position = at;
+            SeldaDex.ObjectManagement.FindComponent<StageCharacterManager>("StageCharacterManager", "StageScene").RegisterPlayerCharacter(player);
+            Wait(0.2f);
+            return player.GetComponent<PlayerController>();
+        }
+
+        /// <summary>A monster of a template, made as the enemy spawner makes it (strategy 1, active).</summary>
+        public static BaseMonsterController SpawnMonster(string actor, int template, Vector2 at)
+        {
+            var features = new System.Collections.Generic.Dictionary<string, FeatureData>();
+            features["MonsterStrategy"] = new FeatureData("MonsterStrategy") { dataContent = "1" };
+            features["MonsterActive"] = new FeatureData("MonsterActive") { dataContent = "1" };
+            var manager = SeldaDex.ObjectManagement.FindComponent<StageCharacterManager>("StageCharacterManager", "StageScene");
+            GameObject monster = UnityEngine.Object.Instantiate(GameSystem.Instance.assetService.LoadAssetByURI<GameObject>(new SeldaDex.Services.ResourceURI(actor)), manager.transform);
+            monster.transform.position = at;
+            var controller = monster.GetComponent<BaseMonsterController>();
+            controller.SetupMonsterBaseData(GameSystem.Instance.persistData.monsterTemplates[template], 0);
+            monster.GetComponent<BaseMonsterRobot>().SetupRobotFeature(features);
+            return controller;
         }
 
         /// <summary>Puts the mouse (the aim of keyboard input) over a point of the world.</summary>

@@ -10,14 +10,7 @@ namespace Game.Tests
         static PlayerController Spawn(int leftWeapon, int leftElement = 0)
         {
             Play.ToArena();
-            DynamicDataService data = GameSystem.Instance.dynamicData;
-            data.ResetPlayerData();
-            data.ChangeLeftWeapon(leftWeapon);
-            data.ChangeLeftElement(leftElement);
-            GameObject player = GameSystem.CreateObject(new ResourceURI("PlayerActor"));
-            player.transform.position = Vector3.zero;
-            Play.Wait(0.2f);
-            return player.GetComponent<PlayerController>();
+            return Play.SpawnPlayer(Vector2.zero, leftWeapon, leftElement);
         }
 
         [Fact]

@@ -81,8 +81,8 @@ namespace SeldaDex.Basics {
                 identifier = gameObject.AddComponent<ObjectIdentifier>();
                 identifier.ObjectID = string.Format("{0}_{1}", gameObject.name, GetInstanceID());
                 identifier.ObjectDomain = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+                ObjectManagement.RegisterObject(identifier);
             }
-            ObjectManagement.RegisterObject(this);
             liveObjects.Add(this);
 
             OnFrameworkAwake();
@@ -123,7 +123,6 @@ namespace SeldaDex.Basics {
             broadcastService.UnregisterReceivers(this);
             updateFunctions.Clear();
             liveObjects.Remove(this);
-            ObjectManagement.UnregisterObject(this);
         }
 
         protected void RegisterBroadcastReceiver(BroadcastFilter filter, Action<BroadcastInformation> receiver) {

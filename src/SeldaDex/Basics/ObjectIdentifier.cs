@@ -12,5 +12,15 @@ namespace SeldaDex.Basics {
         public string TagName {
             get { return string.Format("{0}@{1}", ObjectID, ObjectDomain); }
         }
+
+        private void Awake() {
+            if (!string.IsNullOrEmpty(ObjectID)) {
+                ObjectManagement.RegisterObject(this);
+            }
+        }
+
+        private void OnDestroy() {
+            ObjectManagement.UnregisterObject(this);
+        }
     }
 }
