@@ -74,11 +74,11 @@ namespace Game.Tests
             return player.GetComponent<PlayerController>();
         }
 
-        /// <summary>A monster of a template, made as the enemy spawner makes it (strategy 1, active).</summary>
-        public static BaseMonsterController SpawnMonster(string actor, int template, Vector2 at)
+        /// <summary>A monster of a template, made as the enemy spawner makes it (active; strategy 0 idle, 1 wander).</summary>
+        public static BaseMonsterController SpawnMonster(string actor, int template, Vector2 at, string strategy = "1")
         {
             var features = new System.Collections.Generic.Dictionary<string, FeatureData>();
-            features["MonsterStrategy"] = new FeatureData("MonsterStrategy") { dataContent = "1" };
+            features["MonsterStrategy"] = new FeatureData("MonsterStrategy") { dataContent = strategy };
             features["MonsterActive"] = new FeatureData("MonsterActive") { dataContent = "1" };
             var manager = SeldaDex.ObjectManagement.FindComponent<StageCharacterManager>("StageCharacterManager", "StageScene");
             GameObject monster = UnityEngine.Object.Instantiate(GameSystem.Instance.assetService.LoadAssetByURI<GameObject>(new SeldaDex.Services.ResourceURI(actor)), manager.transform);

@@ -24,8 +24,9 @@ namespace Game.Tests
         public void InstantKill(GameObject src, string info) { }
         public void StatusRecover() { }
         public float GetSize() => 0.4f;
-        public void SlowDown(float rate) { }
-        public void SlowRecover() { }
+        public float slowRate = 1;
+        public void SlowDown(float rate) => slowRate = rate;
+        public void SlowRecover() => slowRate = 1;
         public void ImposeForce(Vector2 dir, float force) { }
         public void ImposeStatus(int status) => statuses.Add(status);
         public Vector2 GetCoordinate() => transform.position;
