@@ -13,6 +13,11 @@ public class AreaIndicator : MonoBehaviour
     public const int TYPE_CIRCLE = ENUM_ARAE_TYPE_CIRCLE;
     public const int TYPE_BOX = ENUM_ARAE_TYPE_FAN;
 
+    public enum IndicatorType {
+        Circle = ENUM_ARAE_TYPE_CIRCLE,
+        Fan = ENUM_ARAE_TYPE_FAN
+    }
+
     public SpriteRenderer areaBG;
 
     public SpriteRenderer indicator;

@@ -5,7 +5,6 @@ using UnityEngine;
 
 using SeldaDex;
 using SeldaDex.Services;
-using SeldaDex.Services.SpriteAtlas;
 using SeldaDex.Services.Broadcast;
 using SeldaDex.Utils;
 

@@ -5,9 +5,7 @@ using UnityEngine;
 
 using SeldaDex;
 using SeldaDex.Services;
-using SeldaDex.Services.GameObjectPool;
 using SeldaDex.Services.Broadcast;
-using SeldaDex.Services.Popup;
 using SeldaDex.Utils;
 
 /// <summary>
@@ -36,7 +34,7 @@ public class ElementBomb : BaseHittableComponent
     private WaitForSeconds countdownDelay;
 
     // 导火线声音
-    private AudioManagement.AudioController fusePlayer;
+    private SeldaDex.AudioManagement.AudioController fusePlayer;
 
     // 计时
     private float countdownTimeInSecond;

@@ -2,8 +2,6 @@ using UnityEngine;
 
 using SeldaDex.Services;
 using SeldaDex.Services.Broadcast;
-using SeldaDex.Services.GameObjectPool;
-using SeldaDex.Services.Popup;
 using SeldaDex.Utils;
 
 /// <summary>

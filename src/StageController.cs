@@ -5,7 +5,6 @@ using SeldaDex.Basics;
 using SeldaDex.AudioManagement;
 using SeldaDex.Services;
 using SeldaDex.Services.Broadcast;
-using SeldaDex.Services.ObjectPool;
 using UnityEngine;
 using UnityEngine.Tilemaps;
 using Cinemachine;

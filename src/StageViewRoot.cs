@@ -6,7 +6,6 @@ using SeldaDex.Components;
 using SeldaDex.Services.Broadcast;
 using SeldaDex.Services;
 using SeldaDex.SceneManagement;
-using SeldaDex.Services.ObjectPool;
 
 /// <summary>
 /// Handles the stage's UI overlay: it fades the scene mask in and out, tints the window mask while

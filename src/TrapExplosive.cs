@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using SeldaDex.Services;
-using SeldaDex.BehaviorManagement;
-using SeldaDex.StatusInfo;
 using SeldaDex.AudioManagement;
-using SeldaDex.VisualManagement;
 using SeldaDex.Utils;
 
 /// <summary>

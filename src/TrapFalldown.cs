@@ -1,10 +1,7 @@
 using UnityEngine;
 using UnityEngine.Events;
 using SeldaDex.Services;
-using SeldaDex.BehaviorManagement;
-using SeldaDex.UISystem;
 using SeldaDex.Utils;
-using SeldaDex.StatusInfo;
 using SeldaDex.AudioManagement;
 
 /// <summary>

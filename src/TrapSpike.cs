@@ -1,12 +1,8 @@
 using UnityEngine;
 using UnityEngine.Events;
 using SeldaDex.Services;
-using SeldaDex.BehaviorManagement;
-using SeldaDex.UISystem;
 using SeldaDex.Utils;
-using SeldaDex.StatusInfo;
 using SeldaDex.AudioManagement;
-using SeldaDex.VisualManagement;
 
 /// <summary>
 /// Contact spike that damages and pushes back living players and monsters.

@@ -1,5 +1,7 @@
 // Stand-in for the A* Pathfinding Project (Pathfinding): a Seeker answers a path request on a
-// later frame, never inside StartPath, with the straight segment from start to end.
+// later frame, never inside StartPath: through the scanned grid of the scene's AstarPath, or the
+// straight segment when there is no scanned grid. A path that can't be found has an error and only
+// its start.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -20,7 +22,14 @@ namespace Pathfinding
         {
             var path = new Path();
             path.vectorPath.Add(start);
-            path.vectorPath.Add(end);
+            Pathfinding.GridGraph grid = AstarPath.active != null ? AstarPath.active.data.gridGraph : null;
+            List<Vector3> cells = grid != null && grid.walkable != null ? grid.Search(start, end) : new List<Vector3>();
+            if (cells == null) path.error = true;
+            else
+            {
+                path.vectorPath.AddRange(cells);
+                path.vectorPath.Add(end);
+            }
             StartCoroutine(Deliver(path, callback));
             return path;
         }

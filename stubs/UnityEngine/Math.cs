@@ -107,6 +107,10 @@ namespace UnityEngine
     {
         public int x, y, z;
         public Vector3Int(int x, int y, int z) { this.x = x; this.y = y; this.z = z; }
+        public static bool operator ==(Vector3Int a, Vector3Int b) => a.x == b.x && a.y == b.y && a.z == b.z;
+        public static bool operator !=(Vector3Int a, Vector3Int b) => !(a == b);
+        public override bool Equals(object o) => o is Vector3Int v && v == this;
+        public override int GetHashCode() => x * 73856093 ^ y * 19349663 ^ z * 83492791;
         public override string ToString() => $"({x}, {y}, {z})";
     }
 
