@@ -78,7 +78,8 @@ public abstract class BasePickupObject : BaseObject, IPickup, IDrop
 		{
 			this.currentMoveVector = delta.normalized;
 			Vector3 followPosition = this.transform.position;
-			followPosition += this.currentMoveVector * Time.deltaTime * PICKUP_FOLLOW_SPEED;
+			// The step stops at the target, so the pickup cannot jump back and forth over it.
+			followPosition += this.currentMoveVector * Mathf.Min(Time.deltaTime * PICKUP_FOLLOW_SPEED, delta.magnitude);
 			this.transform.position = followPosition;
 
 			delta = followTarget.position - this.transform.position;

@@ -74,6 +74,20 @@ namespace Game.Tests
             return player.GetComponent<PlayerController>();
         }
 
+        /// <summary>A stage object from its prefab, set up as the stage controller sets it up.</summary>
+        public static BaseStageObjectController PlaceObject(string prefab, int objectClass, Vector2 at, params (string key, string value)[] features)
+        {
+            var data = new StageMapObject { objectName = prefab, objectClass = objectClass };
+            foreach (var (key, value) in features) data.featureData[key] = new FeatureData(key) { dataContent = value };
+            GameObject obj = UnityEngine.Object.Instantiate(GameSystem.Instance.assetService.LoadAssetByURI<GameObject>(new SeldaDex.Services.ResourceURI(prefab)));
+            obj.transform.position = at;
+            var controller = obj.GetComponent<BaseStageObjectController>();
+            controller.SetupObjectData(data);
+            controller.NotifyUpdate();
+            Wait(0.1f);
+            return controller;
+        }
+
         /// <summary>A monster of a template, made as the enemy spawner makes it (active; strategy 0 idle, 1 wander).</summary>
         public static BaseMonsterController SpawnMonster(string actor, int template, Vector2 at, string strategy = "1")
         {
