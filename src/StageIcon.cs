@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using SeldaDex.Services;
-using SeldaDex.Services.SpriteAtlas;
 
 public class StageIcon : BaseStageObjectController
 {

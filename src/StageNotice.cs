@@ -1,10 +1,7 @@
 using UnityEngine;
 using UnityEngine.Events;
 using SeldaDex.Services;
-using SeldaDex.BehaviorManagement;
-using SeldaDex.StatusInfo;
 using SeldaDex.AudioManagement;
-using SeldaDex.VisualManagement;
 using SeldaDex.Utils;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using SeldaDex.Components.Layout;
 using SeldaDex.Basics;
 using UnityEngine;
 using UnityEngine.UI;

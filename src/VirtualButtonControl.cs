@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using SeldaDex.LevelSystem;
 
 /// <summary>
 /// isPressed stays true from pointer down until pointer up, so it can be read each frame as a held

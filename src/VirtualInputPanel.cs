@@ -2,7 +2,6 @@ using DG.Tweening;
 using SeldaDex.Basics;
 using SeldaDex.InputManagement;
 using SeldaDex.Services.Broadcast;
-using UniRx;
 using static SeldaDex.InputManagement.SimpleInput;
 
 /// <summary>
@@ -166,7 +165,7 @@ public class VirtualInputPanel : BaseObject
     protected override void OnStart()
     {
         BroadcastFilter weaponFilter = new BroadcastFilter(
-            "ElementSwitch",
+            "ElementChange",
             "WeaponChange",
             "WeaponSwap",
             "StageMapOperate"
@@ -298,7 +297,7 @@ public class VirtualInputPanel : BaseObject
         // matching broadcast arrives.
         if (gameObject.activeSelf)
         {
-            if (msg.BroadcastAction == "ElementSwitch")
+            if (msg.BroadcastAction == "ElementChange")
             {
                 // The refresh is deferred with ExecuteNext rather than run inside the broadcast
                 // handler.

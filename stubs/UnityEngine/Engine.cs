@@ -46,22 +46,32 @@ namespace UnityEngine
             return found;
         }
 
-        /// <summary>The pointer on an on-screen control: "down" and "up" also hold and let go the
-        /// mouse button; "drag" moves it by (x, y) from where it was pressed.</summary>
+        static readonly HashSet<GameObject> dragging = new HashSet<GameObject>();
+
+        /// <summary>The pointer on an on-screen control: "down" presses it (and holds the mouse
+        /// button), "drag" moves the pressed pointer to (x, y) from where the drag began, "up" lets
+        /// go and ends a drag.</summary>
         public static bool Pointer(string name, string kind, Vector2 position)
         {
             GameObject go = Find(name).FirstOrDefault();
             if (go == null) return false;
             if (kind != "drag") Input.SetPointer(kind == "down", position);
-            var data = new EventSystems.PointerEventData(EventSystems.EventSystem.current) { position = Vector2.zero, pressPosition = Vector2.zero };
-            if (kind == "drag") foreach (var h in go.components.OfType<EventSystems.IBeginDragHandler>().ToList()) h.OnBeginDrag(data);
-            data.position = position;
-            foreach (Component c in go.components.ToArray())
+            var data = new EventSystems.PointerEventData(EventSystems.EventSystem.current) { position = position, pressPosition = position };
+            List<Component> handlers = go.components.ToList();
+            if (kind == "drag" && dragging.Add(go))
+            {
+                var start = new EventSystems.PointerEventData(EventSystems.EventSystem.current);
+                foreach (var h in handlers.OfType<EventSystems.IBeginDragHandler>()) h.OnBeginDrag(start);
+            }
+            foreach (Component c in handlers)
             {
                 if (kind == "down" && c is EventSystems.IPointerDownHandler d) d.OnPointerDown(data);
                 if (kind == "up" && c is EventSystems.IPointerUpHandler u) u.OnPointerUp(data);
                 if (kind == "drag" && c is EventSystems.IDragHandler g) g.OnDrag(data);
-                if (kind == "drag" && c is EventSystems.IEndDragHandler e) e.OnEndDrag(data);
+            }
+            if (kind == "up" && dragging.Remove(go))
+            {
+                foreach (var e in handlers.OfType<EventSystems.IEndDragHandler>()) e.OnEndDrag(data);
             }
             return true;
         }
