@@ -481,6 +481,8 @@ public class StageController : BaseObject
                 if(this.impulseSource != null){
                     this.impulseSource.GenerateImpulse();
                 }
+            }else if(msg.BroadcastContent == "AttackPause"){
+                this.OnAttackPause();
             }
         }else if(msg.BroadcastAction == "StageMapOperate"){
             if(msg.BroadcastContent == "StageMapLoaded"){

@@ -45,6 +45,27 @@ namespace Game.Tests
 
         public static string TextOf(string name) => GameObject.Find(name).GetComponent<UnityEngine.UI.Text>().text;
 
+        /// <summary>From a fresh menu into the guide stage (its map built, the player spawned).</summary>
+        public static void ToGuideStage()
+        {
+            ToMenu();
+            GameSystem.Instance.ChangeInputType(2);
+            Do("click StartGuideButton");
+            RunUntil(() => EngineHost.ActiveSceneName == "StageScene", 10);
+            Wait(3);
+        }
+
+        public static PlayerController Player()
+            => SeldaDex.ObjectManagement.FindComponent<StageCharacterManager>("StageCharacterManager", "StageScene").PlayerCharacter?.GetComponent<PlayerController>();
+
+        /// <summary>Watches one broadcast action, from now on.</summary>
+        public static System.Collections.Generic.List<string> Listen(string action)
+        {
+            var heard = new System.Collections.Generic.List<string>();
+            GameSystem.Instance.broadcastService.RegisterReceiver(heard, new SeldaDex.Services.Broadcast.BroadcastFilter(action), m => heard.Add(m.BroadcastContent));
+            return heard;
+        }
+
         /// <summary>A fresh empty arena with the stage bundles loaded and keyboard input to feed.</summary>
         public static void ToArena()
         {

@@ -1,0 +1,133 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class StageTests
+    {
+        static int Children(string path) => GameObject.Find(path).transform.childCount;
+
+        [Fact]
+        public void GuideStageBuildsItsMapObjectsAndPlayer()
+        {
+            Play.ToGuideStage();
+            Assert.Equal(3, Children("MapRoot"));
+            Assert.Equal(7, Children("ObjectRoot"));
+            Assert.Equal(new Vector2(-4.5f, 0.5f), (Vector2)Play.Player().transform.position);
+            Assert.NotNull(Object.FindObjectOfType<DummyController>());
+        }
+
+        [Fact]
+        public void ConfinerAndGridFollowTheMapRectangle()
+        {
+            Play.ToGuideStage();
+            var confiner = GameObject.Find("MapConfiner").GetComponent<PolygonCollider2D>();
+            // The rectangle -7..7 gives a centre at 0 and half sizes widened by 5 and 9.
+            Assert.Equal(Vector2.zero, (Vector2)confiner.transform.position);
+            Assert.Equal(new Vector2(12, 16), confiner.points[2]);
+            Assert.Equal(15, AstarPath.active.data.gridGraph.width);
+        }
+
+        [Fact]
+        public void JoystickMovesThePlayer()
+        {
+            Play.ToGuideStage();
+            float x = Play.Player().transform.position.x;
+            Play.Do("drag Joystick 100 0");
+            Play.Wait(0.5f);
+            Play.Do("up Joystick");
+            Assert.True(Play.Player().transform.position.x > x + 1);
+        }
+
+        [Fact]
+        public void EventTriggerRunsItsScriptByName()
+        {
+            Play.ToGuideStage();
+            GameObject trigger = GameObject.Find("EventTrigger(Clone)");
+            Play.Player().transform.position = trigger.transform.position;
+            Play.Wait(0.3f);
+            Play.Do("down InteractButton");
+            Play.Wait(0.2f);
+            Play.Do("up InteractButton");
+            Play.Wait(0.3f);
+            // The guide's event script is "API:ChangeLeftWeapon(1)".
+            Assert.Equal(1, GameSystem.Instance.dynamicData.GetPlayerLeftWeaponType());
+        }
+
+        [Fact]
+        public void EscapeStageExitIsOpenFromTheStart()
+        {
+            Play.ToGuideStage();
+            var stage = Play.Listen("StageOperate");
+            Play.Player().transform.position = GameObject.Find("StageExit(Clone)").transform.position;
+            Play.Wait(0.3f);
+            Play.Do("down InteractButton");
+            Play.Wait(0.2f);
+            Play.Do("up InteractButton");
+            GameSystem.Instance.broadcastService.UnregisterReceivers(stage);
+            Assert.Contains("StageExit", stage);
+        }
+    
+        static void Interact()
+        {
+            Play.Do("down InteractButton");
+            Play.Wait(0.2f);
+            Play.Do("up InteractButton");
+        }
+
+        [Fact]
+        public void TeleportMovesThePlayerToItsTarget()
+        {
+            Play.ToGuideStage();
+            Play.Player().transform.position = GameObject.Find("TeleportDevice(Clone)").transform.position;
+            Play.Wait(0.3f);
+            Interact();
+            Play.Wait(3);
+            Assert.Equal(4.5f, Play.Player().transform.position.x, 1);
+        }
+
+        [Fact]
+        public void ClearStageOpensItsExitOnlyWhenTheMonstersAreDead()
+        {
+            Play.ToMenu();
+            // The normal game of the menu's start, past the theater (the stage's intro is set as
+            // the theater sets it).
+            GameSystem.Instance.PutSceneLoadExtra("ForwardScene", "StageScene");
+            GameSystem.Instance.PutSceneLoadExtra("StageLoadType", "Normal");
+            GameSystem.Instance.PutSceneLoadExtra("LoadStageMapIntroID", "T1");
+            SeldaDex.SceneManagement.SceneLoader.Instance.SwitchScene("LoadingScene", null, true);
+            Assert.True(Play.RunUntil(() => EngineHost.ActiveSceneName == "StageScene", 10));
+            var stage = Play.Listen("StageOperate");
+            Assert.True(Play.RunUntil(() => Object.FindObjectsOfType<MSkeletonController>().Length == 2, 5));
+            Play.Player().transform.position = GameObject.Find("StageExit(Clone)").transform.position;
+            Play.Wait(0.3f);
+            Interact();
+            Assert.DoesNotContain("StageExit", stage);
+
+            foreach (var skeleton in Object.FindObjectsOfType<MSkeletonController>())
+                skeleton.TakeDamage(0, 0, 10000, GlobalConfigs.ENUM_DAMAGE_SOURCE_PLAYER);
+            Assert.True(Play.RunUntil(() => stage.Contains("StageClear"), 10));
+            Play.Wait(3.5f);
+            Interact();
+            GameSystem.Instance.broadcastService.UnregisterReceivers(stage);
+            Assert.Contains("StageExit", stage);
+        }
+
+        [Fact]
+        public void RandomStageIsGeneratedAndPlayable()
+        {
+            Play.ToMenu();
+            GameSystem.Instance.ChangeInputType(2);
+            GameSystem.Instance.PutSceneLoadExtra("ForwardScene", "StageScene");
+            GameSystem.Instance.PutSceneLoadExtra("StageLoadType", "Random");
+            SeldaDex.SceneManagement.SceneLoader.Instance.SwitchScene("LoadingScene", null, true);
+            Assert.True(Play.RunUntil(() => EngineHost.ActiveSceneName == "StageScene", 20));
+            Play.Wait(3);
+            Assert.NotNull(Play.Player());
+            // A generated map has at least its player spawner and its exit.
+            Assert.True(Children("ObjectRoot") >= 2);
+            Assert.True(Children("MapRoot") == 3);
+        }
+    }
+}
