@@ -129,5 +129,18 @@ namespace Game.Tests
             Assert.True(Children("ObjectRoot") >= 2);
             Assert.True(Children("MapRoot") == 3);
         }
+    
+        [Fact]
+        public void ResetReloadsTheSameMap()
+        {
+            Play.ToGuideStage();
+            StageMapData map = GameSystem.Instance.mapService.mapData;
+            GameObject oldRoot = GameObject.Find("StageRoot");
+            GameSystem.ResetStage();
+            Assert.True(Play.RunUntil(() => !oldRoot && EngineHost.ActiveSceneName == "StageScene", 10));
+            Play.Wait(3);
+            Assert.Same(map, GameSystem.Instance.mapService.mapData);
+            Assert.NotNull(Play.Player());
+        }
     }
 }
