@@ -5,7 +5,6 @@ using SeldaDex.Views;
 using SeldaDex.Services.Broadcast;
 using UnityEngine.UI;
 using SeldaDex.Services.Events;
-using SeldaDex.Services.Command;
 
 /// <summary>
 /// Stage-clear window, paused while shown: heal or repair with essence, change elements, view four
@@ -565,7 +564,7 @@ public class StageClearWindow : ViewWindow
         for(int i = 0; i < 4; i++)
         {
             int index = SeldaDex.Utils.NumberUtils.RandomInteger(upgradeList.Count - 1);
-            UpgradeType upgrade = (UpgradeType)upgradeList[index];
+            int upgrade = upgradeList[index];
             upgradeBoxList[i].SetupUpgradeType(upgrade);
             upgradeBoxList[i].NotifyUpdate();
             upgradeList.RemoveAt(index);

@@ -2,7 +2,6 @@ using SeldaDex.Widgets;
 using System.Collections.Generic;
 using SeldaDex.Views;
 using SeldaDex.Services.Broadcast;
-using SeldaDex.Utilitys;
 
 /// <summary>
 /// 武器安装窗口.
