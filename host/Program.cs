@@ -38,6 +38,8 @@ namespace Host
         public static string Run(string[] words)
         {
             string name = words.Length > 1 ? words[1] : "";
+            // The name of a click, down or up is the rest of the line, spaces and all.
+            if (words[0] == "click" || words[0] == "down" || words[0] == "up") name = string.Join(" ", words.Skip(1));
             switch (words[0])
             {
                 case "wait":
@@ -76,9 +78,20 @@ namespace Host
         public static string Show()
         {
             var sb = new StringBuilder($"> scene {EngineHost.ActiveSceneName}\n");
+            string hidden = null;
             foreach (GameObject go in EngineHost.ActiveObjects())
             {
                 string path = EngineHost.PathOf(go);
+                // A view hidden by its CanvasGroup shows as one line, without what is under it.
+                if (hidden != null && path.StartsWith(hidden + "/")) continue;
+                hidden = null;
+                CanvasGroup group = go.GetComponent<CanvasGroup>();
+                if (group != null && group.alpha <= 0)
+                {
+                    hidden = path;
+                    sb.Append(new string(' ', path.Count(c => c == '/') * 2)).Append(go.name).Append(" (hidden)\n");
+                    continue;
+                }
                 int depth = path.Count(c => c == '/');
                 var parts = new StringBuilder();
                 if (go.GetComponent<Button>() != null) parts.Append(" [button]");

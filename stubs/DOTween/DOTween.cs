@@ -19,6 +19,7 @@ namespace DG.Tweening
         internal bool started, completed, killed;
         internal TweenCallback onComplete, onStart;
         internal Ease ease = Ease.OutQuad;
+        internal bool isIndependentUpdate;
 
         internal abstract void Apply(float time);
 
@@ -114,7 +115,7 @@ namespace DG.Tweening
         {
             foreach (Tween t in running.ToList())
             {
-                if (t.killed || t.Goto(t.elapsed + Time.deltaTime)) running.Remove(t);
+                if (t.killed || t.Goto(t.elapsed + (t.isIndependentUpdate ? Time.unscaledDeltaTime : Time.deltaTime))) running.Remove(t);
             }
         }
 
@@ -126,6 +127,8 @@ namespace DG.Tweening
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
         public static T OnStart<T>(this T t, TweenCallback action) where T : Tween { t.onStart = action; return t; }
+        /// <summary>With isIndependentUpdate the tween runs on unscaled time, also while paused.</summary>
+        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { t.isIndependentUpdate = isIndependentUpdate; return t; }
     }
 
     public static class TweenExtensions

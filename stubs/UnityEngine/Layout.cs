@@ -6,6 +6,7 @@
 //   Path/Of/Object [tag=TAG] [layer=LAYER] [active=false] | Component field=value ... | Component ...
 //
 // - The path names the object from the layout's root; a parent's line comes before its children.
+//   A path with spaces is quoted: "Root/Upgrade (0)" (and so is a reference to it: @"Root/Upgrade (0)").
 // - A component line sets fields or properties by name; "RectTransform" makes the transform a UI one.
 // - Values: 12, 1.5, true, "text with spaces", (x,y) or (x,y,z), #RRGGBB or #RRGGBBAA, enum names,
 //   @Path/Of/Object (a reference to that object, its Transform or its component of the field's type),
@@ -54,7 +55,7 @@ namespace UnityEngine
                 if (!line.StartsWith("|"))
                 {
                     List<string> head = Tokens(segments[0]);
-                    string path = head[0];
+                    string path = Unquote(head[0]);
                     int slash = path.LastIndexOf('/');
                     current = new GameObject(slash < 0 ? path : path.Substring(slash + 1));
                     current.isTemplate = template;
@@ -78,6 +79,7 @@ namespace UnityEngine
                     Type type = FindType(tokens[0]) ?? throw new FormatException($"Layout line {lineNo}: unknown component '{tokens[0]}'.");
                     Component c = current.GetComponent(type);
                     if (c == null || !typeof(Transform).IsAssignableFrom(type)) c = current.AddComponent(type);
+                    Prefabs.FillSerialized(c);
                     foreach (string field in tokens.Skip(1))
                     {
                         string[] kv = field.Split(new[] { '=' }, 2);
@@ -154,7 +156,7 @@ namespace UnityEngine
             if (value == "null") return null;
             if (value.StartsWith("@"))
             {
-                if (!objects.TryGetValue(value.Substring(1), out GameObject go)) throw new FormatException($"Layout: no object '{value}'.");
+                if (!objects.TryGetValue(Unquote(value.Substring(1)), out GameObject go)) throw new FormatException($"Layout: no object '{value}'.");
                 if (type == typeof(GameObject) || type == typeof(Object)) return go;
                 if (type == typeof(Transform)) return go.transform;
                 return go.GetComponent(type) ?? throw new FormatException($"Layout: '{value}' has no {type.Name}.");
@@ -183,6 +185,11 @@ namespace UnityEngine
             if (type.IsEnum) return Enum.Parse(type, value);
             if (type == typeof(Color)) return ParseColor(value);
             if (type == typeof(LayerMask)) return (LayerMask)LayerMask.GetMask(Unquote(value).Split(','));
+            if (type == typeof(RectOffset))
+            {
+                int[] o = value.Trim('(', ')').Split(',').Select(x => int.Parse(x.Trim(), CultureInfo.InvariantCulture)).ToArray();
+                return new RectOffset(o[0], o[1], o[2], o[3]);
+            }
             if (type == typeof(Vector2) || type == typeof(Vector3) || type == typeof(Quaternion))
             {
                 float[] n = value.Trim('(', ')').Split(',').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
@@ -275,6 +282,23 @@ namespace UnityEngine
             }
             if (!source.activeSelf) go.SetActive(false);
             return go;
+        }
+
+        /// <summary>As Unity deserializes: a serialized field of a [Serializable] class is never null.</summary>
+        internal static void FillSerialized(Component c)
+        {
+            for (Type t = c.GetType(); t != null && t != typeof(Component); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    Type ft = f.FieldType;
+                    if (Serialized(f) && f.GetValue(c) == null && ft.IsClass && !typeof(Object).IsAssignableFrom(ft) && ft != typeof(string)
+                        && ft.IsDefined(typeof(SerializableAttribute), false) && ft.GetConstructor(Type.EmptyTypes) != null)
+                    {
+                        f.SetValue(c, Activator.CreateInstance(ft));
+                    }
+                }
+            }
         }
 
         static bool Serialized(FieldInfo f)

@@ -2,6 +2,7 @@
 // and arrange nothing, as there is no rendering.
 namespace UnityEngine
 {
+    [System.Serializable]
     public class RectOffset
     {
         public int left, right, top, bottom;

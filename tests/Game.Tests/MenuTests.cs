@@ -52,7 +52,7 @@ namespace Game.Tests
             Assert.Equal(1, GameSystem.Instance.gameConfigs.musicVolume);
             Assert.Equal(before, Saved().musicVolume);
 
-            Play.Do("click ConfirmButton");
+            Play.Do("click GameOptionWindow/WindowContent/ConfirmButton");
             Assert.Equal(1, Saved().musicVolume);
             Assert.Equal(2, Saved().uiTrasparent);
             Assert.False(GameObject.Find("GameOptionWindow"));
@@ -62,7 +62,7 @@ namespace Game.Tests
             Play.Do("click SetupGameButton");
             Assert.True(GameObject.Find("TransparentLevel2").GetComponent<UnityEngine.UI.Toggle>().isOn);
             Play.Do("click MusicLevel4");
-            Play.Do("click ConfirmButton");
+            Play.Do("click GameOptionWindow/WindowContent/ConfirmButton");
         }
 
         [Fact]
@@ -74,7 +74,7 @@ namespace Game.Tests
             Play.Do("click SetupGameButton");
             Assert.Equal(2, GameSystem.Instance.gameConfigs.inputType);
             Assert.Equal(2, Saved().inputType);
-            Play.Do("click ConfirmButton");
+            Play.Do("click GameOptionWindow/WindowContent/ConfirmButton");
         }
 
         [Fact]
@@ -105,7 +105,7 @@ namespace Game.Tests
             WindowUtils.RequestConfirmWindow("TestRequester", "确定？", null);
             Play.Wait(0.1f);
             Assert.Equal("确定？", GameObject.Find("ConfirmWindow").GetComponentInChildren<UnityEngine.UI.Text>().text);
-            Play.Do("click ConfirmButton");
+            Play.Do("click ConfirmWindow/WindowContent/ButtonArea/ConfirmButton");
             processor.ProcessEvent(new EventMessage(EventType.Common, "CallbackWindow"));
 
             Assert.Equal(new[] { "confirm:True" }, results);

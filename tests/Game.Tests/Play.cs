@@ -1,7 +1,6 @@
 using System;
 using Host;
 using UnityEngine;
-using UnityEngine;
 
 namespace Game.Tests
 {
@@ -22,6 +21,9 @@ namespace Game.Tests
                 RunUntil(() => EngineHost.ActiveSceneName == "MenuScene", 20);
             }
             EngineHost.Reset();
+            // A test may end with the game paused by a window.
+            GameSystem.Instance.isGameExecute = true;
+            GameSystem.Instance.isGameOver = false;
             EngineHost.StartScene("MenuScene");
             Wait(1.5f);
         }
@@ -53,6 +55,18 @@ namespace Game.Tests
             Do("click StartGuideButton");
             RunUntil(() => EngineHost.ActiveSceneName == "StageScene", 10);
             Wait(3);
+        }
+
+        /// <summary>The guide stage left through its exit: the stage-clear window is up.</summary>
+        public static void FinishGuide()
+        {
+            ToGuideStage();
+            Player().transform.position = GameObject.Find("StageExit(Clone)").transform.position;
+            Wait(0.3f);
+            Do("down InteractButton");
+            Wait(0.2f);
+            Do("up InteractButton");
+            Wait(0.5f);
         }
 
         public static PlayerController Player()

@@ -4,8 +4,9 @@ using DG.Tweening;
 
 namespace SeldaDex.Components {
     /// <summary>
-    /// A tween-driven animation: Play kills a running sequence, builds a new one through
-    /// InitiateAnimation and calls back before and after it.
+    /// A tween-driven animation of the interface: Play kills a running sequence, builds a new one
+    /// through InitiateAnimation and calls back before and after it. Interface animations run on
+    /// unscaled time, so they go on while the game is paused.
     /// </summary>
     public abstract class AbstractAnimation {
         protected float durationTime;
@@ -30,6 +31,7 @@ namespace SeldaDex.Components {
             onBefore?.Invoke();
             OnBeforeAnimate();
             InitiateAnimation(isForward);
+            animSequence.SetUpdate(true);
             animSequence.OnComplete(() => {
                 OnAfterAnimate();
                 onAfter?.Invoke();

@@ -1,0 +1,140 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class WindowTests
+    {
+        static DynamicDataService Data => GameSystem.Instance.dynamicData;
+        const string ClearButtons = "StageClearWindow/WindowContent/LeftArea/PlayerStatusBox/ButtonArea/";
+
+        [Fact]
+        public void StageClearHealSpendsEssenceAndIsRefusedWhenShort()
+        {
+            Play.FinishGuide();
+            Assert.NotNull(GameObject.Find("StageClearWindow"));
+            Assert.Equal(0, Time.timeScale);
+            Data.PlayerDamageHealth(50);
+            Data.ChangePlayerMagicEssence(1 - Data.GetPlayerMagicEssenceCount());
+            float health = Data.GetPlayerHealth();
+            Play.Do("click " + ClearButtons + "SingleHealButton");
+            Assert.Equal(health + 10, Data.GetPlayerHealth());
+            Assert.Equal(0, Data.GetPlayerMagicEssenceCount());
+            Play.Do("click " + ClearButtons + "SingleHealButton");
+            Assert.Equal(health + 10, Data.GetPlayerHealth());
+        }
+
+        [Fact]
+        public void AnUpgradeIsAppliedOnce()
+        {
+            Play.FinishGuide();
+            Data.ChangePlayerCommonMaterial(100);
+            var applied = Play.Listen("UpgradeApply");
+            Play.Do("click StageClearWindow/WindowContent/RightArea/UpgradeBox/Upgrade (0)/Button");
+            Play.Do("click StageClearWindow/WindowContent/RightArea/UpgradeBox/Upgrade (0)/Button");
+            GameSystem.Instance.broadcastService.UnregisterReceivers(applied);
+            Assert.Single(applied);
+            Assert.True(Data.GetPlayerCommonMaterialCount() < 100);
+        }
+
+        [Fact]
+        public void RewardVideoOfferGrantsNothingOnTheAdError()
+        {
+            Play.FinishGuide();
+            int essence = Data.GetPlayerMagicEssenceCount();
+            Play.Do("click StageClearWindow/WindowContent/LeftArea/EssenceBox/ADButton");
+            Play.Do("click ConfirmWindow/WindowContent/ButtonArea/ConfirmButton");
+            Play.Wait(1);
+            Assert.Equal(essence, Data.GetPlayerMagicEssenceCount());
+        }
+
+        [Fact]
+        public void NextGoesOnToTheNextStageOfTheList()
+        {
+            Play.FinishGuide();
+            GameSystem.Instance.persistData.InitRandomStageList();
+            GameObject oldRoot = GameObject.Find("StageRoot");
+            Play.Wait(3.2f);
+            Play.Do("click StageClearWindow/WindowContent/ButtonArea/NextButton");
+            Assert.True(Play.RunUntil(() => !oldRoot && EngineHost.ActiveSceneName == "StageScene", 10));
+            Play.Wait(2);
+            Assert.Equal("Tiny", GameSystem.Instance.mapService.mapData.stageType);
+            Assert.Equal(1, Time.timeScale);
+        }
+
+        [Fact]
+        public void StageFinishPanelRequestsTheClearWindow()
+        {
+            Play.ToGuideStage();
+            GameSystem.Instance.broadcastService.BroadcastInformation(SeldaDex.Services.Broadcast.BroadcastInformation.CreateInformation("StageOperate", "StageFinish"));
+            Play.Wait(0.5f);
+            Play.Do("click FinishButton");
+            Play.Wait(0.5f);
+            Assert.NotNull(GameObject.Find("StageClearWindow"));
+        }
+
+        [Fact]
+        public void PauseStopsTimeResumesAndExitsAfterAsking()
+        {
+            Play.ToGuideStage();
+            var system = Play.Listen("GameSystemOperate");
+            Play.Do("down MenuButton");
+            Play.Do("up MenuButton");
+            Assert.NotNull(GameObject.Find("GamePauseWindow"));
+            Assert.Equal(0, Time.timeScale);
+            Assert.Contains("GamePause", system);
+            Play.Do("click ResumeButton");
+            Assert.Equal(1, Time.timeScale);
+
+            Play.Do("down MenuButton");
+            Play.Do("up MenuButton");
+            Play.Do("click GamePauseWindow/WindowContent/ButtonArea/ExitButton");
+            Play.Do("click ConfirmWindow/WindowContent/ButtonArea/ConfirmButton");
+            GameSystem.Instance.broadcastService.UnregisterReceivers(system);
+            Assert.True(Play.RunUntil(() => EngineHost.ActiveSceneName == "MenuScene", 10));
+        }
+
+        [Fact]
+        public void GameOverRestartReloadsTheSameMap()
+        {
+            Play.ToGuideStage();
+            StageMapData map = GameSystem.Instance.mapService.mapData;
+            Play.Player().TakeDamage(0, 0, 10000, GlobalConfigs.ENUM_DAMAGE_SOURCE_MONSTER);
+            Assert.True(Play.RunUntil(() => GameObject.Find("GameOverWindow") != null, 5));
+            GameObject oldRoot = GameObject.Find("StageRoot");
+            Play.Do("click RestartButton");
+            Assert.True(Play.RunUntil(() => !oldRoot && EngineHost.ActiveSceneName == "StageScene", 10));
+            Play.Wait(2);
+            Assert.Same(map, GameSystem.Instance.mapService.mapData);
+            Assert.NotNull(Play.Player());
+        }
+
+        [Fact]
+        public void SetupWindowChangesTheLeftWeaponThroughTheSelectWindow()
+        {
+            Play.ToGuideStage();
+            Data.ChangeLeftWeapon(0);
+            WindowUtils.RequestStagePlayerSetupWindow("StageController@StageScene");
+            Play.Do("click PlayerLeftWeaponBox/WeaponBox/Button");
+            Play.Wait(0.5f);
+            Assert.NotNull(GameObject.Find("WeaponSelectWindow"));
+            Play.Do("click ArrowSelectItem(Clone)#1");
+            Play.Wait(0.5f);
+            Assert.NotEqual(0, Data.GetPlayerLeftWeaponType());
+        }
+
+        [Fact]
+        public void HudFollowsTheValuesAndNoticesShowWhilePaused()
+        {
+            Play.ToGuideStage();
+            Data.ChangePlayerMagicEssence(7 - Data.GetPlayerMagicEssenceCount());
+            GameSystem.PauseGame();
+            GameSystem.ShowGameNotice("测试通知", 1);
+            Play.Wait(1);
+            Assert.Equal("7", GameObject.Find("PlayerResourcePanel").transform.Find("EssenceBox/TextBox/Text").GetComponent<UnityEngine.UI.Text>().text);
+            Assert.Equal("测试通知", GameObject.Find("GameNoticePanel").transform.Find("NoticeText/Text").GetComponent<UnityEngine.UI.Text>().text);
+            GameSystem.ResumeGame();
+        }
+    }
+}
