@@ -202,7 +202,7 @@ namespace UnityEngine
             {
                 foreach (Coroutine co in mb.coroutines.ToList())
                 {
-                    if (!co.done && mb.isActiveAndEnabled) co.Step();
+                    if (!co.done && mb.isActiveAndEnabled && co.startFrame != Time.frameCount) co.Step();
                 }
                 mb.coroutines.RemoveAll(co => co.done);
             }
@@ -349,6 +349,8 @@ namespace UnityEngine
         object waitingOn;
         float resumeAt;
         internal bool done;
+        // As in Unity: a coroutine goes on from its first yield in a later frame, never the one it began in.
+        internal readonly int startFrame = Time.frameCount;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; stack.Push(routine); }
 

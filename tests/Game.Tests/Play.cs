@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Host;
 using UnityEngine;
 
@@ -21,6 +22,9 @@ namespace Game.Tests
                 RunUntil(() => EngineHost.ActiveSceneName == "MenuScene", 20);
             }
             EngineHost.Reset();
+            // Nor with a global window (a confirm left open) that outlives the scene.
+            foreach (GameObject window in EngineHost.ActiveObjects().Where(o => o.transform.parent == null && o.GetComponent<SeldaDex.Views.ViewWindow>() != null).ToList())
+                UnityEngine.Object.Destroy(window);
             // A test may end with the game paused by a window.
             GameSystem.Instance.isGameExecute = true;
             GameSystem.Instance.isGameOver = false;

@@ -101,7 +101,7 @@ namespace Game.Tests
             Play.ToTheater();
             Assert.True(ClickThrough(0, () => GameObject.Find("PlayerInitWindow") != null));
             Play.Wait(3);
-            Play.Do("click CancelButton");
+            Play.Do("click PlayerInitWindow/WindowContent/ButtonArea/CancelButton");
             Play.Do("click ConfirmWindow/WindowContent/ButtonArea/ConfirmButton");
             Assert.True(Play.RunUntil(() => EngineHost.ActiveSceneName == "MenuScene", 10));
         }
