@@ -104,11 +104,15 @@ public class AnalysisManager : IAdListener {
         if (slot.kind == AdKind.Splash) {
             GameSystem.BroadcastSplashAdvertiseError();
         }
+        // A load error only leaves the ad unloaded (showing it then reports the error); only an
+        // ad that fails while shown is reported at once.
         else if (slot.kind == AdKind.RewardVideo) {
-            isRewardLoaded = false;
-            GameSystem.BroadcastRewardVideoError();
+            if (isRewardLoaded) {
+                isRewardLoaded = false;
+                GameSystem.BroadcastRewardVideoError();
+            }
         }
-        else {
+        else if (isInterstitialLoaded) {
             isInterstitialLoaded = false;
             GameSystem.BroadcastInteractionAdError();
         }

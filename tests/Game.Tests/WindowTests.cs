@@ -56,6 +56,10 @@ namespace Game.Tests
             GameSystem.Instance.persistData.InitRandomStageList();
             GameObject oldRoot = GameObject.Find("StageRoot");
             Play.Wait(3.2f);
+            // The first click asks for the interstitial; after its (error) answer the next one goes on.
+            Play.Do("click StageClearWindow/WindowContent/ButtonArea/NextButton");
+            Assert.True(oldRoot);
+            Play.Wait(3.2f);
             Play.Do("click StageClearWindow/WindowContent/ButtonArea/NextButton");
             Assert.True(Play.RunUntil(() => !oldRoot && EngineHost.ActiveSceneName == "StageScene", 10));
             Play.Wait(2);
@@ -103,6 +107,9 @@ namespace Game.Tests
             Play.Player().TakeDamage(0, 0, 10000, GlobalConfigs.ENUM_DAMAGE_SOURCE_MONSTER);
             Assert.True(Play.RunUntil(() => GameObject.Find("GameOverWindow") != null, 5));
             GameObject oldRoot = GameObject.Find("StageRoot");
+            // The window waits for the player: the video's load error restarts nothing by itself.
+            Play.Wait(1);
+            Assert.NotNull(GameObject.Find("GameOverWindow"));
             Play.Do("click RestartButton");
             Assert.True(Play.RunUntil(() => !oldRoot && EngineHost.ActiveSceneName == "StageScene", 10));
             Play.Wait(2);
