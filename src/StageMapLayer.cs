@@ -7,7 +7,6 @@ public class StageMapLayer {
         public const int MapBGLayer = 0;
         public const int MapStructureLayer = 1;
         public const int MapObjectLayer = 2;
-        public const int MapDynamicLayer = 3;
     }
 
     public string layerTitle;

@@ -15,7 +15,6 @@ public static class BetterStreamingAssets
         return Path.Combine(root, relativePath);
     }
 
-    public static bool FileExists(string path) => File.Exists(PathOf(path));
     public static string ReadAllText(string path) => File.ReadAllText(PathOf(path));
     public static byte[] ReadAllBytes(string path) => File.ReadAllBytes(PathOf(path));
 }

@@ -7,10 +7,7 @@ namespace Cinemachine
 {
     public class CinemachineComponentBase { }
 
-    public class CinemachineFramingTransposer : CinemachineComponentBase
-    {
-        public float m_CameraDistance = 10;
-    }
+    public class CinemachineFramingTransposer : CinemachineComponentBase { }
 
     public class CinemachineVirtualCamera : Behaviour
     {

@@ -80,13 +80,6 @@ namespace DG.Tweening
             return this;
         }
 
-        public Sequence AppendCallback(TweenCallback callback)
-        {
-            var call = new Tweener(0, () => _ => { });
-            call.onStart = callback;
-            return Append(call);
-        }
-
         internal override void Apply(float time)
         {
             foreach (var (at, tween) in items)
@@ -118,8 +111,6 @@ namespace DG.Tweening
                 if (t.killed || t.Goto(t.elapsed + (t.isIndependentUpdate ? Time.unscaledDeltaTime : Time.deltaTime))) running.Remove(t);
             }
         }
-
-        public static int KillAll() { int n = running.Count; foreach (Tween t in running) t.killed = true; running.Clear(); return n; }
     }
 
     public static class TweenSettingsExtensions

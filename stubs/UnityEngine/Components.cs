@@ -9,7 +9,6 @@ namespace UnityEngine
     {
         public float orthographicSize = 5;
         public bool orthographic = true;
-        public Color backgroundColor;
         public static Camera main => GameObject.FindWithTag("MainCamera")?.GetComponent<Camera>();
 
         /// <summary>Orthographic mapping: the screen centre is the camera's position.</summary>
@@ -37,7 +36,7 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX, flipY;
+        public bool flipX;
         public Vector2 size = Vector2.one;
     }
 
@@ -46,8 +45,6 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1;
         public bool loop;
-        public bool playOnAwake;
-        public bool mute;
         bool playing;
         public bool isPlaying => playing;
         public void Play() => playing = clip != null;
@@ -69,7 +66,6 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         public int fullPathHash;
-        public bool IsName(string name) => Animator.StringToHash(name) == fullPathHash;
     }
 
     /// <summary>
@@ -83,7 +79,6 @@ namespace UnityEngine
         public float speed = 1;
         public string defaultState = "BaseLayer.Idle";
         public string[] transitions = new string[0];
-        public RuntimeAnimatorController runtimeAnimatorController;
         readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
         readonly Dictionary<int, float> floats = new Dictionary<int, float>();
         readonly Dictionary<int, int> ints = new Dictionary<int, int>();
@@ -127,7 +122,6 @@ namespace UnityEngine
 
         public void SetTrigger(int id) => Enter(id);
         public void SetTrigger(string name) => Enter(StringToHash(name));
-        public void ResetTrigger(int id) { }
         public void SetBool(int id, bool value)
         {
             bool was = GetBool(id);
@@ -148,7 +142,6 @@ namespace UnityEngine
     {
         public float startWidth = 1, endWidth = 1;
         public Color startColor = Color.white, endColor = Color.white;
-        public int positionCount = 2;
         Vector3[] positions = new Vector3[2];
         public void SetPosition(int index, Vector3 position)
         {

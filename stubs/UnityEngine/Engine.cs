@@ -317,8 +317,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public class WaitForSecondsRealtime : CustomYieldInstruction
     {
@@ -414,8 +412,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public int buildIndex => Engine.scenes.Keys.ToList().IndexOf(name);
-        public bool IsValid() => !string.IsNullOrEmpty(name);
     }
 
     public enum LoadSceneMode { Single, Additive }
@@ -445,12 +441,6 @@ namespace UnityEngine.SceneManagement
             op.completed += _ => sceneLoaded?.Invoke(GetActiveScene(), mode);
             Engine.pendingLoad = op;
             return op;
-        }
-
-        public static void LoadScene(string sceneName)
-        {
-            var op = (AsyncOperationLoad)LoadSceneAsync(sceneName);
-            op.Tick();
         }
     }
 }

@@ -18,7 +18,6 @@ namespace UnityEngine.UI
     public abstract class LayoutGroup : EventSystems.UIBehaviour
     {
         public RectOffset padding = new RectOffset();
-        public TextAnchor childAlignment;
     }
 
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
@@ -35,11 +34,9 @@ namespace UnityEngine.UI
     {
         public enum Axis { Horizontal, Vertical }
         public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
-        public enum Corner { UpperLeft, UpperRight, LowerLeft, LowerRight }
         public Vector2 cellSize = new Vector2(100, 100);
         public Vector2 spacing;
         public Axis startAxis;
-        public Corner startCorner;
         public Constraint constraint;
         public int constraintCount = 2;
     }
@@ -52,7 +49,7 @@ namespace UnityEngine.UI
 
     public class LayoutElement : EventSystems.UIBehaviour
     {
-        public float minWidth = -1, minHeight = -1, preferredWidth = -1, preferredHeight = -1, flexibleWidth = -1, flexibleHeight = -1;
+        public float preferredWidth = -1;
     }
 
     public class Mask : EventSystems.UIBehaviour { public bool showMaskGraphic = true; }

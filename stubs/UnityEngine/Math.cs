@@ -17,7 +17,6 @@ namespace UnityEngine
         public float magnitude => (float)Math.Sqrt(x * x + y * y);
         public float sqrMagnitude => x * x + y * y;
         public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? new Vector2(x / m, y / m) : zero; } }
-        public void Normalize() { this = normalized; }
         public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
         public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
         public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
@@ -150,13 +149,11 @@ namespace UnityEngine
         public const float PI = (float)Math.PI;
         public const float Deg2Rad = PI / 180f;
         public const float Rad2Deg = 180f / PI;
-        public const float Infinity = float.PositiveInfinity;
         public const float Epsilon = float.Epsilon;
         public static int FloorToInt(float f) => (int)Math.Floor(f);
         public static int CeilToInt(float f) => (int)Math.Ceiling(f);
         public static int RoundToInt(float f) => (int)Math.Round(f, MidpointRounding.ToEven);
         public static float Floor(float f) => (float)Math.Floor(f);
-        public static float Ceil(float f) => (float)Math.Ceiling(f);
         public static float Round(float f) => (float)Math.Round(f, MidpointRounding.ToEven);
         public static float Abs(float f) => Math.Abs(f);
         public static int Abs(int f) => Math.Abs(f);
@@ -180,13 +177,11 @@ namespace UnityEngine
         public static float Clamp01(float v) => Clamp(v, 0, 1);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static float MoveTowards(float a, float b, float d) => Abs(b - a) <= d ? b : a + Sign(b - a) * d;
-        public static bool Approximately(float a, float b) => Abs(a - b) < 1e-6f * Max(1e-6f, Max(Abs(a), Abs(b))) + 1e-7f;
     }
 
     public static class Random
     {
         static System.Random rng = new System.Random();
-        public static void InitState(int seed) { rng = new System.Random(seed); }
         /// <summary>Float range: min inclusive, max inclusive.</summary>
         public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
         /// <summary>Integer range: min inclusive, max exclusive (min when they are equal).</summary>
@@ -207,9 +202,7 @@ namespace UnityEngine
         public static Color clear => new Color(0, 0, 0, 0);
         public static Color red => new Color(1, 0, 0, 1);
         public static Color green => new Color(0, 1, 0, 1);
-        public static Color blue => new Color(0, 0, 1, 1);
         public static Color gray => new Color(.5f, .5f, .5f, 1);
-        public static Color grey => gray;
         public static Color yellow => new Color(1, .92f, .016f, 1);
         public static Color cyan => new Color(0, 1, 1, 1);
         public static Color magenta => new Color(1, 0, 1, 1);
@@ -255,7 +248,6 @@ namespace UnityEngine
         public static implicit operator LayerMask(int v) => new LayerMask { value = v };
         /// <summary>Layer names come from the table the host registers (Unity's project settings).</summary>
         public static int NameToLayer(string name) => Engine.LayerOf(name);
-        public static string LayerToName(int layer) => layer >= 0 && layer < Engine.LayerNames.Length ? Engine.LayerNames[layer] : "";
         public static int GetMask(params string[] names)
         {
             int mask = 0;

@@ -31,7 +31,6 @@ namespace UnityEngine
 
         public virtual string name { get => objectName; set => objectName = value; }
         public int GetInstanceID() => instanceId;
-        internal void NewIdentity() { instanceId = nextId++; isDestroyed = false; }
 
         public static bool operator ==(Object a, Object b)
         {
@@ -71,8 +70,6 @@ namespace UnityEngine
             if (obj == null) return;
             if (t > 0) Engine.DestroyLater(obj, t); else Engine.destroyQueue.Add(obj);
         }
-
-        public static void DestroyImmediate(Object obj) { if (obj != null) Engine.DestroyNow(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -189,9 +186,6 @@ namespace UnityEngine
             => Engine.LiveObjects().FirstOrDefault(o => o.activeInHierarchy && o.name == name);
         public static GameObject FindWithTag(string tag)
             => Engine.LiveObjects().FirstOrDefault(o => o.activeInHierarchy && o.tag == tag);
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-            => Engine.LiveObjects().Where(o => o.activeInHierarchy && o.tag == tag).ToArray();
     }
 
     public class Component : Object
@@ -229,7 +223,6 @@ namespace UnityEngine
             }
         }
         public bool isActiveAndEnabled => isEnabled && gameObject != null && gameObject.activeInHierarchy;
-        internal void ResetLifecycle() { awoken = false; started = false; }
     }
 
     public class MonoBehaviour : Behaviour
@@ -306,7 +299,6 @@ namespace UnityEngine
             parentTransform.children.Remove(this);
             parentTransform.children.Insert(0, this);
         }
-        public int GetSiblingIndex() => parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
 
         public Transform Find(string path)
         {
@@ -355,8 +347,6 @@ namespace UnityEngine
         public Vector3 forward { get => Vector3.forward; set { } }
         public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.Euler(0, 0, Mathf.Atan2(value.y, value.x) * Mathf.Rad2Deg); }
         public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.Euler(0, 0, Mathf.Atan2(value.y, value.x) * Mathf.Rad2Deg - 90); }
-
-        public void Translate(Vector3 d) => position += d;
 
         internal virtual void CopyTo(Transform t)
         {

@@ -14,13 +14,9 @@ namespace UnityEngine
     {
         public Vector2 velocity;
         public RigidbodyType2D bodyType;
-        public float mass = 1;
         public float drag;
         public bool simulated = true;
-        public bool isKinematic { get => bodyType == RigidbodyType2D.Kinematic; set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
         public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }
-        public void MovePosition(Vector2 p) => position = p;
-        public void AddForce(Vector2 force) => velocity += force / Mathf.Max(mass, 0.0001f);
     }
 
     public abstract class Collider2D : Behaviour
@@ -65,7 +61,6 @@ namespace UnityEngine
         }
     }
 
-    public class CapsuleCollider2D : BoxCollider2D { }
 
     public class PolygonCollider2D : Collider2D
     {
@@ -73,7 +68,6 @@ namespace UnityEngine
         public int pathCount { get => paths.Count; set { while (paths.Count < value) paths.Add(new Vector2[0]); while (paths.Count > value) paths.RemoveAt(paths.Count - 1); } }
         public Vector2[] points { get => paths.Count > 0 ? paths[0] : new Vector2[0]; set => SetPath(0, value); }
         public void SetPath(int index, Vector2[] path) { if (index >= paths.Count) pathCount = index + 1; paths[index] = path; }
-        public Vector2[] GetPath(int index) => paths[index];
 
         /// <summary>A polygon counts by its bounds.</summary>
         internal override IEnumerable<Physics2D.Shape> Shapes()
@@ -108,10 +102,8 @@ namespace UnityEngine
 
     public static class Physics2D
     {
-        public const int AllLayers = -1;
         public const int DefaultRaycastLayers = ~(1 << 2);
         public static bool queriesHitTriggers = true;
-        public static bool queriesStartInColliders = true;
         const float Skin = 0.01f;
 
         /// <summary>A circle (radius &gt; 0) or a box rotated by angle degrees about its center.</summary>
@@ -196,9 +188,6 @@ namespace UnityEngine
             return Candidates(layerMask).Where(c => c.Shapes().Any(s => s.Overlaps(q))).ToArray();
         }
 
-        public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
-            => OverlapCircleAll(point, radius, layerMask).FirstOrDefault();
-
         public static Collider2D[] OverlapBoxAll(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers)
         {
             Shape q = Shape.Box(point, size / 2, angle);
@@ -260,9 +249,6 @@ namespace UnityEngine
 
         public static RaycastHit2D[] LinecastAll(Vector2 start, Vector2 end, int layerMask = DefaultRaycastLayers)
             => RaycastAll(start, end - start, (end - start).magnitude, layerMask);
-
-        public static RaycastHit2D Linecast(Vector2 start, Vector2 end, int layerMask = DefaultRaycastLayers)
-            => LinecastAll(start, end, layerMask).FirstOrDefault();
 
         #region simulation
         static readonly HashSet<(Collider2D, Collider2D)> contacts = new HashSet<(Collider2D, Collider2D)>();

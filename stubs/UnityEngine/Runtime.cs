@@ -16,7 +16,6 @@ namespace UnityEngine
         public static float timeScale = 1;
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float fixedDeltaTime => deltaTime;
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         /// <summary>Frames run at a fixed step, so real time is the sum of the unscaled steps.</summary>
@@ -36,15 +35,11 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void LogFormat(string format, params object[] args) => Console.WriteLine(format, args);
         public static void LogWarning(object message) => Console.WriteLine("[Warning] " + message);
         public static void LogError(object message) => Console.WriteLine("[Error] " + message);
         public static void LogException(Exception e) => Console.WriteLine("[Exception] " + e);
         public static void DrawLine(Vector3 a, Vector3 b, Color c = default, float d = 0) { }
-        public static void DrawRay(Vector3 a, Vector3 b, Color c = default, float d = 0) { }
     }
-
-    public enum RuntimePlatform { LinuxPlayer, WindowsPlayer, Android }
 
     public static class Application
     {
@@ -61,9 +56,7 @@ namespace UnityEngine
                 return dir;
             }
         }
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static bool isPlaying => true;
-        public static int targetFrameRate = 30;
         public static void Quit()
         {
             Debug.Log("[Application] Quit");
@@ -113,11 +106,7 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue = "")
             => Store.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.String ? v.GetString() : defaultValue;
         public static bool HasKey(string key) => Store.ContainsKey(key);
-        public static void DeleteKey(string key) { Store.Remove(key); Save(); }
-        public static void DeleteAll() { Store.Clear(); Save(); }
         public static void Save() { if (store != null) File.WriteAllText(FilePath, JsonSerializer.Serialize(store)); }
-        /// <summary>Forgets what was read, so the next call reads the file again.</summary>
-        internal static void Reload() => store = null;
     }
 
     public enum KeyCode { None, Return, Escape, Space, Mouse0, Mouse1 }
@@ -127,23 +116,21 @@ namespace UnityEngine
     {
         public static Vector3 mousePosition;
         static bool mouseHeld;
-        static int pressFrame = -1, releaseFrame = -1;
+        static int pressFrame = -1;
 
         internal static void SetPointer(bool held, Vector2 position)
         {
             mousePosition = position;
             if (held != mouseHeld)
             {
-                if (held) pressFrame = Time.frameCount + 1; else releaseFrame = Time.frameCount + 1;
+                if (held) pressFrame = Time.frameCount + 1;
             }
             mouseHeld = held;
         }
 
         public static bool GetMouseButton(int button) => button == 0 && mouseHeld;
         public static bool GetMouseButtonDown(int button) => button == 0 && pressFrame == Time.frameCount;
-        public static bool GetMouseButtonUp(int button) => button == 0 && releaseFrame == Time.frameCount;
         public static bool GetKey(KeyCode key) => false;
-        public static bool GetKeyDown(KeyCode key) => false;
         public static float GetAxis(string name) => 0;
         public static float GetAxisRaw(string name) => 0;
         public static bool GetButton(string name) => false;
@@ -166,13 +153,8 @@ namespace UnityEngine
         public Rect rect;
         public Vector2 pivot;
     }
-    public class Texture : Object { public int width, height; }
-    public class Texture2D : Texture { }
     public class Material : Object { }
-    public class Font : Object { }
     public class AudioClip : Object { public float length; }
-    public class Mesh : Object { }
-    public class RuntimeAnimatorController : Object { }
 
     /// <summary>Loads what lies in the Resources folder beside the program: NAME.layout gives a
     /// GameObject template, NAME.json/.txt/.lua/.bytes a TextAsset, anything else asked for is a blank
@@ -272,9 +254,6 @@ namespace UnityEngine
             return bundle;
         }
 
-        public static IEnumerable<AssetBundle> GetAllLoadedAssetBundles() => loaded;
-
-        public string[] GetAllAssetNames() => assets.Keys.ToArray();
         public bool Contains(string name) => assets.ContainsKey(name);
 
         public T LoadAsset<T>(string name) where T : Object => LoadAsset(name, typeof(T)) as T;
@@ -291,8 +270,6 @@ namespace UnityEngine
             else result = Engine.Placeholder(type, name);
             return built[type.Name + ":" + name] = result;
         }
-
-        public void Unload(bool unloadAllLoadedObjects) { loaded.Remove(this); built.Clear(); }
     }
 
     public class AssetBundleManifest : Object
@@ -310,7 +287,6 @@ namespace UnityEngine
             }
         }
 
-        public string[] GetAllAssetBundles() => dependencies.Keys.ToArray();
         public string[] GetAllDependencies(string bundle) => dependencies.TryGetValue(bundle, out var d) ? d : new string[0];
     }
 }

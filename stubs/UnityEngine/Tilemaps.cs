@@ -23,8 +23,6 @@ namespace UnityEngine.Tilemaps
             if (tile == null) tiles.Remove(position); else tiles[position] = tile;
         }
 
-        public TileBase GetTile(Vector3Int position) => tiles.TryGetValue(position, out TileBase t) ? t : null;
-        public bool HasTile(Vector3Int position) => tiles.ContainsKey(position);
         public void ClearAllTiles() => tiles.Clear();
     }
 

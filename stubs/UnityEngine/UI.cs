@@ -47,7 +47,6 @@ namespace UnityEngine.EventSystems
     public class BaseEventData
     {
         public BaseEventData(EventSystem eventSystem) { }
-        public GameObject selectedObject => EventSystem.current?.currentSelectedGameObject;
     }
 
     public class PointerEventData : BaseEventData
@@ -58,7 +57,6 @@ namespace UnityEngine.EventSystems
         public Vector2 delta;
         public int pointerId;
         public Camera pressEventCamera;
-        public Camera enterEventCamera;
     }
 
     public class UIBehaviour : MonoBehaviour
@@ -154,9 +152,7 @@ namespace UnityEngine.UI
     public class Graphic : UIBehaviour
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
         public Material material;
-        public RectTransform rectTransform => transform as RectTransform;
     }
 
     public class MaskableGraphic : Graphic { }
@@ -166,24 +162,14 @@ namespace UnityEngine.UI
         public enum Type { Simple, Sliced, Tiled, Filled }
         public Sprite sprite;
         public Type type;
-        public float fillAmount = 1;
-        public bool preserveAspect;
-        public void SetNativeSize() { }
     }
 
-    public class RawImage : MaskableGraphic { public Texture texture; }
 
     public class Text : MaskableGraphic
     {
         [SerializeField] string m_Text = "";
         public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
-        public int fontSize = 14;
-        public Font font;
-        public bool supportRichText = true;
-        public TextAnchor alignment;
     }
-
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
     public struct Navigation
     {
@@ -195,7 +181,6 @@ namespace UnityEngine.UI
     {
         public bool interactable = true;
         public Navigation navigation = new Navigation { mode = Navigation.Mode.Automatic };
-        public Graphic targetGraphic;
         public virtual bool IsInteractable() => interactable && (GetComponentInParent<CanvasGroup>()?.interactable ?? true);
         public virtual void Select() => EventSystem.current.SetSelectedGameObject(gameObject);
     }
@@ -220,7 +205,6 @@ namespace UnityEngine.UI
         {
             foreach (Toggle t in toggles.Where(t => t != on && t.isOn).ToList()) t.isOn = false;
         }
-        public IEnumerable<Toggle> ActiveToggles() => toggles.Where(t => t.isOn);
     }
 
     public class Toggle : Selectable, IPointerClickHandler
@@ -229,7 +213,6 @@ namespace UnityEngine.UI
         public ToggleEvent onValueChanged = new ToggleEvent();
         [SerializeField] bool m_IsOn;
         [SerializeField] ToggleGroup m_Group;
-        public Graphic graphic;
 
         public ToggleGroup group
         {
@@ -255,27 +238,6 @@ namespace UnityEngine.UI
         {
             if (IsActive() && IsInteractable()) isOn = !isOn;
         }
-    }
-
-    public class Slider : Selectable
-    {
-        public class SliderEvent : UnityEvent<float> { }
-        public SliderEvent onValueChanged = new SliderEvent();
-        public float minValue, maxValue = 1;
-        public bool wholeNumbers;
-        [SerializeField] float m_Value;
-        public float value
-        {
-            get => m_Value;
-            set
-            {
-                float v = Mathf.Clamp(wholeNumbers ? Mathf.Round(value) : value, minValue, maxValue);
-                if (v == m_Value) return;
-                m_Value = v;
-                onValueChanged.Invoke(v);
-            }
-        }
-        public void SetValueWithoutNotify(float v) => m_Value = Mathf.Clamp(v, minValue, maxValue);
     }
 
     public class Dropdown : Selectable
@@ -307,7 +269,6 @@ namespace UnityEngine.UI
         }
         public void SetValueWithoutNotify(int v) { m_Value = v; RefreshShownValue(); }
         public void RefreshShownValue() { if (captionText != null && m_Value < options.Count) captionText.text = options[m_Value].text; }
-        public void ClearOptions() { options.Clear(); m_Value = 0; }
         public void AddOptions(List<string> texts) { options.AddRange(texts.Select(t => new OptionData(t))); RefreshShownValue(); }
         public void AddOptions(List<OptionData> data) { options.AddRange(data); RefreshShownValue(); }
     }
@@ -322,10 +283,6 @@ namespace UnityEngine.UI
         public Vector2 velocity;
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
         Vector2 dragStartPointer, dragStartContent;
-
-        public float horizontalNormalizedPosition { get; set; }
-        public float verticalNormalizedPosition { get; set; }
-        public void StopMovement() => velocity = Vector2.zero;
 
         public virtual void OnBeginDrag(PointerEventData eventData)
         {

@@ -57,10 +57,6 @@ namespace SeldaDex.Widgets {
             }
         }
 
-        public int GetSelectedIndex() {
-            return selectedIndex;
-        }
-
         public void SetToggleNavigation(Navigation navigation) {
             CollectToggles();
             foreach (Toggle toggle in toggles) {
