@@ -14,8 +14,7 @@ public class AreaIndicator : MonoBehaviour
     public const int TYPE_BOX = ENUM_ARAE_TYPE_FAN;
 
     public enum IndicatorType {
-        Circle = ENUM_ARAE_TYPE_CIRCLE,
-        Fan = ENUM_ARAE_TYPE_FAN
+        Circle = ENUM_ARAE_TYPE_CIRCLE
     }
 
     public SpriteRenderer areaBG;
