@@ -64,7 +64,10 @@ namespace Game.Tests
             Assert.True(Play.RunUntil(() => !oldRoot && EngineHost.ActiveSceneName == "StageScene", 10));
             Play.Wait(2);
             Assert.Equal("Tiny", GameSystem.Instance.mapService.mapData.stageType);
-            Assert.Equal(1, Time.timeScale);
+            // The new stage runs: the clear window's pause ended with it, so the menu button pauses.
+            Play.Do("down MenuButton");
+            Play.Do("up MenuButton");
+            Assert.NotNull(GameObject.Find("GamePauseWindow"));
         }
 
         [Fact]

@@ -9,7 +9,8 @@ namespace SeldaDex.Views {
     /// A window: registered with WindowManager when it awakes, then hidden until requested. A show
     /// runs BeforeWindowShow, BeforeUpdate and UpdateViews, OnBeforeShow and OnAfterShow, and holds
     /// the request's parameters as callback data; DismissWindow hides it and sends what is left of
-    /// that data back to the requester as a "CallbackWindow" event.
+    /// that data back to the requester as a "CallbackWindow" event. A window that goes with its
+    /// scene while shown runs its hide steps then, so what its show paired with them is undone.
     /// </summary>
     public class ViewWindow : BaseView {
         public string viewName;
@@ -18,6 +19,7 @@ namespace SeldaDex.Views {
 
         protected Dictionary<string, object> callbackData = new Dictionary<string, object>();
         private string sourceTag;
+        private bool isShown;
 
         internal override void OnFrameworkAwake() {
             base.OnFrameworkAwake();
@@ -27,6 +29,7 @@ namespace SeldaDex.Views {
 
         internal void ShowWindow(string source, Dictionary<string, object> windowParams) {
             sourceTag = source;
+            isShown = true;
             callbackData = windowParams != null ? new Dictionary<string, object>(windowParams) : new Dictionary<string, object>();
             transform.SetAsLastSibling();
             gameObject.SetActive(true);
@@ -54,12 +57,21 @@ namespace SeldaDex.Views {
         }
 
         protected void DismissWindow() {
+            isShown = false;
             HideView(true);
             WindowManager.HideWindow(this);
             EventMessage message = new EventMessage(EventType.Callback, "CallbackWindow", callbackData);
             message.PutExtra("WindowIdentifier", identifier.ObjectID);
             callbackData = new Dictionary<string, object>();
             eventService.SendEvent(sourceTag, message);
+        }
+
+        protected override void Release() {
+            if (isShown) {
+                isShown = false;
+                HideView(true);
+            }
+            base.Release();
         }
     }
 }
