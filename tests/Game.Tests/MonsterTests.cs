@@ -22,6 +22,21 @@ namespace Game.Tests
             Assert.True(Play.RunUntil(() => GameSystem.Instance.dynamicData.GetPlayerHealth() < health, 20));
         }
     
+        [Fact]
+        public void AGunMonsterSpawnedInReachHasItsWeaponBeforeItsFirstAttack()
+        {
+            Play.ToGuideStage();
+            var log = new System.IO.StringWriter();
+            System.IO.TextWriter console = System.Console.Out;
+            System.Console.SetOut(log);
+            BaseMonsterController goblin = Play.SpawnMonster("MonsterGoblin", 10, (Vector2)Play.Player().transform.position + new Vector2(1.5f, 0), "0");
+            EngineHost.RunFrame();
+            EngineHost.RunFrame();
+            System.Console.SetOut(console);
+            Assert.DoesNotContain("[Exception]", log.ToString());
+            Assert.NotNull(goblin.GetComponentInChildren<WeaponAnimController>());
+        }
+
         static string RobotState(BaseMonsterController monster) => monster.GetComponent<BaseMonsterRobot>().CurrentState?.ToString();
 
         static GameObject Wall(Vector2 at, Vector2 size)

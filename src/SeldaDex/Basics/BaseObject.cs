@@ -13,11 +13,16 @@ namespace SeldaDex.Basics {
     /// </summary>
     public abstract class BaseObject : MonoBehaviour {
         /// <summary>
-        /// Runs every BaseObject's update in one order each frame: the EARLY update functions, then
-        /// every OnUpdate, then the FINAL update functions.
+        /// Runs every BaseObject's update in one order each frame: the actions due from the last
+        /// frame, the EARLY update functions, then every OnUpdate, then the FINAL update functions.
         /// </summary>
         private class UpdateDispatcher : MonoBehaviour {
             private void Update() {
+                List<Action> due = nextFrameActions.FindAll(a => a.Key < Time.frameCount).ConvertAll(a => a.Value);
+                nextFrameActions.RemoveAll(a => a.Key < Time.frameCount);
+                foreach (Action action in due) {
+                    action();
+                }
                 foreach (BaseObject obj in liveObjects.ToArray()) {
                     if (obj != null && obj.isLazyPending && obj.isActiveAndEnabled) {
                         obj.isLazyPending = false;
@@ -31,12 +36,6 @@ namespace SeldaDex.Basics {
                     }
                 }
                 RunSlots(slot => slot >= ActiveUpdateType.FINAL);
-
-                List<Action> due = nextFrameActions.FindAll(a => a.Key < Time.frameCount).ConvertAll(a => a.Value);
-                nextFrameActions.RemoveAll(a => a.Key < Time.frameCount);
-                foreach (Action action in due) {
-                    action();
-                }
             }
 
             private void RunSlots(Predicate<int> which) {
