@@ -61,6 +61,22 @@ namespace Game.Tests
             Wait(3);
         }
 
+        /// <summary>From a fresh menu into "Tiny 1", the normal game's first stage, as the theater
+        /// sends the player there: the left weapon chosen, autolock input, its two skeletons out.</summary>
+        public static void ToTinyStage(int leftWeapon)
+        {
+            ToMenu();
+            GameSystem.Instance.ChangeInputType(3);
+            GameSystem.Instance.dynamicData.ResetPlayerData();
+            GameSystem.Instance.dynamicData.ChangeLeftWeapon(leftWeapon);
+            GameSystem.Instance.PutSceneLoadExtra("ForwardScene", "StageScene");
+            GameSystem.Instance.PutSceneLoadExtra("StageLoadType", "Normal");
+            GameSystem.Instance.PutSceneLoadExtra("LoadStageMapIntroID", "T1");
+            SeldaDex.SceneManagement.SceneLoader.Instance.SwitchScene("LoadingScene", null, true);
+            RunUntil(() => EngineHost.ActiveSceneName == "StageScene", 10);
+            RunUntil(() => UnityEngine.Object.FindObjectsOfType<MSkeletonController>().Length == 2, 5);
+        }
+
         /// <summary>The guide stage left through its exit: the stage-clear window is up.</summary>
         public static void FinishGuide()
         {

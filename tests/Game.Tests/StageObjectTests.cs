@@ -8,6 +8,26 @@ namespace Game.Tests
         static DynamicDataService Data => GameSystem.Instance.dynamicData;
 
         [Fact]
+        public void ShotsFromTheSpawnPointReachTheSkeletons()
+        {
+            Play.ToTinyStage(WeaponConfig.WEAPON_TYPE_SEMIGUN);
+            var skeletons = new System.Collections.Generic.List<int>();
+            foreach (var skeleton in Object.FindObjectsOfType<MSkeletonController>()) skeletons.Add(skeleton.gameObject.GetInstanceID());
+            var hits = new System.Collections.Generic.List<string>();
+            GameSystem.Instance.broadcastService.RegisterReceiver(this, new SeldaDex.Services.Broadcast.BroadcastFilter("StageInfoTextShow"),
+                m => { if (m.BroadcastContent == "ShowDamageText" && skeletons.Contains(m.GetIntegerExtra("EnemyObjectID"))) hits.Add(m.GetStringExtra("StageInfoText")); });
+            // The player stands on its spawner; autolock aims at the nearest skeleton, once one is in range.
+            Vector2 spawn = Play.Player().transform.position;
+            Assert.True(Play.RunUntil(() => System.Array.Exists(Object.FindObjectsOfType<MSkeletonController>(), k => Vector2.Distance(k.transform.position, spawn) < 4), 20));
+            Play.Do("down AttackButton");
+            Play.Wait(1);
+            Play.Do("up AttackButton");
+            Play.Wait(0.5f);
+            GameSystem.Instance.broadcastService.UnregisterReceivers(this);
+            Assert.NotEmpty(hits);
+        }
+
+        [Fact]
         public void ExplosiveDeviceBlastsWhatIsInRangeOnly()
         {
             Play.ToArena();

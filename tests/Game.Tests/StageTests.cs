@@ -90,16 +90,9 @@ namespace Game.Tests
         [Fact]
         public void ClearStageOpensItsExitOnlyWhenTheMonstersAreDead()
         {
-            Play.ToMenu();
-            // The normal game of the menu's start, past the theater (the stage's intro is set as
-            // the theater sets it).
-            GameSystem.Instance.PutSceneLoadExtra("ForwardScene", "StageScene");
-            GameSystem.Instance.PutSceneLoadExtra("StageLoadType", "Normal");
-            GameSystem.Instance.PutSceneLoadExtra("LoadStageMapIntroID", "T1");
-            SeldaDex.SceneManagement.SceneLoader.Instance.SwitchScene("LoadingScene", null, true);
-            Assert.True(Play.RunUntil(() => EngineHost.ActiveSceneName == "StageScene", 10));
+            Play.ToTinyStage(WeaponConfig.WEAPON_TYPE_SWORD);
             var stage = Play.Listen("StageOperate");
-            Assert.True(Play.RunUntil(() => Object.FindObjectsOfType<MSkeletonController>().Length == 2, 5));
+            Assert.Equal(2, Object.FindObjectsOfType<MSkeletonController>().Length);
             Play.Player().transform.position = GameObject.Find("StageExit(Clone)").transform.position;
             Play.Wait(0.3f);
             Interact();
