@@ -297,7 +297,30 @@ namespace UnityEngine.UI
             SetContentAnchoredPosition(dragStartContent + new Vector2(horizontal ? d.x : 0, vertical ? d.y : 0));
         }
 
-        public virtual void OnEndDrag(PointerEventData eventData) { }
+        /// <summary>Unity's elastic movement, done at once: content no larger than its view goes back
+        /// to its rest place (anchored at zero), larger content is pulled back inside the view.</summary>
+        public virtual void OnEndDrag(PointerEventData eventData)
+        {
+            if (content == null) return;
+            Vector2 view = (viewport != null ? viewport : GetComponent<RectTransform>()).rect.size;
+            Vector2 size = ContentSize();
+            Vector2 p = content.anchoredPosition;
+            Vector2 rested = new Vector2(Mathf.Clamp(p.x, -Mathf.Max(0, size.x - view.x), 0), Mathf.Clamp(p.y, 0, Mathf.Max(0, size.y - view.y)));
+            if (rested != p) SetContentAnchoredPosition(rested);
+        }
+
+        /// <summary>The layout groups arrange nothing here, so a row that a HorizontalLayoutGroup lays
+        /// out is measured as the group would size it: padding, active items and the spaces between.</summary>
+        Vector2 ContentSize()
+        {
+            Vector2 size = content.rect.size;
+            HorizontalLayoutGroup row = content.GetComponent<HorizontalLayoutGroup>();
+            if (row == null) return size;
+            var items = content.children.Where(c => c.gameObject.activeSelf).ToList();
+            size.x = row.padding.horizontal + row.spacing * Math.Max(0, items.Count - 1)
+                + items.Sum(c => c.GetComponent<LayoutElement>()?.preferredWidth ?? (c as RectTransform)?.sizeDelta.x ?? 0);
+            return size;
+        }
 
         protected virtual void SetContentAnchoredPosition(Vector2 position)
         {

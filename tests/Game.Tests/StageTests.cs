@@ -30,14 +30,25 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void JoystickMovesThePlayer()
+        public void JoystickMovesThePlayerAndItsKnobGoesBackOnRelease()
         {
             Play.ToGuideStage();
-            float x = Play.Player().transform.position.x;
+            Vector2 start = Play.Player().transform.position;
+            Play.Do("down Joystick");
             Play.Do("drag Joystick 100 0");
             Play.Wait(0.5f);
             Play.Do("up Joystick");
-            Assert.True(Play.Player().transform.position.x > x + 1);
+            Play.Wait(0.5f);
+            Vector2 right = Play.Player().transform.position;
+            Assert.True(right.x > start.x + 1);
+            // A new drag starts from the centre again: straight up, not up and on to the right.
+            Play.Do("down Joystick");
+            Play.Do("drag Joystick 0 100");
+            Play.Wait(0.5f);
+            Play.Do("up Joystick");
+            Vector2 up = Play.Player().transform.position;
+            Assert.True(up.y > right.y + 1);
+            Assert.Equal(right.x, up.x, 1);
         }
 
         [Fact]

@@ -26,6 +26,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ElementSelectorDraggedPastItsEndIsPulledBackInside()
+        {
+            Play.FinishGuide();
+            const string scroller = "StageClearWindow/WindowContent/MiddleArea/PlayerElementBox/LeftBox/Selector/Scroller";
+            Play.Do("down " + scroller);
+            Play.Do($"drag {scroller} -2000 0");
+            Play.Do("up " + scroller);
+            Assert.Equal(5, Data.GetPlayerLeftElement());
+            // From the last of the six elements, three widths back is the third.
+            Play.Do("down " + scroller);
+            Play.Do($"drag {scroller} 300 0");
+            Play.Do("up " + scroller);
+            Assert.Equal(2, Data.GetPlayerLeftElement());
+        }
+
+        [Fact]
         public void AnUpgradeIsAppliedOnce()
         {
             Play.FinishGuide();
