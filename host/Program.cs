@@ -99,7 +99,7 @@ namespace Host
                 if (toggle != null) parts.Append(toggle.isOn ? " [toggle on]" : " [toggle off]");
                 Dropdown dropdown = go.GetComponent<Dropdown>();
                 if (dropdown != null) parts.Append($" [dropdown {dropdown.value}]");
-                if (go.GetComponent<Rigidbody2D>() != null) parts.Append($" at ({go.transform.position.x:F1}, {go.transform.position.y:F1})");
+                if (go.GetComponent<Rigidbody2D>() != null || go.GetComponent<Collider2D>() != null) parts.Append($" at ({go.transform.position.x:F1}, {go.transform.position.y:F1})");
                 Text text = go.GetComponent<Text>();
                 if (text != null && text.text.Length > 0) parts.Append($" \"{text.text}\"");
                 sb.Append(new string(' ', depth * 2)).Append(go.name).Append(parts).Append('\n');
