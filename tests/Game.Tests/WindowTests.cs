@@ -69,7 +69,10 @@ namespace Game.Tests
         public void NextGoesOnToTheNextStageOfTheList()
         {
             Play.FinishGuide();
-            GameSystem.Instance.persistData.InitRandomStageList();
+            PersistDataService persist = GameSystem.Instance.persistData;
+            persist.InitRandomStageList();
+            // Seven stages on, the next one of the list is the eighth: a boss's.
+            for (int i = 0; i < 7; i++) persist.MoveToNextStage();
             GameObject oldRoot = GameObject.Find("StageRoot");
             Play.Wait(3.2f);
             // The first click asks for the interstitial; after its (error) answer the next one goes on.
@@ -78,8 +81,10 @@ namespace Game.Tests
             Play.Wait(3.2f);
             Play.Do("click StageClearWindow/WindowContent/ButtonArea/NextButton");
             Assert.True(Play.RunUntil(() => !oldRoot && EngineHost.ActiveSceneName == "StageScene", 10));
-            Play.Wait(2);
-            Assert.Equal("Tiny", GameSystem.Instance.mapService.mapData.stageType);
+            Assert.True(Play.RunUntil(() => Object.FindObjectsOfType<MBarlogController>().Length == 1, 5));
+            Assert.Equal("Boss", GameSystem.Instance.mapService.mapData.stageType);
+            Assert.Equal("B1", persist.GetCurrentStage());
+            Assert.True(Play.RunUntil(() => GameObject.Find("GameNoticePanel").transform.Find("NoticeText/Text").GetComponent<UnityEngine.UI.Text>().text == "强敌来袭，请小心应对", 3));
             // The new stage runs: the clear window's pause ended with it, so the menu button pauses.
             Play.Do("down MenuButton");
             Play.Do("up MenuButton");
