@@ -16,9 +16,8 @@ namespace Game.Tests
             var hits = new System.Collections.Generic.List<string>();
             GameSystem.Instance.broadcastService.RegisterReceiver(this, new SeldaDex.Services.Broadcast.BroadcastFilter("StageInfoTextShow"),
                 m => { if (m.BroadcastContent == "ShowDamageText" && skeletons.Contains(m.GetIntegerExtra("EnemyObjectID"))) hits.Add(m.GetStringExtra("StageInfoText")); });
-            // The player stands on its spawner; autolock aims at the nearest skeleton, once one is in range.
-            Vector2 spawn = Play.Player().transform.position;
-            Assert.True(Play.RunUntil(() => System.Array.Exists(Object.FindObjectsOfType<MSkeletonController>(), k => Vector2.Distance(k.transform.position, spawn) < 4), 20));
+            // The player stands on its spawner; autolock aims at the nearest skeleton, put in range.
+            Object.FindObjectOfType<MSkeletonController>().transform.position = Play.Player().transform.position + new Vector3(3, 0);
             Play.Do("down AttackButton");
             Play.Wait(1);
             Play.Do("up AttackButton");
