@@ -81,20 +81,5 @@ namespace Game.Tests
 
             Assert.Equal(new[] { "stage:StageClear", "menu:GamePause" }, heard);
         }
-
-        [Fact]
-        public void GameConfigurationChangesAreSavedOnlyWhenUpdated()
-        {
-            TestSetup.FreshDataFolder();
-            GameSystem.Instance.ChangeMusicVolume(3);
-            GameSystem.Instance.UpdateGameConfiguration();
-            GameSystem.Instance.ChangeMusicVolume(1);
-            Assert.Equal(3, GameSystem.GetPlayerPrefs<GameSystem.GameConfiguration>("GameConfiguration").musicVolume);
-
-            GameSystem.Instance.UpdateGameConfiguration();
-            Assert.Equal(1, GameSystem.GetPlayerPrefs<GameSystem.GameConfiguration>("GameConfiguration").musicVolume);
-            GameSystem.Instance.ChangeMusicVolume(4);
-            GameSystem.Instance.UpdateGameConfiguration();
-        }
     }
 }

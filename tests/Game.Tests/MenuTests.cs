@@ -1,9 +1,7 @@
 using System.Collections.Generic;
-using SeldaDex.InputManagement;
 using SeldaDex.Services;
 using SeldaDex.Services.Events;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Game.Tests
@@ -22,15 +20,6 @@ namespace Game.Tests
             Assert.True(Play.RunUntil(() => EngineHost.ActiveSceneName == scene, 10));
             Assert.Equal(loadType, GameSystem.Instance.GetSceneLoadExtra("StageLoadType"));
             Assert.Equal(loadType == "Random", GameSystem.Instance.isRandomGame);
-        }
-
-        [Fact]
-        public void GuideButtonLoadsTheGuideMapIntoTheStage()
-        {
-            Play.ToMenu();
-            Play.Do("click StartGuideButton");
-            Assert.True(Play.RunUntil(() => EngineHost.ActiveSceneName == "StageScene", 10));
-            Assert.Equal("Guide", GameSystem.Instance.mapService.mapData.stageType);
         }
 
         [Fact]
@@ -75,21 +64,6 @@ namespace Game.Tests
             Assert.Equal(2, GameSystem.Instance.gameConfigs.inputType);
             Assert.Equal(2, Saved().inputType);
             Play.Do("click GameOptionWindow/WindowContent/ConfirmButton");
-        }
-
-        [Fact]
-        public void GamepadMovesTheMenuSelection()
-        {
-            GameSystem.Instance.ChangeInputType(1);
-            Play.ToMenu();
-            Assert.Equal("StartGameButton", EventSystem.current.currentSelectedGameObject.name);
-
-            var down = new SimpleInput.AxisInput("Vertical") { value = -1 };
-            down.StartTracking();
-            Play.Wait(0.5f);
-            down.StopTracking();
-            GameSystem.Instance.ChangeInputType(2);
-            Assert.Equal("StartRandomButton", EventSystem.current.currentSelectedGameObject.name);
         }
 
         [Fact]

@@ -83,10 +83,8 @@ namespace Game.Tests
             ToGuideStage();
             Player().transform.position = GameObject.Find("StageExit(Clone)").transform.position;
             Wait(0.3f);
-            Do("down InteractButton");
-            Wait(0.2f);
-            Do("up InteractButton");
-            Wait(0.5f);
+            Press("InteractButton", 0.2f);
+            Wait(0.4f);
         }
 
         public static PlayerController Player()
@@ -100,33 +98,49 @@ namespace Game.Tests
             return heard;
         }
 
-        /// <summary>A fresh empty arena with the stage bundles loaded and keyboard input to feed.</summary>
-        public static void ToArena()
+        /// <summary>Arms the player's left hand as the stage event scripts do (their Lua API).</summary>
+        public static void Equip(int weapon, int element = 0)
         {
-            ToMenu();
-            foreach (string bundle in new[] { "stagevfxbundle.ab", "stageobjectbundle.ab", "stagecharacterbundle.ab", "tilepalettebundle.ab" })
-            {
-                GameSystem.Instance.assetService.LoadBundleLocal(System.IO.Path.Combine(Application.streamingAssetsPath, bundle));
-            }
-            EngineHost.RegisterScene("CombatArena", System.IO.Path.Combine(AppContext.BaseDirectory, "Scenes", "CombatArena.layout"));
-            EngineHost.StartScene("CombatArena");
-            GameSystem.Instance.ChangeInputType(0);
-            InputManager.Instance.SetupPlayerInput(new KeyboardInput(Camera.main));
+            LuaFunctions.instance.ChangeLeftWeapon(weapon);
+            LuaFunctions.instance.ChangeLeftElement(element);
             Wait(0.1f);
         }
 
-        /// <summary>The player actor with these weapons, registered with the character manager.</summary>
-        public static PlayerController SpawnPlayer(Vector2 at, int leftWeapon, int leftElement = 0)
+        /// <summary>Holds an on-screen button for some seconds, then lets it go.</summary>
+        public static void Press(string button, float seconds)
         {
-            DynamicDataService data = GameSystem.Instance.dynamicData;
-            data.ResetPlayerData();
-            data.ChangeLeftWeapon(leftWeapon);
-            data.ChangeLeftElement(leftElement);
-            GameObject player = GameSystem.CreateObject(new SeldaDex.Services.ResourceURI("PlayerActor"));
-            player.transform.position = at;
-            SeldaDex.ObjectManagement.FindComponent<StageCharacterManager>("StageCharacterManager", "StageScene").RegisterPlayerCharacter(player);
-            Wait(0.2f);
-            return player.GetComponent<PlayerController>();
+            Do("down " + button);
+            Wait(seconds);
+            Do("up " + button);
+            Wait(0.1f);
+        }
+
+        /// <summary>The joystick dragged the given way for some seconds.</summary>
+        public static void Walk(Vector2 direction, float seconds)
+        {
+            Do("down Joystick");
+            Do($"drag Joystick {direction.normalized.x * 100} {direction.normalized.y * 100}");
+            Wait(seconds);
+            Do("up Joystick");
+        }
+
+        /// <summary>The virtual stick's attack: the touch area dragged the given way, held, let go.</summary>
+        public static void Attack(Vector2 direction, float seconds)
+        {
+            Do("down TouchArea");
+            Do($"drag TouchArea {direction.normalized.x * 100} {direction.normalized.y * 100}");
+            Wait(seconds);
+            Do("up TouchArea");
+            Wait(0.1f);
+        }
+
+        /// <summary>The damage numbers the stage shows from now on: the object hit and the element.</summary>
+        public static System.Collections.Generic.List<(int id, int element)> WatchDamage()
+        {
+            var shown = new System.Collections.Generic.List<(int, int)>();
+            GameSystem.Instance.broadcastService.RegisterReceiver(shown, new SeldaDex.Services.Broadcast.BroadcastFilter("StageInfoTextShow"),
+                m => { if (m.BroadcastContent == "ShowDamageText") shown.Add((m.GetIntegerExtra("EnemyObjectID"), m.GetIntegerExtra("DamageType"))); });
+            return shown;
         }
 
         /// <summary>A stage object from its prefab, set up as the stage controller sets it up.</summary>
@@ -143,12 +157,13 @@ namespace Game.Tests
             return controller;
         }
 
-        /// <summary>A monster of a template, made as the enemy spawner makes it (active; strategy 0 idle, 1 wander).</summary>
-        public static BaseMonsterController SpawnMonster(string actor, int template, Vector2 at, string strategy = "1")
+        /// <summary>A monster of a template, made as the enemy spawner makes it (strategy 0 idle, 1
+        /// wander; an inactive one stands still).</summary>
+        public static BaseMonsterController SpawnMonster(string actor, int template, Vector2 at, string strategy = "1", bool active = true)
         {
             var features = new System.Collections.Generic.Dictionary<string, FeatureData>();
             features["MonsterStrategy"] = new FeatureData("MonsterStrategy") { dataContent = strategy };
-            features["MonsterActive"] = new FeatureData("MonsterActive") { dataContent = "1" };
+            features["MonsterActive"] = new FeatureData("MonsterActive") { dataContent = active ? "1" : "0" };
             var manager = SeldaDex.ObjectManagement.FindComponent<StageCharacterManager>("StageCharacterManager", "StageScene");
             GameObject monster = UnityEngine.Object.Instantiate(GameSystem.Instance.assetService.LoadAssetByURI<GameObject>(new SeldaDex.Services.ResourceURI(actor)), manager.transform);
             monster.transform.position = at;
@@ -156,20 +171,6 @@ namespace Game.Tests
             controller.SetupMonsterBaseData(GameSystem.Instance.persistData.monsterTemplates[template], 0);
             monster.GetComponent<BaseMonsterRobot>().SetupRobotFeature(features);
             return controller;
-        }
-
-        /// <summary>Puts the mouse (the aim of keyboard input) over a point of the world.</summary>
-        public static void AimAt(Vector2 world) => Input.mousePosition = Camera.main.WorldToScreenPoint(world);
-
-        /// <summary>Holds a named button of the input for some seconds.</summary>
-        public static void Hold(string button, float seconds)
-        {
-            var input = new SeldaDex.InputManagement.SimpleInput.ButtonInput(button) { value = true };
-            input.StartTracking();
-            Wait(seconds);
-            input.value = false;
-            Wait(0.1f);
-            input.StopTracking();
         }
 
         public static string Do(string command) => Program.Run(command.Split(' '));

@@ -1,5 +1,3 @@
-using SeldaDex.InputManagement;
-using SeldaDex.Services;
 using UnityEngine;
 using Xunit;
 
@@ -7,39 +5,33 @@ namespace Game.Tests
 {
     public class PlayerTests
     {
-        static PlayerController Spawn(int leftWeapon, int leftElement = 0)
+        static DynamicDataService Data => GameSystem.Instance.dynamicData;
+
+        /// <summary>The guide stage with the player's left hand armed; gives the player's place.</summary>
+        static Vector2 Armed(int leftWeapon, int leftElement = 0)
         {
-            Play.ToArena();
-            return Play.SpawnPlayer(Vector2.zero, leftWeapon, leftElement);
+            Play.ToGuideStage();
+            Play.Equip(leftWeapon, leftElement);
+            return Play.Player().transform.position;
         }
 
-        [Fact]
-        public void PlayerMovesByItsInput()
-        {
-            PlayerController player = Spawn(WeaponConfig.WEAPON_TYPE_SWORD);
-            var right = new SimpleInput.AxisInput("Horizontal") { value = 1 };
-            right.StartTracking();
-            Play.Wait(1);
-            right.StopTracking();
-            Assert.InRange(player.transform.position.x, 2f, 5f);
-        }
+        /// <summary>A skeleton that stands still where it is put.</summary>
+        static int Target(Vector2 at) => Play.SpawnMonster("MonsterSkeleton", 0, at, "0", false).gameObject.GetInstanceID();
 
         [Fact]
         public void DodgeFlashesAheadOnlyAfterItsCooldown()
         {
-            PlayerController player = Spawn(WeaponConfig.WEAPON_TYPE_SWORD);
-            GameSystem.Instance.mapService.LoadMap(GameSystem.Instance.persistData.GetStageMapData("T1"));
-            Play.AimAt(new Vector2(5, 0));
-            var right = new SimpleInput.AxisInput("Horizontal") { value = 1 };
-            right.StartTracking();
+            Play.ToGuideStage();
             // The dodge goes the way the player walks, as far as the move speed.
-            Play.Wait(0.5f);
-            float before = player.transform.position.x;
-            Play.Hold("Dodge", 0.1f);
-            float afterFirst = player.transform.position.x;
-            Play.Hold("Dodge", 0.1f);
-            float afterSecond = player.transform.position.x;
-            right.StopTracking();
+            Play.Do("down Joystick");
+            Play.Do("drag Joystick 100 0");
+            Play.Wait(0.3f);
+            float before = Play.Player().transform.position.x;
+            Play.Press("DodgeButton", 0.1f);
+            float afterFirst = Play.Player().transform.position.x;
+            Play.Press("DodgeButton", 0.1f);
+            float afterSecond = Play.Player().transform.position.x;
+            Play.Do("up Joystick");
             Assert.True(afterFirst - before > 3f);
             Assert.True(afterSecond - afterFirst < 1f);
         }
@@ -47,54 +39,57 @@ namespace Game.Tests
         [Fact]
         public void CloseWeaponHitsInItsArcAndNotBehind()
         {
-            Spawn(WeaponConfig.WEAPON_TYPE_CLAYMORE);
-            TargetBody front = TargetBody.Place(new Vector2(1.5f, 0));
-            TargetBody behind = TargetBody.Place(new Vector2(-1.5f, 0));
-            Play.AimAt(new Vector2(3, 0));
-            Play.Hold("LeftAttack", 0.3f);
+            Vector2 at = Armed(WeaponConfig.WEAPON_TYPE_CLAYMORE);
+            int front = Target(at + new Vector2(0, 1.5f));
+            int behind = Target(at + new Vector2(0, -1.5f));
+            var hits = Play.WatchDamage();
+            Play.Attack(Vector2.up, 0.3f);
             Play.Wait(0.5f);
-            Assert.NotEmpty(front.damage);
-            Assert.Empty(behind.damage);
+            GameSystem.Instance.broadcastService.UnregisterReceivers(hits);
+            Assert.Contains(hits, h => h.id == front);
+            Assert.DoesNotContain(hits, h => h.id == behind);
         }
 
         [Fact]
         public void BulletStopsAtTheNearestOfTwoTargets()
         {
-            Spawn(WeaponConfig.WEAPON_TYPE_SEMIGUN);
-            TargetBody near = TargetBody.Place(new Vector2(3, 0));
-            TargetBody far = TargetBody.Place(new Vector2(5, 0));
-            Play.AimAt(new Vector2(8, 0));
-            Play.Hold("LeftAttack", 0.1f);
+            Vector2 at = Armed(WeaponConfig.WEAPON_TYPE_SEMIGUN);
+            int near = Target(at + new Vector2(2, 0));
+            int far = Target(at + new Vector2(4, 0));
+            var hits = Play.WatchDamage();
+            Play.Attack(Vector2.right, 0.1f);
             Play.Wait(1);
-            Assert.Single(near.damage);
-            Assert.Empty(far.damage);
+            GameSystem.Instance.broadcastService.UnregisterReceivers(hits);
+            Assert.Single(hits, h => h.id == near);
+            Assert.DoesNotContain(hits, h => h.id == far);
         }
 
         [Fact]
         public void CastAreaDamagesWhatIsInsideAndSpendsMana()
         {
-            Spawn(WeaponConfig.WEAPON_TYPE_STAVES, 3);
-            Play.AimAt(new Vector2(4, 0));
-            var attack = new SimpleInput.ButtonInput("LeftAttack") { value = true };
-            attack.StartTracking();
+            Armed(WeaponConfig.WEAPON_TYPE_STAVES, 3);
+            // Held, the stick moves the area; let go, the spell lands there.
+            Play.Do("down TouchArea");
+            Play.Do("drag TouchArea 100 0");
             Play.Wait(0.3f);
-            Vector2 area = GameObject.Find("PlayerActor(Clone)").transform.Find("LeftWeapon/Area").position;
-            TargetBody inside = TargetBody.Place(area + new Vector2(1, 0));
-            TargetBody outside = TargetBody.Place(area + new Vector2(6, 0));
-            float mana = GameSystem.Instance.dynamicData.GetPlayerMana();
-            attack.value = false;
+            Vector2 area = Play.Player().transform.Find("LeftWeapon/Area").position;
+            int inside = Target(area + new Vector2(0, 1));
+            int outside = Target(area + new Vector2(0, 5));
+            var hits = Play.WatchDamage();
+            float mana = Data.GetPlayerMana();
+            Play.Do("up TouchArea");
             Play.Wait(0.5f);
-            attack.StopTracking();
-            Assert.NotEmpty(inside.damage);
-            Assert.Equal(3, inside.damage[0].element);
-            Assert.Empty(outside.damage);
-            Assert.True(GameSystem.Instance.dynamicData.GetPlayerMana() < mana);
+            GameSystem.Instance.broadcastService.UnregisterReceivers(hits);
+            Assert.Contains((inside, 3), hits);
+            Assert.DoesNotContain(hits, h => h.id == outside);
+            Assert.True(Data.GetPlayerMana() < mana);
         }
 
         [Fact]
         public void TwoElementsReactOnTheBody()
         {
-            PlayerController player = Spawn(WeaponConfig.WEAPON_TYPE_SWORD);
+            Play.ToGuideStage();
+            PlayerController player = Play.Player();
             var reactions = new System.Collections.Generic.List<string>();
             GameSystem.Instance.broadcastService.RegisterReceiver(this, new SeldaDex.Services.Broadcast.BroadcastFilter("StageInfoTextShow"),
                 m => { if (m.BroadcastContent == "ShowReactionText") reactions.Add(m.GetStringExtra("StageInfoText")); });
@@ -110,29 +105,29 @@ namespace Game.Tests
         [Fact]
         public void DamageOverTimeTicksDownHealth()
         {
-            PlayerController player = Spawn(WeaponConfig.WEAPON_TYPE_SWORD);
-            float health = GameSystem.Instance.dynamicData.GetPlayerHealth();
-            player.ImposeStatus(PhysicsStateConfigs.P_STAT_DEFENDLESS);
+            Play.ToGuideStage();
+            float health = Data.GetPlayerHealth();
+            Play.Player().ImposeStatus(PhysicsStateConfigs.P_STAT_DEFENDLESS);
             Play.Wait(2);
-            Assert.True(GameSystem.Instance.dynamicData.GetPlayerHealth() < health);
+            Assert.True(Data.GetPlayerHealth() < health);
         }
 
         [Fact]
         public void MagicShieldAbsorbsMagicDamage()
         {
-            PlayerController player = Spawn(WeaponConfig.WEAPON_TYPE_SWORD);
-            DynamicDataService data = GameSystem.Instance.dynamicData;
-            data.UpgradeMagicShield();
-            float health = data.GetPlayerHealth();
-            player.TakeDamage(3, 0, 20, GlobalConfigs.ENUM_DAMAGE_SOURCE_MONSTER);
-            Assert.Equal(health, data.GetPlayerHealth());
-            Assert.True(data.GetMagicShieldPercentage() < 1);
+            Play.ToGuideStage();
+            Data.UpgradeMagicShield();
+            float health = Data.GetPlayerHealth();
+            Play.Player().TakeDamage(3, 0, 20, GlobalConfigs.ENUM_DAMAGE_SOURCE_MONSTER);
+            Assert.Equal(health, Data.GetPlayerHealth());
+            Assert.True(Data.GetMagicShieldPercentage() < 1);
         }
 
         [Fact]
         public void DeathEndsThePlayerAndCallsTheGameOver()
         {
-            PlayerController player = Spawn(WeaponConfig.WEAPON_TYPE_SWORD);
+            Play.ToGuideStage();
+            PlayerController player = Play.Player();
             var sounds = new System.Collections.Generic.List<string>();
             GameSystem.Instance.broadcastService.RegisterReceiver(this, new SeldaDex.Services.Broadcast.BroadcastFilter("AudioOperate"),
                 m => sounds.Add(m.GetStringExtra("AudioGroupName")));

@@ -7,6 +7,16 @@ namespace Game.Tests
     {
         static DynamicDataService Data => GameSystem.Instance.dynamicData;
 
+        /// <summary>The guide stage; gives the player's place.</summary>
+        static Vector2 Stage()
+        {
+            Play.ToGuideStage();
+            return Play.Player().transform.position;
+        }
+
+        /// <summary>A skeleton that stands still where it is put.</summary>
+        static int Target(Vector2 at) => Play.SpawnMonster("MonsterSkeleton", 0, at, "0", false).gameObject.GetInstanceID();
+
         [Fact]
         public void ShotsFromTheSpawnPointReachTheSkeletons()
         {
@@ -29,29 +39,29 @@ namespace Game.Tests
         [Fact]
         public void ExplosiveDeviceBlastsWhatIsInRangeOnly()
         {
-            Play.ToArena();
-            Play.SpawnPlayer(new Vector2(0.5f, 0), WeaponConfig.WEAPON_TYPE_SWORD);
-            Play.PlaceObject("ExplosiveDevice", 10, Vector2.zero, ("DeployRadius", "0"), ("ExplodeCount", "1"));
-            TargetBody near = TargetBody.Place(new Vector2(0, 1.5f));
-            TargetBody far = TargetBody.Place(new Vector2(0, 6));
-            Play.Hold("Interact", 0.1f);
+            Vector2 device = Stage() - new Vector2(0.5f, 0);
+            Play.PlaceObject("ExplosiveDevice", 10, device, ("DeployRadius", "0"), ("ExplodeCount", "1"));
+            int near = Target(device + new Vector2(0, 1.5f));
+            int far = Target(device + new Vector2(0, 5.5f));
+            var hits = Play.WatchDamage();
+            Play.Press("InteractButton", 0.1f);
             Play.Wait(2);
-            Assert.NotEmpty(near.damage);
-            Assert.Empty(far.damage);
+            GameSystem.Instance.broadcastService.UnregisterReceivers(hits);
+            Assert.Contains(hits, h => h.id == near);
+            Assert.DoesNotContain(hits, h => h.id == far);
         }
 
         [Fact]
         public void SpikeHurtsThenWaitsItsCooldown()
         {
-            Play.ToArena();
-            Play.SpawnPlayer(new Vector2(0.2f, 0), WeaponConfig.WEAPON_TYPE_SWORD);
+            Vector2 spike = Stage() - new Vector2(0.2f, 0);
             float health = Data.GetPlayerHealth();
-            Play.PlaceObject("ContactTrap", 2, Vector2.zero, ("CooldownTime", "3"));
+            Play.PlaceObject("ContactTrap", 2, spike, ("CooldownTime", "3"));
             Play.Wait(0.5f);
             float afterFirst = Data.GetPlayerHealth();
             Assert.True(afterFirst < health);
             // The push moves the player off; put it back on the spike during the cooldown.
-            GameObject.Find("PlayerActor(Clone)").transform.position = new Vector3(0.2f, 0);
+            Play.Player().transform.position = spike + new Vector2(0.2f, 0);
             Play.Wait(1);
             Assert.Equal(afterFirst, Data.GetPlayerHealth());
         }
@@ -59,9 +69,9 @@ namespace Game.Tests
         [Fact]
         public void PitKillsWhoFallsIn()
         {
-            Play.ToArena();
-            PlayerController player = Play.SpawnPlayer(new Vector2(0.2f, 0), WeaponConfig.WEAPON_TYPE_SWORD);
-            Play.PlaceObject("FalldownTrap", 6, Vector2.zero);
+            Vector2 pit = Stage() - new Vector2(0.2f, 0);
+            PlayerController player = Play.Player();
+            Play.PlaceObject("FalldownTrap", 6, pit);
             Play.Wait(0.5f);
             Assert.False(player && player.GetAlive());
         }
@@ -69,25 +79,23 @@ namespace Game.Tests
         [Fact]
         public void BombHitExplodesWithItsElement()
         {
-            Play.ToArena();
-            Play.SpawnPlayer(Vector2.zero, WeaponConfig.WEAPON_TYPE_SWORD);
-            Play.PlaceObject("ElementBomb", 8, new Vector2(1.5f, 0));
-            TargetBody near = TargetBody.Place(new Vector2(2.5f, 1));
-            Play.AimAt(new Vector2(3, 0));
-            Play.Hold("LeftAttack", 0.2f);
+            Vector2 at = Stage();
+            Play.PlaceObject("ElementBomb", 8, at + new Vector2(1.5f, 0));
+            int near = Target(at + new Vector2(2.5f, 1));
+            var hits = Play.WatchDamage();
+            Play.Attack(Vector2.right, 0.2f);
             Play.Wait(4);
+            GameSystem.Instance.broadcastService.UnregisterReceivers(hits);
             // The bomb's element is rolled when it is made: one of the five.
-            Assert.NotEmpty(near.damage);
-            Assert.InRange(near.damage[0].element, 1, 5);
+            Assert.Contains(hits, h => h.id == near && h.element >= 1 && h.element <= 5);
         }
 
         [Fact]
         public void DroppedEssenceIsPickedUpByThePlayer()
         {
-            Play.ToArena();
-            Play.SpawnPlayer(Vector2.zero, WeaponConfig.WEAPON_TYPE_SWORD);
+            Vector2 at = Stage();
             int essence = Data.GetPlayerMagicEssenceCount();
-            GameSystem.DropResource(1, 1, new Vector2(1, 0));
+            GameSystem.DropResource(1, 1, at + new Vector2(1, 0));
             Play.Wait(2);
             Assert.Equal(essence + 1, Data.GetPlayerMagicEssenceCount());
         }
@@ -95,51 +103,52 @@ namespace Game.Tests
         [Fact]
         public void CampFireRecoversThePlayerOnce()
         {
-            Play.ToArena();
-            PlayerController player = Play.SpawnPlayer(new Vector2(0.5f, 0), WeaponConfig.WEAPON_TYPE_SWORD);
-            Play.PlaceObject("CampFire", 20, Vector2.zero);
+            Vector2 at = Stage();
+            PlayerController player = Play.Player();
+            Play.PlaceObject("CampFire", 20, at - new Vector2(0.5f, 0));
             player.TakeDamage(0, 0, 60, GlobalConfigs.ENUM_DAMAGE_SOURCE_MONSTER);
             float hurt = Data.GetPlayerHealth();
-            Play.Hold("Interact", 0.1f);
+            Play.Press("InteractButton", 0.1f);
             float healed = Data.GetPlayerHealth();
             Assert.True(healed > hurt);
             player.TakeDamage(0, 0, 30, GlobalConfigs.ENUM_DAMAGE_SOURCE_MONSTER);
             Play.Wait(4);
-            Play.Hold("Interact", 0.1f);
+            Play.Press("InteractButton", 0.1f);
             Assert.True(Data.GetPlayerHealth() < healed);
         }
-    
+
         [Fact]
         public void MagicDeviceCastsOnTheMonstersAroundIt()
         {
-            Play.ToArena();
-            Play.SpawnPlayer(new Vector2(0.5f, 0), WeaponConfig.WEAPON_TYPE_SWORD);
-            Play.PlaceObject("MagicDevice", 9, Vector2.zero, ("DeployRadius", "0"));
-            TargetBody monster = TargetBody.Place(new Vector2(0, 1));
-            Play.Hold("Interact", 0.1f);
+            Vector2 device = Stage() - new Vector2(0.5f, 0);
+            Play.PlaceObject("MagicDevice", 9, device, ("DeployRadius", "0"));
+            int monster = Target(device + new Vector2(0, 1));
+            var hits = Play.WatchDamage();
+            Play.Press("InteractButton", 0.1f);
             Play.Wait(3);
-            Assert.NotEmpty(monster.damage);
+            GameSystem.Instance.broadcastService.UnregisterReceivers(hits);
+            Assert.Contains(hits, h => h.id == monster);
         }
 
         [Fact]
         public void ExplosiveTrapBlastsWhenStepped()
         {
-            Play.ToArena();
-            PlayerController player = Play.SpawnPlayer(new Vector2(8, 0), WeaponConfig.WEAPON_TYPE_SWORD);
-            Play.PlaceObject("ExplosiveTrap", 3, Vector2.zero);
-            TargetBody monster = TargetBody.Place(new Vector2(0, 1.2f));
-            player.transform.position = new Vector3(0.3f, 0);
+            Vector2 trap = Stage() + new Vector2(2, 0);
+            Play.PlaceObject("ExplosiveTrap", 3, trap);
+            int monster = Target(trap + new Vector2(0, 1.2f));
+            var hits = Play.WatchDamage();
+            Play.Walk(Vector2.right, 2 / Data.GetPlayerMoveSpeed());
             Play.Wait(3);
-            Assert.NotEmpty(monster.damage);
+            GameSystem.Instance.broadcastService.UnregisterReceivers(hits);
+            Assert.Contains(hits, h => h.id == monster);
         }
 
         [Fact]
         public void DurativeTrapKeepsHurtingWhoStaysInIt()
         {
-            Play.ToArena();
-            Play.SpawnPlayer(new Vector2(0.3f, 0), WeaponConfig.WEAPON_TYPE_SWORD);
+            Vector2 at = Stage();
             float health = Data.GetPlayerHealth();
-            Play.PlaceObject("DurativeTrap", 4, Vector2.zero);
+            Play.PlaceObject("DurativeTrap", 4, at - new Vector2(0.3f, 0));
             Play.Wait(4);
             Assert.True(Data.GetPlayerHealth() < health);
         }
@@ -147,13 +156,14 @@ namespace Game.Tests
         [Fact]
         public void SprayerHitsWithAnElement()
         {
-            Play.ToArena();
-            PlayerController player = Play.SpawnPlayer(new Vector2(8, 0), WeaponConfig.WEAPON_TYPE_SWORD);
-            Play.PlaceObject("ElementSprayer", 7, Vector2.zero);
-            TargetBody monster = TargetBody.Place(new Vector2(0, 1));
-            player.transform.position = new Vector3(0.3f, 0);
+            Vector2 sprayer = Stage() + new Vector2(2, 0);
+            Play.PlaceObject("ElementSprayer", 7, sprayer);
+            int monster = Target(sprayer + new Vector2(0, 1));
+            var hits = Play.WatchDamage();
+            Play.Walk(Vector2.right, 2 / Data.GetPlayerMoveSpeed());
             Play.Wait(3);
-            Assert.Contains(monster.damage, d => d.element >= 1 && d.element <= 5);
+            GameSystem.Instance.broadcastService.UnregisterReceivers(hits);
+            Assert.Contains(hits, h => h.id == monster && h.element >= 1 && h.element <= 5);
         }
     }
 }

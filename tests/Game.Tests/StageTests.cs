@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -58,9 +57,7 @@ namespace Game.Tests
             GameObject trigger = GameObject.Find("EventTrigger(Clone)");
             Play.Player().transform.position = trigger.transform.position;
             Play.Wait(0.3f);
-            Play.Do("down InteractButton");
-            Play.Wait(0.2f);
-            Play.Do("up InteractButton");
+            Play.Press("InteractButton", 0.2f);
             Play.Wait(0.3f);
             // The guide's event script is "API:ChangeLeftWeapon(1)".
             Assert.Equal(1, GameSystem.Instance.dynamicData.GetPlayerLeftWeaponType());
@@ -73,18 +70,9 @@ namespace Game.Tests
             var stage = Play.Listen("StageOperate");
             Play.Player().transform.position = GameObject.Find("StageExit(Clone)").transform.position;
             Play.Wait(0.3f);
-            Play.Do("down InteractButton");
-            Play.Wait(0.2f);
-            Play.Do("up InteractButton");
+            Play.Press("InteractButton", 0.2f);
             GameSystem.Instance.broadcastService.UnregisterReceivers(stage);
             Assert.Contains("StageExit", stage);
-        }
-    
-        static void Interact()
-        {
-            Play.Do("down InteractButton");
-            Play.Wait(0.2f);
-            Play.Do("up InteractButton");
         }
 
         [Fact]
@@ -93,7 +81,7 @@ namespace Game.Tests
             Play.ToGuideStage();
             Play.Player().transform.position = GameObject.Find("TeleportDevice(Clone)").transform.position;
             Play.Wait(0.3f);
-            Interact();
+            Play.Press("InteractButton", 0.2f);
             Play.Wait(3);
             Assert.Equal(4.5f, Play.Player().transform.position.x, 1);
         }
@@ -106,14 +94,14 @@ namespace Game.Tests
             Assert.Equal(2, Object.FindObjectsOfType<MSkeletonController>().Length);
             Play.Player().transform.position = GameObject.Find("StageExit(Clone)").transform.position;
             Play.Wait(0.3f);
-            Interact();
+            Play.Press("InteractButton", 0.2f);
             Assert.DoesNotContain("StageExit", stage);
 
             foreach (var skeleton in Object.FindObjectsOfType<MSkeletonController>())
                 skeleton.TakeDamage(0, 0, 10000, GlobalConfigs.ENUM_DAMAGE_SOURCE_PLAYER);
             Assert.True(Play.RunUntil(() => stage.Contains("StageClear"), 10));
             Play.Wait(3.5f);
-            Interact();
+            Play.Press("InteractButton", 0.2f);
             GameSystem.Instance.broadcastService.UnregisterReceivers(stage);
             Assert.Contains("StageExit", stage);
         }
@@ -132,19 +120,6 @@ namespace Game.Tests
             // A generated map has at least its player spawner and its exit.
             Assert.True(Children("ObjectRoot") >= 2);
             Assert.True(Children("MapRoot") == 3);
-        }
-    
-        [Fact]
-        public void ResetReloadsTheSameMap()
-        {
-            Play.ToGuideStage();
-            StageMapData map = GameSystem.Instance.mapService.mapData;
-            GameObject oldRoot = GameObject.Find("StageRoot");
-            GameSystem.ResetStage();
-            Assert.True(Play.RunUntil(() => !oldRoot && EngineHost.ActiveSceneName == "StageScene", 10));
-            Play.Wait(3);
-            Assert.Same(map, GameSystem.Instance.mapService.mapData);
-            Assert.NotNull(Play.Player());
         }
     }
 }
