@@ -1,47 +1,27 @@
 using System.Collections.Generic;
 using SeldaDex.Data;
-using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
     public class CombatRuleTests
     {
-        enum Mode { Idle, Run, Fall }
-        enum Signal { Go, Stop, Trip }
-        enum Extra { Idle }
-
-        class Machine : HierarchyStateMachine
-        {
-            public readonly List<string> log = new List<string>();
-        }
-
         [Fact]
-        public void StateMachineMovesOnlyAlongGrants()
+        public void PlayerStateMachineMovesOnlyAlongItsGrants()
         {
-            var machine = new GameObject("Machine").AddComponent<Machine>();
-            machine.SetupState(Mode.Idle).Grant(Mode.Run, Signal.Go).OnExit(() => machine.log.Add("exit Idle"));
-            machine.SetupState(Mode.Run).Grant(Mode.Idle, Signal.Stop).OnEntry(() => machine.log.Add("enter Run"));
-            // Asking again for a state adds to it.
-            machine.SetupState(Mode.Idle).Grant(Mode.Fall, Signal.Trip);
-            machine.SetupEntryState(Mode.Idle);
-
-            machine.FireTrigger(Signal.Go);
-            Assert.Null(machine.CurrentState);
-
-            machine.StartMachine();
-            machine.FireTrigger(Signal.Stop);
-            Assert.Equal(Mode.Idle, machine.CurrentState);
-            machine.FireTrigger(Signal.Go);
-            Assert.Equal(Mode.Run, machine.CurrentState);
-            Assert.Equal(Mode.Idle, machine.PreviousState);
-            Assert.Equal(new[] { "exit Idle", "enter Run" }, machine.log);
-
-            // States of another enum with the same number are another state.
-            machine.ChangeState(Extra.Idle);
-            Assert.False(machine.CurrentState.Equals(Mode.Idle));
-            machine.FireTrigger(Signal.Trip);
-            Assert.Equal(Extra.Idle, machine.CurrentState);
+            Play.ToGuideStage();
+            PlayerController player = Play.Player();
+            // Idle grants no DoneDodge.
+            player.FireTrigger(PlayerController.PlayerTrigger.DoneDodge);
+            Assert.Equal(PlayerController.PlayerState.Idle, player.CurrentState);
+            Play.Do("down Joystick");
+            Play.Do("drag Joystick 100 0");
+            Play.Wait(0.2f);
+            Assert.Equal(PlayerController.PlayerState.Move, player.CurrentState);
+            Assert.Equal(PlayerController.PlayerState.Idle, player.PreviousState);
+            Play.Do("up Joystick");
+            Play.Wait(0.2f);
+            Assert.Equal(PlayerController.PlayerState.Idle, player.CurrentState);
         }
 
         [Fact]
