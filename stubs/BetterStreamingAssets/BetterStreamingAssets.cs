@@ -16,5 +16,4 @@ public static class BetterStreamingAssets
     }
 
     public static string ReadAllText(string path) => File.ReadAllText(PathOf(path));
-    public static byte[] ReadAllBytes(string path) => File.ReadAllBytes(PathOf(path));
 }

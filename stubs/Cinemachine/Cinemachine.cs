@@ -32,13 +32,11 @@ namespace Cinemachine
     public class CinemachineConfiner : Behaviour
     {
         public Collider2D m_BoundingShape2D;
-        public int pathCacheInvalidations;
-        public void InvalidatePathCache() => pathCacheInvalidations++;
+        public void InvalidatePathCache() { }
     }
 
     public class CinemachineImpulseSource : Behaviour
     {
-        public int impulses;
-        public void GenerateImpulse() => impulses++;
+        public void GenerateImpulse() { }
     }
 }

@@ -131,7 +131,6 @@ namespace DG.Tweening
             t.killed = true;
             DOTween.Remove(t);
         }
-        public static void Complete(this Tween t) => t.Goto(t.duration);
         public static bool IsActive(this Tween t) => !t.killed && !t.completed;
         public static bool IsPlaying(this Tween t) => t.IsActive();
     }

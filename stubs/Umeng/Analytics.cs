@@ -1,13 +1,10 @@
-// Stand-in for the Umeng analytics SDK: records the calls it gets and sends nothing.
-using System.Collections.Generic;
-
+// Stand-in for the Umeng analytics SDK: takes the calls and sends nothing.
 namespace Umeng
 {
     public static class Analytics
     {
-        public static readonly List<string> Calls = new List<string>();
-        public static void onPause() => Calls.Add("onPause");
-        public static void onResume() => Calls.Add("onResume");
-        public static void onKillProcess() => Calls.Add("onKillProcess");
+        public static void onPause() { }
+        public static void onResume() { }
+        public static void onKillProcess() { }
     }
 }

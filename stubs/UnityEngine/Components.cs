@@ -81,7 +81,6 @@ namespace UnityEngine
         public string[] transitions = new string[0];
         readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
         readonly Dictionary<int, float> floats = new Dictionary<int, float>();
-        readonly Dictionary<int, int> ints = new Dictionary<int, int>();
         int currentState;
         int enteredFrame;
 
@@ -130,12 +129,9 @@ namespace UnityEngine
         }
         public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
         public bool GetBool(int id) => bools.TryGetValue(id, out bool v) && v;
-        public bool GetBool(string name) => GetBool(StringToHash(name));
         public void SetFloat(int id, float value) => floats[id] = value;
         public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);
         public float GetFloat(int id) => floats.TryGetValue(id, out float v) ? v : 0;
-        public void SetInteger(int id, int value) => ints[id] = value;
-        public void SetInteger(string name, int value) => SetInteger(StringToHash(name), value);
     }
 
     public class LineRenderer : Renderer

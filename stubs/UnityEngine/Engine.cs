@@ -56,7 +56,7 @@ namespace UnityEngine
             GameObject go = Find(name).FirstOrDefault();
             if (go == null) return false;
             if (kind != "drag") Input.SetPointer(kind == "down", position);
-            var data = new EventSystems.PointerEventData(EventSystems.EventSystem.current) { position = position, pressPosition = position };
+            var data = new EventSystems.PointerEventData(EventSystems.EventSystem.current) { position = position };
             List<Component> handlers = go.components.ToList();
             if (kind == "drag" && dragging.Add(go))
             {
@@ -402,8 +402,7 @@ namespace UnityEngine
         public virtual bool isDone { get; protected set; }
         public virtual float progress { get; protected set; }
         public bool allowSceneActivation = true;
-        public event Action<AsyncOperation> completed;
-        protected void Complete() { isDone = true; progress = 1; completed?.Invoke(this); }
+        protected void Complete() { isDone = true; progress = 1; }
     }
 }
 
@@ -430,15 +429,12 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
-        public static event UnityEngine.Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
-
         public static Scene GetActiveScene() => new Scene { name = Engine.activeScene };
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {
             if (!Engine.scenes.ContainsKey(sceneName)) throw new ArgumentException($"Scene '{sceneName}' is not in the host's scene table.");
             var op = new AsyncOperationLoad(sceneName);
-            op.completed += _ => sceneLoaded?.Invoke(GetActiveScene(), mode);
             Engine.pendingLoad = op;
             return op;
         }

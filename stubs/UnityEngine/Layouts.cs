@@ -51,6 +51,4 @@ namespace UnityEngine.UI
     {
         public float preferredWidth = -1;
     }
-
-    public class Mask : EventSystems.UIBehaviour { public bool showMaskGraphic = true; }
 }

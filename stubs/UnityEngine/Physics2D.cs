@@ -94,7 +94,6 @@ namespace UnityEngine
     public class Collision2D
     {
         public Collider2D collider;
-        public Collider2D otherCollider;
         public GameObject gameObject => collider.gameObject;
         public Transform transform => collider.transform;
         public Rigidbody2D rigidbody => collider.attachedRigidbody;
@@ -103,7 +102,6 @@ namespace UnityEngine
     public static class Physics2D
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
-        public static bool queriesHitTriggers = true;
         const float Skin = 0.01f;
 
         /// <summary>A circle (radius &gt; 0) or a box rotated by angle degrees about its center.</summary>
@@ -180,7 +178,7 @@ namespace UnityEngine
             => Engine.LiveObjects().Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<Collider2D>()).Where(c => c.enabled).ToList();
 
         static IEnumerable<Collider2D> Candidates(int layerMask)
-            => ActiveColliders().Where(c => (layerMask & (1 << c.gameObject.layer)) != 0 && (queriesHitTriggers || !c.isTrigger));
+            => ActiveColliders().Where(c => (layerMask & (1 << c.gameObject.layer)) != 0);
 
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
         {
@@ -316,7 +314,7 @@ namespace UnityEngine
             {
                 if (!mb.isActiveAndEnabled) continue;
                 if (trigger) Engine.Send(mb, "OnTrigger" + phase + "2D", other);
-                else Engine.Send(mb, "OnCollision" + phase + "2D", new Collision2D { collider = other, otherCollider = self });
+                else Engine.Send(mb, "OnCollision" + phase + "2D", new Collision2D { collider = other });
             }
         }
 

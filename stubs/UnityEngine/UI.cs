@@ -17,7 +17,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => calls.Add(call);
-        public void RemoveListener(UnityAction call) => calls.Remove(call);
         public void RemoveAllListeners() => calls.Clear();
         public void Invoke() { foreach (UnityAction c in calls.ToList()) c(); }
     }
@@ -26,7 +25,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
         public void RemoveAllListeners() => calls.Clear();
         public void Invoke(T0 arg) { foreach (UnityAction<T0> c in calls.ToList()) c(arg); }
     }
@@ -53,9 +51,7 @@ namespace UnityEngine.EventSystems
     {
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public Vector2 position;
-        public Vector2 pressPosition;
         public Vector2 delta;
-        public int pointerId;
         public Camera pressEventCamera;
     }
 
@@ -118,7 +114,6 @@ namespace UnityEngine.EventSystems
         protected override void OnDisable() { if (active == this) active = null; }
         public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
         public bool IsPointerOverGameObject() => false;
-        public bool IsPointerOverGameObject(int pointerId) => false;
     }
 }
 
@@ -267,13 +262,10 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(v);
             }
         }
-        public void SetValueWithoutNotify(int v) { m_Value = v; RefreshShownValue(); }
         public void RefreshShownValue() { if (captionText != null && m_Value < options.Count) captionText.text = options[m_Value].text; }
-        public void AddOptions(List<string> texts) { options.AddRange(texts.Select(t => new OptionData(t))); RefreshShownValue(); }
-        public void AddOptions(List<OptionData> data) { options.AddRange(data); RefreshShownValue(); }
     }
 
-    /// <summary>Keeps its content's position; a drag moves the content by the pointer's delta.</summary>
+    /// <summary>A drag moves the content by the pointer's delta; when it ends the content rests.</summary>
     public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
         public class ScrollRectEvent : UnityEvent<Vector2> { }
