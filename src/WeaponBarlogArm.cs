@@ -65,8 +65,7 @@ public class WeaponBarlogArm : BaseCloseWeapon
         }
         else
         {
-            // Targets without a body tag go through IHittable here, unlike the IDestructible used
-            // by the abyss sword.
+            // Targets without a body tag go through IHittable here, as with the abyss sword.
             target.GetComponent<IHittable>()?.TakeHit(weaponOwner);
         }
     }

@@ -253,7 +253,6 @@ namespace UnityEngine
             yield return new WaitForSeconds(time);
             Engine.Send(this, methodName);
         }
-
     }
 
     public class Transform : Component, IEnumerable
