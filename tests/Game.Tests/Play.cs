@@ -173,6 +173,9 @@ namespace Game.Tests
             return controller;
         }
 
+        /// <summary>A skeleton that stands still where it is put (a target); gives its object's id.</summary>
+        public static int Target(Vector2 at) => SpawnMonster("MonsterSkeleton", 0, at, "0", false).gameObject.GetInstanceID();
+
         public static string Do(string command) => Program.Run(command.Split(' '));
 
         public static void Wait(float seconds) => Do($"wait {seconds}");

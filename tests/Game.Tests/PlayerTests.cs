@@ -15,9 +15,6 @@ namespace Game.Tests
             return Play.Player().transform.position;
         }
 
-        /// <summary>A skeleton that stands still where it is put.</summary>
-        static int Target(Vector2 at) => Play.SpawnMonster("MonsterSkeleton", 0, at, "0", false).gameObject.GetInstanceID();
-
         [Fact]
         public void DodgeFlashesAheadOnlyAfterItsCooldown()
         {
@@ -40,8 +37,8 @@ namespace Game.Tests
         public void CloseWeaponHitsInItsArcAndNotBehind()
         {
             Vector2 at = Armed(WeaponConfig.WEAPON_TYPE_CLAYMORE);
-            int front = Target(at + new Vector2(0, 1.5f));
-            int behind = Target(at + new Vector2(0, -1.5f));
+            int front = Play.Target(at + new Vector2(0, 1.5f));
+            int behind = Play.Target(at + new Vector2(0, -1.5f));
             var hits = Play.WatchDamage();
             Play.Attack(Vector2.up, 0.3f);
             Play.Wait(0.5f);
@@ -54,8 +51,8 @@ namespace Game.Tests
         public void BulletStopsAtTheNearestOfTwoTargets()
         {
             Vector2 at = Armed(WeaponConfig.WEAPON_TYPE_SEMIGUN);
-            int near = Target(at + new Vector2(2, 0));
-            int far = Target(at + new Vector2(4, 0));
+            int near = Play.Target(at + new Vector2(2, 0));
+            int far = Play.Target(at + new Vector2(4, 0));
             var hits = Play.WatchDamage();
             Play.Attack(Vector2.right, 0.1f);
             Play.Wait(1);
@@ -73,8 +70,8 @@ namespace Game.Tests
             Play.Do("drag TouchArea 100 0");
             Play.Wait(0.3f);
             Vector2 area = Play.Player().transform.Find("LeftWeapon/Area").position;
-            int inside = Target(area + new Vector2(0, 1));
-            int outside = Target(area + new Vector2(0, 5));
+            int inside = Play.Target(area + new Vector2(0, 1));
+            int outside = Play.Target(area + new Vector2(0, 5));
             var hits = Play.WatchDamage();
             float mana = Data.GetPlayerMana();
             Play.Do("up TouchArea");

@@ -14,26 +14,19 @@ namespace Game.Tests
             return Play.Player().transform.position;
         }
 
-        /// <summary>A skeleton that stands still where it is put.</summary>
-        static int Target(Vector2 at) => Play.SpawnMonster("MonsterSkeleton", 0, at, "0", false).gameObject.GetInstanceID();
-
         [Fact]
         public void ShotsFromTheSpawnPointReachTheSkeletons()
         {
             Play.ToTinyStage(WeaponConfig.WEAPON_TYPE_SEMIGUN);
             var skeletons = new System.Collections.Generic.List<int>();
             foreach (var skeleton in Object.FindObjectsOfType<MSkeletonController>()) skeletons.Add(skeleton.gameObject.GetInstanceID());
-            var hits = new System.Collections.Generic.List<string>();
-            GameSystem.Instance.broadcastService.RegisterReceiver(this, new SeldaDex.Services.Broadcast.BroadcastFilter("StageInfoTextShow"),
-                m => { if (m.BroadcastContent == "ShowDamageText" && skeletons.Contains(m.GetIntegerExtra("EnemyObjectID"))) hits.Add(m.GetStringExtra("StageInfoText")); });
+            var hits = Play.WatchDamage();
             // The player stands on its spawner; autolock aims at the nearest skeleton, put in range.
             Object.FindObjectOfType<MSkeletonController>().transform.position = Play.Player().transform.position + new Vector3(3, 0);
-            Play.Do("down AttackButton");
-            Play.Wait(1);
-            Play.Do("up AttackButton");
-            Play.Wait(0.5f);
-            GameSystem.Instance.broadcastService.UnregisterReceivers(this);
-            Assert.NotEmpty(hits);
+            Play.Press("AttackButton", 1);
+            Play.Wait(0.4f);
+            GameSystem.Instance.broadcastService.UnregisterReceivers(hits);
+            Assert.Contains(hits, h => skeletons.Contains(h.id));
         }
 
         [Fact]
@@ -41,8 +34,8 @@ namespace Game.Tests
         {
             Vector2 device = Stage() - new Vector2(0.5f, 0);
             Play.PlaceObject("ExplosiveDevice", 10, device, ("DeployRadius", "0"), ("ExplodeCount", "1"));
-            int near = Target(device + new Vector2(0, 1.5f));
-            int far = Target(device + new Vector2(0, 5.5f));
+            int near = Play.Target(device + new Vector2(0, 1.5f));
+            int far = Play.Target(device + new Vector2(0, 5.5f));
             var hits = Play.WatchDamage();
             Play.Press("InteractButton", 0.1f);
             Play.Wait(2);
@@ -81,7 +74,7 @@ namespace Game.Tests
         {
             Vector2 at = Stage();
             Play.PlaceObject("ElementBomb", 8, at + new Vector2(1.5f, 0));
-            int near = Target(at + new Vector2(2.5f, 1));
+            int near = Play.Target(at + new Vector2(2.5f, 1));
             var hits = Play.WatchDamage();
             Play.Attack(Vector2.right, 0.2f);
             Play.Wait(4);
@@ -122,7 +115,7 @@ namespace Game.Tests
         {
             Vector2 device = Stage() - new Vector2(0.5f, 0);
             Play.PlaceObject("MagicDevice", 9, device, ("DeployRadius", "0"));
-            int monster = Target(device + new Vector2(0, 1));
+            int monster = Play.Target(device + new Vector2(0, 1));
             var hits = Play.WatchDamage();
             Play.Press("InteractButton", 0.1f);
             Play.Wait(3);
@@ -135,7 +128,7 @@ namespace Game.Tests
         {
             Vector2 trap = Stage() + new Vector2(2, 0);
             Play.PlaceObject("ExplosiveTrap", 3, trap);
-            int monster = Target(trap + new Vector2(0, 1.2f));
+            int monster = Play.Target(trap + new Vector2(0, 1.2f));
             var hits = Play.WatchDamage();
             Play.Walk(Vector2.right, 2 / Data.GetPlayerMoveSpeed());
             Play.Wait(3);
@@ -158,7 +151,7 @@ namespace Game.Tests
         {
             Vector2 sprayer = Stage() + new Vector2(2, 0);
             Play.PlaceObject("ElementSprayer", 7, sprayer);
-            int monster = Target(sprayer + new Vector2(0, 1));
+            int monster = Play.Target(sprayer + new Vector2(0, 1));
             var hits = Play.WatchDamage();
             Play.Walk(Vector2.right, 2 / Data.GetPlayerMoveSpeed());
             Play.Wait(3);
