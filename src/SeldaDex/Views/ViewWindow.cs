@@ -9,8 +9,8 @@ namespace SeldaDex.Views {
     /// A window: registered with WindowManager when it awakes, then hidden until requested. A show
     /// runs BeforeWindowShow, BeforeUpdate and UpdateViews, OnBeforeShow and OnAfterShow, and holds
     /// the request's parameters as callback data; DismissWindow hides it and sends what is left of
-    /// that data back to the requester as a "CallbackWindow" event. A window that goes with its
-    /// scene while shown runs its hide steps then, so what its show paired with them is undone.
+    /// that data back to the requester as a "CallbackWindow" event. A window destroyed with its
+    /// scene while shown still runs its hide steps, so what its show began (a pause) is undone.
     /// </summary>
     public class ViewWindow : BaseView {
         public string viewName;
