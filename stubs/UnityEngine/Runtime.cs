@@ -176,6 +176,15 @@ namespace UnityEngine
             return result;
         }
 
+        /// <summary>Every asset of the type in a folder of Resources.</summary>
+        public static Object[] LoadAll(string path, Type type)
+        {
+            string dir = Path.Combine(Root, path);
+            if (!Directory.Exists(dir)) return new Object[0];
+            return Directory.GetFiles(dir).Select(f => Path.Combine(path, Path.GetFileNameWithoutExtension(f)))
+                .Distinct().Select(p => Load(p, type)).Where(o => o != null).ToArray();
+        }
+
         public static void UnloadAsset(Object asset)
         {
             foreach (var k in cache.Where(p => ReferenceEquals(p.Value, asset)).Select(p => p.Key).ToList()) cache.Remove(k);
