@@ -52,7 +52,7 @@ public abstract class BaseContactComponent : BaseStageObjectController, IContact
 		// on text it cannot read.
 		contactCooldownTime = 5.0f;
 		if (objectData.featureData.ContainsKey("CooldownTime"))
-			contactCooldownTime = float.Parse(objectData.featureData["CooldownTime"].dataContent);
+			contactCooldownTime = float.Parse(objectData.featureData["CooldownTime"].dataContent, System.Globalization.CultureInfo.InvariantCulture);
 
 		// Created here rather than in Awake. CanContact reads it without a null check, so contacts
 		// need GenerateStageObject to have run first.

@@ -48,7 +48,7 @@ public abstract class BaseHittableComponent : BaseStageObjectController, IHittab
 		// The default hit cooldown is 3 s, overridden by CooldownTime in the map data.
 		hitCooldownTime = 3.0f;
 		if (objectData.featureData.ContainsKey("CooldownTime"))
-			hitCooldownTime = float.Parse(objectData.featureData["CooldownTime"].dataContent);
+			hitCooldownTime = float.Parse(objectData.featureData["CooldownTime"].dataContent, System.Globalization.CultureInfo.InvariantCulture);
 
 		// This class never advances or resets the timer itself.
 		cooldownTimer = new CommonTimer(hitCooldownTime, true);

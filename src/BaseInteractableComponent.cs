@@ -60,7 +60,7 @@ public abstract class BaseInteractableComponent : BaseStageObjectController, Int
 	{
 		interactCooldownTime = 3.0f;
 		if (objectData.featureData.ContainsKey("CooldownTime"))
-			interactCooldownTime = float.Parse(objectData.featureData["CooldownTime"].dataContent);
+			interactCooldownTime = float.Parse(objectData.featureData["CooldownTime"].dataContent, System.Globalization.CultureInfo.InvariantCulture);
 
 		cooldownTimer = new CommonTimer(interactCooldownTime, true);
 

@@ -58,7 +58,7 @@ public class DeviceExplosive : BaseInteractableComponent
 		//炸弹的部署范围，默认是3
 		deployRadius = 3.0f;
 		if (this.objectData.featureData.ContainsKey("DeployRadius"))
-			deployRadius = float.Parse(this.objectData.featureData["DeployRadius"].dataContent);
+			deployRadius = float.Parse(this.objectData.featureData["DeployRadius"].dataContent, System.Globalization.CultureInfo.InvariantCulture);
 
 		//爆炸次数，默认是3
 		explosionCount = 3;
@@ -68,7 +68,7 @@ public class DeviceExplosive : BaseInteractableComponent
 		//爆炸范围，默认是2
 		explosionRange = 2.0f;
 		if (this.objectData.featureData.ContainsKey("DamageRadius"))
-			explosionRange = float.Parse(this.objectData.featureData["DamageRadius"].dataContent);
+			explosionRange = float.Parse(this.objectData.featureData["DamageRadius"].dataContent, System.Globalization.CultureInfo.InvariantCulture);
 
 
 		explosionRes.resPath = $"BombExplosion_{this.explosionElement}";

@@ -44,7 +44,7 @@ public class DeviceMagic : BaseInteractableComponent
 		//魔法的触发伤害范围，默认是3
 		magicRange = 3.0f;
 		if (this.objectData.featureData.ContainsKey("DamageRadius"))
-			magicRange = float.Parse(this.objectData.featureData["DamageRadius"].dataContent);
+			magicRange = float.Parse(this.objectData.featureData["DamageRadius"].dataContent, System.Globalization.CultureInfo.InvariantCulture);
 
 		// Appends to the prefix set in Awake, so a second GenerateStageObject would append the
 		// element again.

@@ -58,12 +58,13 @@ public class DynamicDataService : SeldaDex.Services.EmptyService {
 
             if (!weaponSet.ContainsKey(i)) {
                 weaponSet[i] = CreateWeaponByType(i, player);
+                weaponTimer[i] = new CommonTimer(WeaponConfig.weaponAttackDelay[i], true);
             }
             else {
                 weaponSet[i].ChangeOwner(player);
             }
             weaponSet[i].SetupMask(hitMask);
-            weaponSet[i].ChangeMagicEnhance(playerData.playerProperty.magicEnhance);
+            weaponSet[i].ChangeMagicEnhance(playerData.upgradeRecord.magicUpgrade);
             weaponSet[i].ChangeUpgrade(playerData.upgradeRecord.damageUpgrade);
         }
     }
@@ -603,7 +604,8 @@ public class DynamicDataService : SeldaDex.Services.EmptyService {
 
     public bool GetWeaponTimerDone(int type) {
 
-        // Throws KeyNotFoundException when no timer exists for the type.
+        // Throws KeyNotFoundException when no timer exists for the type: before the first
+        // UpdatePlayerWeapon, or outside 0 to 11.
         return weaponTimer[type].Done;
     }
 

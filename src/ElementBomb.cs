@@ -64,7 +64,7 @@ public class ElementBomb : BaseHittableComponent
         bombRadius = 3.0f;
         if (objectData.featureData.ContainsKey("DamageRadius"))
         {
-            bombRadius = float.Parse(objectData.featureData["DamageRadius"].dataContent);
+            bombRadius = float.Parse(objectData.featureData["DamageRadius"].dataContent, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         explosionRes.resPath = string.Format("{0}{1}", "BombExplosion_", bombElement);

@@ -47,7 +47,7 @@ public class ElementSprayer : BaseContactComponent
         sprayerRadius = 3f;
         if(objectData.featureData.ContainsKey("DamageRadius"))
         {
-            sprayerRadius = float.Parse(objectData.featureData["DamageRadius"].dataContent);
+            sprayerRadius = float.Parse(objectData.featureData["DamageRadius"].dataContent, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         spriteUriPrefix = string.Format("{0}{1}", spriteUriPrefix, sprayerElement);

@@ -100,10 +100,9 @@ public class StageMapMarker
 
 	public StageMapMarker()
 	{
-		// Ticks is cast to int first, keeping only its low 32 bits; the shift left then right by
-		// one is arithmetic on that int, so bit 31 is reused as the sign and the result can still
-		// be negative. Two markers made within the same tick get the same identifier.
-		markerIdentifier = (int)DateTime.Now.Ticks << 1 >> 1;
+		// Only the low 31 bits of Ticks are kept, so the identifier is never negative. Two markers
+		// made within the same tick get the same identifier.
+		markerIdentifier = (int)(DateTime.Now.Ticks & int.MaxValue);
 		markerName = "NewObject";
 		markerClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_PLAYER_SPAWNER;
 		markerPosition = new JsonVector2(0f, 0f);
@@ -145,10 +144,10 @@ public class FeatureData
 			// Expects "x,y", for example "3.5,-2" gives (3.5, -2). Fewer than two parts throws
 			// IndexOutOfRangeException; extra parts are ignored.
 			string[] dataList = data.Split(',');
-			// float.Parse uses the current culture, so the decimal separator depends on the
-			// machine's locale.
-			float x = float.Parse(dataList[0]);
-			float y = float.Parse(dataList[1]);
+			// The decimal separator is always "." (the invariant culture), whatever the machine's
+			// locale, as the split on "," needs.
+			float x = float.Parse(dataList[0], System.Globalization.CultureInfo.InvariantCulture);
+			float y = float.Parse(dataList[1], System.Globalization.CultureInfo.InvariantCulture);
 			return new UnityEngine.Vector2(x, y);
 		}
 

@@ -145,10 +145,9 @@ public class PersistDataService : EmptyService {
         elementRelations[string.Format("{0}+{1}", 3, 2)] = -1;
         elementRelations[string.Format("{0}+{1}", 4, 5)] = -1;
         elementRelations[string.Format("{0}+{1}", 5, 4)] = -1;
-        // "5+1" was already set above. Assigning a dictionary key again overwrites it, so the
-        // value written later is the one that stays.
-        elementRelations[string.Format("{0}+{1}", 5, 1)] = -1;
-        elementRelations[string.Format("{0}+{1}", 1, 5)] = -1;
+        // 1 and 3, like 2 and 3, react in both tables below; "5+1" stays 相生.
+        elementRelations[string.Format("{0}+{1}", 3, 1)] = -1;
+        elementRelations[string.Format("{0}+{1}", 1, 3)] = -1;
 
         // 元素反应字典
         elementReactDict = new Dictionary<string, int>();

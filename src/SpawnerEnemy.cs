@@ -75,7 +75,7 @@ public class SpawnerEnemy : BaseStageObjectController
         spawnTime = 0;
         if (objectData.featureData.ContainsKey("SpawnTime"))
         {
-            spawnTime = float.Parse(objectData.featureData["SpawnTime"].dataContent);
+            spawnTime = float.Parse(objectData.featureData["SpawnTime"].dataContent, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         monsterElement = -1;
@@ -186,8 +186,8 @@ public class SpawnerEnemy : BaseStageObjectController
     {
         int currentLevel = GameSystem.Instance.dynamicData.GetCurrentStageLevel();
 
-        // Each batch adds at most "SpawnSpeed" monsters and never more than "SpawnCount" alive in
-        // total.
+        // Each batch adds at most "SpawnSpeed" monsters and never more than "SpawnCount" in total
+        // (alive at once, in persistent mode).
         for(int i = 0; i < speed; i++)
         {
             if(currentEnemyCount < spawnCount)
@@ -229,8 +229,12 @@ public class SpawnerEnemy : BaseStageObjectController
 
     private void OnEnemyDead(GameObject src)
     {
-        // Freeing a slot here lets persistent mode spawn a replacement.
-        currentEnemyCount--;
+        // Freeing a slot here lets persistent mode spawn a replacement. One-shot mode keeps
+        // counting the dead, so its total never passes "SpawnCount".
+        if (isPersist)
+        {
+            currentEnemyCount--;
+        }
     }
 
     private void ReceiveBroadcast(BroadcastInformation msg)

@@ -120,12 +120,13 @@ public class StageController : BaseObject
         for(int i=0;i<this.mapLayers.Count;i++){
             this.mapLayers[i].ClearAllTiles();
         }
-        // Only objects created from map data are destroyed here. The name lookup is not cleared,
-        // so a later map with the same object names overwrites those entries.
+        // Only objects created from map data are destroyed here, and the name lookup is emptied
+        // with them.
         foreach(int uid in this.mapObjectCollection.Keys){
             Object.Destroy(this.mapObjectCollection[uid]);
         }
         this.mapObjectCollection.Clear();
+        this.mapObjectNameSearch.Clear();
     }
 
     /// <summary>
@@ -148,7 +149,10 @@ public class StageController : BaseObject
 
                 // Only structure layers keep a TilemapCollider2D and use the StageStructure
                 // physics layer, which the grid graph treats as an obstacle. Background, object
-                // and dynamic layers have their collider removed.
+                // and dynamic layers have their collider removed. A reused layer first goes back
+                // to the default physics layer and tint.
+                this.mapLayers[i].gameObject.SetLayer("Default");
+                this.mapLayers[i].color = Color.white;
                 if(mapLayer.layerType == StageMapLayer.MapLayerType.MapBGLayer){
                     this.mapLayers[i].GetComponent<TilemapRenderer>().sortingLayerName = "Background";
                     if(this.mapLayers[i].GetComponent<TilemapCollider2D>() != null)
@@ -464,6 +468,10 @@ public class StageController : BaseObject
             yield return null;
         }
 
+        // A second sequence that waited on the same jingle stops the first one's music.
+        if(this.bgmPlayer != null){
+            this.bgmPlayer.Stop();
+        }
         this.bgmPlayer = AudioManager.Instance.Play("GameBGM",bgm,Vector3.zero);
     }
 

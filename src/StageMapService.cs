@@ -719,11 +719,11 @@ public class StageMapService : EmptyService{
     }
 
     /// <summary>
-    /// Replaces mapData only and does not rebuild mapObjectCoords. Object lookups then reflect the
-    /// previous map until LoadMap or generation runs.
+    /// Replaces mapData and rebuilds mapObjectCoords from it, as LoadMap does.
     /// </summary>
     public void LoadMapFromJson(string json){
         mapData = Newtonsoft.Json.JsonConvert.DeserializeObject<StageMapData>(json);
+        CompileMapObjects();
     }
 
     public void LoadMap(StageMapData data){

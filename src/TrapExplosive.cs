@@ -46,7 +46,7 @@ public class TrapExplosive : BaseContactComponent
         trapRadius = 3f;
         if (objectData.featureData.ContainsKey("DamageRadius"))
         {
-            trapRadius = float.Parse(objectData.featureData["DamageRadius"].dataContent);
+            trapRadius = float.Parse(objectData.featureData["DamageRadius"].dataContent, System.Globalization.CultureInfo.InvariantCulture);
         }
         explosionRes.resPath = "BombExplosion_" + trapElement;
 

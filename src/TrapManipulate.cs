@@ -49,7 +49,7 @@ public class TrapManipulate : BaseFieldComponent
         trapTime = 5f;
         if (objectData.featureData.ContainsKey("EffectDuration"))
         {
-            trapTime = float.Parse(objectData.featureData["EffectDuration"].dataContent);
+            trapTime = float.Parse(objectData.featureData["EffectDuration"].dataContent, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         SwitchState(isActive);

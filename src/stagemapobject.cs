@@ -14,8 +14,9 @@ public class StageMapObject {
 	
 	
 	public StageMapObject ()	{
-		// The identifier comes from the low bits of the current clock ticks, truncated to int.
-		objectIdentifier	= (int)System.DateTime.Now.Ticks << 1 >> 1 ;
+		// The identifier comes from the low 31 bits of the current clock ticks, so it is never
+		// negative.
+		objectIdentifier	= (int)( System.DateTime.Now.Ticks & int.MaxValue ) ;
 		objectName		= "NewObject";
 		objectClass		= 0;
 		objectLayer		= 0;

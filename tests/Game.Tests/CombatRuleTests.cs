@@ -31,8 +31,9 @@ namespace Game.Tests
             persist.InitService();
             Assert.Equal(1, persist.GetElementRelation(2, 1));
             Assert.Equal(-1, persist.GetElementRelation(4, 1));
-            // "5+1" is written twice; the later value stands.
-            Assert.Equal(-1, persist.GetElementRelation(1, 5));
+            // 5 on 1 is 相生, as in the reaction table; 1 and 3 are 相克.
+            Assert.Equal(1, persist.GetElementRelation(1, 5));
+            Assert.Equal(-1, persist.GetElementRelation(3, 1));
             Assert.Equal(0, persist.GetElementRelation(3, 3));
             Assert.True(persist.CheckElementReaction(2, 1));
             Assert.False(persist.CheckElementReaction(1, 2));

@@ -62,8 +62,8 @@ namespace Game.Tests
         }
 
         /// <summary>From a fresh menu into "Tiny 1", the normal game's first stage, as the theater
-        /// sends the player there: the left weapon chosen, autolock input, its two skeletons out.</summary>
-        public static void ToTinyStage(int leftWeapon)
+        /// sends the player there: the left weapon chosen, autolock input, its skeletons out (two unless told).</summary>
+        public static void ToTinyStage(int leftWeapon, int skeletons = 2)
         {
             ToMenu();
             GameSystem.Instance.ChangeInputType(3);
@@ -74,7 +74,7 @@ namespace Game.Tests
             GameSystem.Instance.PutSceneLoadExtra("LoadStageMapIntroID", "T1");
             SeldaDex.SceneManagement.SceneLoader.Instance.SwitchScene("LoadingScene", null, true);
             RunUntil(() => EngineHost.ActiveSceneName == "StageScene", 10);
-            RunUntil(() => UnityEngine.Object.FindObjectsOfType<MSkeletonController>().Length == 2, 5);
+            RunUntil(() => UnityEngine.Object.FindObjectsOfType<MSkeletonController>().Length == skeletons, 5);
         }
 
         /// <summary>The guide stage left through its exit: the stage-clear window is up.</summary>

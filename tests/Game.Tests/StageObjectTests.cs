@@ -30,6 +30,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void MapDataDecimalsReadTheSameOnAnyLocale()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                // A patrol point of the map data: "x,y" with "." decimals.
+                Assert.Equal(new Vector2(3.5f, -2f), FeatureData.Tuple2ToVector2("3.5,-2"));
+            }
+            finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+        }
+
+        [Fact]
         public void ExplosiveDeviceBlastsWhatIsInRangeOnly()
         {
             Vector2 device = Stage() - new Vector2(0.5f, 0);

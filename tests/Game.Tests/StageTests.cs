@@ -107,6 +107,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void OneShotSpawnerDoesNotReplaceItsDead()
+        {
+            // "Tiny 1" spawns two skeletons a second apart; the first dies before the second is out.
+            Play.ToTinyStage(WeaponConfig.WEAPON_TYPE_SWORD, 1);
+            Object.FindObjectOfType<MSkeletonController>().TakeDamage(0, 0, 10000, GlobalConfigs.ENUM_DAMAGE_SOURCE_PLAYER);
+            Play.Wait(4);
+            Assert.Single(Object.FindObjectsOfType<MSkeletonController>());
+        }
+
+        [Fact]
         public void RandomStageIsGeneratedAndPlayable()
         {
             Play.ToMenu();

@@ -74,6 +74,8 @@ namespace Game.Tests
             // Seven stages on, the next one of the list is the eighth: a boss's.
             for (int i = 0; i < 7; i++) persist.MoveToNextStage();
             GameObject oldRoot = GameObject.Find("StageRoot");
+            // A magic enhance bought here goes with the weapons of the next stage's player.
+            Data.UpgradeMagicEnhance();
             Play.Wait(3.2f);
             // The first click asks for the interstitial; after its (error) answer the next one goes on.
             Play.Do("click StageClearWindow/WindowContent/ButtonArea/NextButton");
@@ -85,6 +87,8 @@ namespace Game.Tests
             Assert.Equal("Boss", GameSystem.Instance.mapService.mapData.stageType);
             Assert.Equal("B1", persist.GetCurrentStage());
             Assert.True(Play.RunUntil(() => GameObject.Find("GameNoticePanel").transform.Find("NoticeText/Text").GetComponent<UnityEngine.UI.Text>().text == "强敌来袭，请小心应对", 3));
+            var enhance = typeof(BaseWeapon).GetField("magicEnhance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            Assert.Equal(1, enhance.GetValue(Data.GetPlayerLeftWeapon()));
             // The new stage runs: the clear window's pause ended with it, so the menu button pauses.
             Play.Do("down MenuButton");
             Play.Do("up MenuButton");
