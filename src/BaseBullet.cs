@@ -556,6 +556,8 @@ public abstract class BaseBullet : MonoBehaviour
         
         //清空
         extraIgnoreTags.Clear();
+        // A pooled bullet is unfired again, so a lifetime set before its next firing takes effect.
+        isFired = false;
 
         //刪除本體
         Destroy(bulletBody.gameObject);

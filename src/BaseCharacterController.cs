@@ -612,6 +612,7 @@ public abstract class BaseCharacterController : HierarchyStateMachine, IBody, IC
         if (WeaponConfig.CheckCloseWeapon(weaponType)) {
             string hitSoundName = string.Empty;
             if (element != ElementConfig.ELEMENT_NONE && CheckMagicShield()) {
+                closeHitRes.resPath = string.Empty;
                 hitSoundName = "MagicShieldHit";
             } else if (CheckPhysicShield()) {
                 closeHitRes.resPath = "CloseSlashHitSpark";
@@ -622,8 +623,7 @@ public abstract class BaseCharacterController : HierarchyStateMachine, IBody, IC
                 GameSystem.BroadcastAttackPause();
             }
 
-            // Only physic-shield and body hits set a path. After a magic-shield hit the old path
-            // from the previous hit is still there, so that effect is spawned again.
+            // Only physic-shield and body hits spawn an effect; a magic-shield hit clears the path.
             if (closeHitRes.resPath.HasData()) {
                 GameObject node = GameSystem.CreateObject(closeHitRes);
                 node.transform.position = transform.position;

@@ -726,9 +726,9 @@ public abstract class BaseMonsterController : BaseCharacterController, IOperate,
     }
     protected virtual void DropResource(int type, int count)
     {
-        // Exactly one drop is spawned per call whatever count is passed. OnDeath calls this only
-        // when the count is above zero.
-        GameSystem.DropResource(type, 1, characterRigid.position);
+        // One drop is spawned per call and carries the whole count. OnDeath calls this only when
+        // the count is above zero.
+        GameSystem.DropResource(type, count, characterRigid.position);
     }
 
     protected override void Release()

@@ -602,9 +602,8 @@ public abstract class BaseMonsterRobot : BaseRobotController, IWarnActivate
 					
 					if(dir.magnitude <= distance)
 					{
-						// Cast length is the detect distance, not the distance to the player, so a
-						// wall just behind the player also blocks sight.
-						RaycastHit2D hit = Physics2D.Raycast(this.transform.position, dir.normalized, distance, this.blockMask);
+						// The cast stops at the player, so only a wall in between blocks sight.
+						RaycastHit2D hit = Physics2D.Raycast(this.transform.position, dir.normalized, dir.magnitude, this.blockMask);
 						
 						// return true if no collides
 						return !hit;					

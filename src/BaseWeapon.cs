@@ -26,6 +26,7 @@ public abstract class BaseWeapon : IWeapon
     public virtual void SetupWeapon(int element, int upgrade, int enchance)
     {
         weaponElement = element;
+        weaponUpgrade = upgrade;
         magicEnhance = enchance;
     }
 

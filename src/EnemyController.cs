@@ -216,14 +216,14 @@ public class EnemyController : BaseMonsterController
             GameObject aiInstance = Instantiate(GameSystem.Instance.assetService.LoadAssetByURI<GameObject>(areaIndicatorRes), transform);
 
             aiInstance.transform.rotation = Quaternion.identity;
-            // World position is set only when the indicator is first created; later casts reuse it
-            // wherever it already is.
             aiInstance.transform.position = point;
 
             areaIndicator = aiInstance.GetComponent<AreaIndicator>();
 
         }
         areaIndicator.transform.right = transform.right;
+        // Every cast, and a swing's indicator reused for one, is moved to this cast's point.
+        areaIndicator.transform.position = point;
 
         areaIndicator.SetupAreaCallback(MagicReleaseCallback);
         areaIndicator.SetupType(AreaType.Aura);

@@ -390,9 +390,8 @@ public class EnemyRobotController : BaseRobotController
                 Vector2 dir = characterManager.PlayerCharacter.transform.position - transform.position;
                 if (dir.magnitude <= distance)
                 {
-                    // Raycast length is the full detection distance, so a wall beyond the player
-                    // can also block detection.
-                    return !Physics2D.Raycast(transform.position, dir.normalized, distance, blockMask);
+                    // The raycast stops at the player, so only a wall in between blocks detection.
+                    return !Physics2D.Raycast(transform.position, dir.normalized, dir.magnitude, blockMask);
                 }
             }
         }

@@ -311,6 +311,8 @@ public class MAbyssController : BaseMonsterController
             }
         }
 
+        // A tracked target destroyed since the last check is dropped, as its transform is gone.
+        lastPressureTargetList.RemoveAll(t => t == null);
         for(int i = 0; i < lastPressureTargetList.Count; ++i)
         {
             GameObject target = lastPressureTargetList[i];

@@ -236,12 +236,12 @@ public class MSkeletonController : BaseMonsterController
             GameObject areaIndiInst = Instantiate(
                 GameSystem.Instance.assetService.LoadAssetByURI<GameObject>(areaIndicatorRes), transform);
             areaIndiInst.transform.rotation = Quaternion.identity;
-            // Position is only set at creation; later spells reuse the indicator where it already
-            // is.
             areaIndiInst.transform.position = point;
             areaIndicator = areaIndiInst.GetComponent<AreaIndicator>();
         }
         areaIndicator.transform.right = transform.right;
+        // Each spell moves the reused indicator to its own point.
+        areaIndicator.transform.position = point;
         areaIndicator.SetupAreaCallback(MagicReleaseCallback);
         areaIndicator.SetupType(0);
         areaIndicator.StartIndicator(

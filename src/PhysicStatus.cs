@@ -235,7 +235,8 @@ public class PhysicStatus : MonoBehaviour {
                 isMasked = false;
             }
         }
-        else if (!isMasked) {
+        else {
+            // The blink is set even while masked, so it does not outlive its status.
             if (status == PhysicsStateConfigs.P_STAT_DEFENDLESS) {
                 if (statusList.Contains(PhysicsStateConfigs.P_STAT_WEAKNESS)) {
                     currentWinkerColor = Color.magenta;

@@ -30,6 +30,8 @@ public class ShotIndicator : MonoBehaviour
     }
     public void StartIndicator(Vector2 point, Vector2 dir, float delay, int count = 1, float spread = 2f)
     {
+        // A running indicator is replaced: its lines go back to the pool and its shot is dropped.
+        StopIndicator();
         startPoint = point;
         lineDir = dir;
         lineCount = count;

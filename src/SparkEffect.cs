@@ -15,7 +15,7 @@ public class SparkEffect : MonoBehaviour
 
     private bool deleteAfterAnimation;
 
-    private bool isIdle;
+    private bool isIdle = true;
 
     public event Action effectStartCallback;
 

@@ -19,8 +19,7 @@ namespace Game.Tests
         [InlineData("MonsterSkeleton", 0, 0, 4)]
         [InlineData("MonsterGoblin", 6, 0, 4)]
         [InlineData("MonsterGhoul", 16, 0, 4)]
-        // The cerberus looks 12 units along its line to the player: from the east wall, that line
-        // ends short of the west one.
+        // The cerberus looks 12 units: from the east wall it still sees the player.
         [InlineData("MonsterCerberus", 23, 11, 0)]
         [InlineData("MonsterLich", 30, 0, 4)]
         [InlineData("MonsterBarlog", 34, 0, 4)]
@@ -31,6 +30,17 @@ namespace Game.Tests
             float health = GameSystem.Instance.dynamicData.GetPlayerHealth();
             Play.SpawnMonster(actor, template, at + new Vector2(x, y));
             Assert.True(Play.RunUntil(() => GameSystem.Instance.dynamicData.GetPlayerHealth() < health, 20));
+        }
+
+        [Fact]
+        public void AMonsterWeaponIsUpgradedToItsLevel()
+        {
+            Vector2 at = Stage();
+            float health = GameSystem.Instance.dynamicData.GetPlayerHealth();
+            // The skeleton's sword of element 1: 10 damage, 20% more a level, magic resist 1.
+            Play.SpawnMonster("MonsterSkeleton", 0, at + new Vector2(0, 1), "0", true, 2);
+            Assert.True(Play.RunUntil(() => GameSystem.Instance.dynamicData.GetPlayerHealth() < health, 10));
+            Assert.Equal(10f * 1.4f / 1.1f, health - GameSystem.Instance.dynamicData.GetPlayerHealth(), 2);
         }
 
         [Fact]
@@ -52,6 +62,8 @@ namespace Game.Tests
 
         [Theory]
         [InlineData(0, 3.5f, true)]
+        // In sight with the west wall a little behind the player.
+        [InlineData(2, 0, true)]
         // Behind the map's west wall.
         [InlineData(-3.5f, 0, false)]
         [InlineData(0, 5, false)]
@@ -67,11 +79,14 @@ namespace Game.Tests
         public void MonsterDiesThroughItsDieStateAndDrops()
         {
             Vector2 at = Stage();
-            BaseMonsterController monster = Play.SpawnMonster("MonsterGoblin", 6, at + new Vector2(6, 4), "0");
+            int essence = GameSystem.Instance.dynamicData.GetPlayerMagicEssenceCount();
+            // At level 2 a monster carries two essences; it dies where the player stands.
+            BaseMonsterController monster = Play.SpawnMonster("MonsterGoblin", 6, at, "0", false, 2);
             Play.Wait(0.2f);
             monster.TakeDamage(0, 0, 10000, GlobalConfigs.ENUM_DAMAGE_SOURCE_PLAYER);
             Assert.True(Play.RunUntil(() => !monster, 3));
-            Assert.NotEmpty(Object.FindObjectsOfType<ResPickup>());
+            Play.Wait(2);
+            Assert.Equal(essence + 2, GameSystem.Instance.dynamicData.GetPlayerMagicEssenceCount());
         }
 
         [Fact]

@@ -158,8 +158,8 @@ namespace Game.Tests
         }
 
         /// <summary>A monster of a template, made as the enemy spawner makes it (strategy 0 idle, 1
-        /// wander; an inactive one stands still).</summary>
-        public static BaseMonsterController SpawnMonster(string actor, int template, Vector2 at, string strategy = "1", bool active = true)
+        /// wander; an inactive one stands still), at a stage level.</summary>
+        public static BaseMonsterController SpawnMonster(string actor, int template, Vector2 at, string strategy = "1", bool active = true, int level = 0)
         {
             var features = new System.Collections.Generic.Dictionary<string, FeatureData>();
             features["MonsterStrategy"] = new FeatureData("MonsterStrategy") { dataContent = strategy };
@@ -168,7 +168,7 @@ namespace Game.Tests
             GameObject monster = UnityEngine.Object.Instantiate(GameSystem.Instance.assetService.LoadAssetByURI<GameObject>(new SeldaDex.Services.ResourceURI(actor)), manager.transform);
             monster.transform.position = at;
             var controller = monster.GetComponent<BaseMonsterController>();
-            controller.SetupMonsterBaseData(GameSystem.Instance.persistData.monsterTemplates[template], 0);
+            controller.SetupMonsterBaseData(GameSystem.Instance.persistData.monsterTemplates[template], level);
             monster.GetComponent<BaseMonsterRobot>().SetupRobotFeature(features);
             return controller;
         }

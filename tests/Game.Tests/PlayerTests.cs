@@ -107,6 +107,12 @@ namespace Game.Tests
             Play.Player().ImposeStatus(PhysicsStateConfigs.P_STAT_DEFENDLESS);
             Play.Wait(2);
             Assert.True(Data.GetPlayerHealth() < health);
+            // Its red blink (5 s) runs out under a freeze (3 s); with both over, the avatar is plain.
+            Play.Wait(1);
+            Play.Player().ImposeStatus(PhysicsStateConfigs.P_STAT_FREEZE);
+            Play.Wait(3.5f);
+            var avatar = Play.Player().transform.Find("Avatar").GetComponent<SpriteRenderer>();
+            Assert.False(Play.RunUntil(() => avatar.color != Color.white, 1));
         }
 
         [Fact]
