@@ -36,11 +36,14 @@ public class ArrowSelectItem : BaseItem
     public override void UpdateViews()
     {
         itemText.text = contentText;
-        // The arrow is only switched on here, never off, so clearing the selection needs a hover
-        // exit to hide it.
+        // A recycled row that is no longer selected hides the arrow it showed.
         if (selectFlag)
         {
             itemArrow.gameObject.SetActive(true);
+        }
+        else
+        {
+            itemArrow.gameObject.SetActive(false);
         }
     }
 

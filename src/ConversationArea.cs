@@ -188,8 +188,9 @@ public class ConversationArea : BaseView {
     }
 
     private void OnDecisionItemClick(int index) {
-        // Ignores clicks outside the current choice list.
-        if (index < 0 || index >= decisionDataList.Count) return;
+        // Ignores clicks outside the current choice list, and any click once the hide has given
+        // focus back to the dialogue.
+        if (index < 0 || index >= decisionDataList.Count || isFocused) return;
         StartCoroutine(UpdateDecisionWindowHide(index));
     }
 
@@ -411,9 +412,9 @@ public class ConversationArea : BaseView {
             int nodeIndex = msg.GetIntegerExtra("NodeIdentifier");
             nodeData = persistData.introStory.scenarioLines[storyIdentifier].plotNodes[nodeIndex];
             showText = true;
-            // A new start arriving while the view is visible or animating only changes the node;
-            // the text shows once the animation ends.
-            if (isVisible == false && IsAnimating == false) {
+            // A new start arriving while the view is visible or opening only changes the node;
+            // the text shows once the animation ends. One arriving while it hides shows it again.
+            if (isVisible == false) {
                 ShowView(false);
             }
         }

@@ -93,8 +93,9 @@ public class GameNoticePanel : BaseView
     {
         contentStr = op.contentStr;
         noticeText.text = contentStr;
-        // A show while already visible just replaces the text and restarts the countdown.
-        if(!isVisible && !IsAnimating)
+        // A show while already visible just replaces the text and restarts the countdown; one
+        // during a hide shows the banner again.
+        if(!isVisible)
         {
             ShowView(false);
         }
@@ -105,7 +106,8 @@ public class GameNoticePanel : BaseView
 
     private void OnHideNotice()
     {
-        if(isVisible && !IsAnimating)
+        // A hide during the show animation hides the banner too.
+        if(isVisible)
         {
             HideView(false);
         }

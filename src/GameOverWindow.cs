@@ -69,7 +69,7 @@ public class GameOverWindow : ViewWindow
         if (!isAdvertiseShow)
         {
             AnalysisManager.Instance.ShowRewardVideoAdvertise();
-            isAdvertiseShow = false;
+            isAdvertiseShow = true;
         }
     }
 

@@ -106,6 +106,12 @@ public class GamePauseWindow : ViewWindow
             Time.timeScale = 1.0f;
             GameSystem.ExitGame();
         }
+        // A declined video offer sends no RewardVideo broadcast, so the advertise button is freed
+        // here.
+        if (!e.GetExtra<bool>("ConfirmResult") && e.GetExtra<string>("ConfirmContent") == "ConfirmRewardVideo")
+        {
+            this.isAdvertise = false;
+        }
     }
 
     //交互逻辑
@@ -117,7 +123,8 @@ public class GamePauseWindow : ViewWindow
 
     private void OnAdvertiseButtonClick()
     {
-        // isAdvertise blocks a second confirm request until a RewardVideo broadcast clears it.
+        // isAdvertise blocks a second confirm request until a RewardVideo broadcast or a declined
+        // confirm clears it.
         if (!this.isAdvertise)
         {
             this.isAdvertise = true;

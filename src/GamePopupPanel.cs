@@ -74,13 +74,13 @@ public class GamePopupPanel : BaseView
     {
         if (this.showPopup)
         {
+            // An earlier popup for the same object goes back to the queue first.
+            this.HidePopup(src);
             PopupItemData data = this.PickPopup();
             data.targetID = src.GetInstanceID();
             data.targetTransform = src.transform;
             data.icon = icon;
             data.text = text;
-            // Showing again for the same object replaces its entry, and the earlier popup item is
-            // no longer tracked or returned to the queue.
             this.popupCollection[data.targetID] = data;
             data.Notify();
         }

@@ -33,9 +33,8 @@ public class EventCallbackProcessor
 
     public void ProcessEvent(EventMessage e)
     {
-        // The raw content is used here, so an event only reaches a blank-content listener if its
-        // content is literally "Empty".
-        string key = $"{e.Type}({e.Content})";
+        // Blank content is looked up under "Empty", as RegisterListener stores it.
+        string key = $"{e.Type}({(TextUtils.HasData(e.Content) ? e.Content : EMPTY_CONTENT)})";
         if (eventListener.ContainsKey(key))
         {
             eventListener[key].Invoke(e);

@@ -64,6 +64,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void NoticeTriggerShowsItsNoticeOnlyWhileThePlayerIsOnIt()
+        {
+            Play.ToGuideStage();
+            var panel = GameObject.Find("GameNoticePanel").GetComponent<CanvasGroup>();
+            Vector2 start = Play.Player().transform.position;
+            // On the sign and off again before the notice has faded in.
+            Play.Player().transform.position = GameObject.Find("NoticeTrigger(Clone)").transform.position;
+            Play.Wait(0.1f);
+            Assert.Equal("移动到出口", panel.transform.Find("NoticeText/Text").GetComponent<UnityEngine.UI.Text>().text);
+            Play.Player().transform.position = start;
+            Play.Wait(1);
+            Assert.Equal(0, panel.alpha);
+        }
+
+        [Fact]
         public void EscapeStageExitIsOpenFromTheStart()
         {
             Play.ToGuideStage();

@@ -64,6 +64,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASecondClickWhileTheChoicesCloseIsIgnored()
+        {
+            Play.ToTheater();
+            Assert.True(ClickThrough(0, () => GameObject.Find("DialogueDecisionItem(Clone)") != null && GameObject.Find("DecisionWindow").transform.localScale.x > 0.99f));
+            Play.Do("click DialogueDecisionItem(Clone)#0");
+            Play.Do("click DialogueDecisionItem(Clone)#1");
+            Play.Wait(4);
+            Assert.Equal(Node(Node(11).nodeConnection[0]).nodeDialogue, Play.TextOf("ContentText"));
+        }
+
+        [Fact]
         public void RefusingEndsInTheExitScriptBackToTheMenu()
         {
             Play.ToTheater();

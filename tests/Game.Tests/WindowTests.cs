@@ -121,6 +121,14 @@ namespace Game.Tests
 
             Play.Do("down MenuButton");
             Play.Do("up MenuButton");
+            // A declined video offer can be asked for again.
+            Play.Do("click GamePauseWindow/WindowContent/ButtonArea/AdvertiseButton");
+            Play.Do("click ConfirmWindow/WindowContent/ButtonArea/CancelButton");
+            Play.Wait(0.5f);
+            Play.Do("click GamePauseWindow/WindowContent/ButtonArea/AdvertiseButton");
+            Assert.NotNull(GameObject.Find("ConfirmWindow"));
+            Play.Do("click ConfirmWindow/WindowContent/ButtonArea/CancelButton");
+            Play.Wait(0.5f);
             Play.Do("click GamePauseWindow/WindowContent/ButtonArea/ExitButton");
             Play.Do("click ConfirmWindow/WindowContent/ButtonArea/ConfirmButton");
             GameSystem.Instance.broadcastService.UnregisterReceivers(system);
@@ -138,8 +146,13 @@ namespace Game.Tests
             // The window waits for the player: the video's load error restarts nothing by itself.
             Play.Wait(1);
             Assert.NotNull(GameObject.Find("GameOverWindow"));
+            var video = Play.Listen("RewardVideo");
+            // A quick second press shows no second video.
+            Play.Do("click RestartButton");
             Play.Do("click RestartButton");
             Assert.True(Play.RunUntil(() => !oldRoot && EngineHost.ActiveSceneName == "StageScene", 10));
+            GameSystem.Instance.broadcastService.UnregisterReceivers(video);
+            Assert.Single(video);
             Play.Wait(2);
             Assert.Same(map, GameSystem.Instance.mapService.mapData);
             Assert.NotNull(Play.Player());
@@ -149,14 +162,18 @@ namespace Game.Tests
         public void SetupWindowChangesTheLeftWeaponThroughTheSelectWindow()
         {
             Play.ToGuideStage();
-            Data.ChangeLeftWeapon(0);
+            Data.ChangeLeftWeapon(1);
             WindowUtils.RequestStagePlayerSetupWindow("StageController@StageScene");
             Play.Do("click PlayerLeftWeaponBox/WeaponBox/Button");
             Play.Wait(0.5f);
             Assert.NotNull(GameObject.Find("WeaponSelectWindow"));
             Play.Do("click ArrowSelectItem(Clone)#1");
             Play.Wait(0.5f);
-            Assert.NotEqual(0, Data.GetPlayerLeftWeaponType());
+            Assert.Equal(2, Data.GetPlayerLeftWeaponType());
+            // Opened again, only the new choice's row shows the arrow.
+            Play.Do("click PlayerLeftWeaponBox/WeaponBox/Button");
+            Play.Wait(0.5f);
+            Assert.Single(Object.FindObjectsOfType<ArrowSelectItem>(), i => i.transform.Find("Arrow").gameObject.activeSelf);
         }
 
         [Fact]
