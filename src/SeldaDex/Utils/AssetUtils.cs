@@ -35,7 +35,7 @@ namespace SeldaDex.Utils {
                 // The path must contain "Resources", or Substring throws. Example:
                 // Assets/Resources/Data becomes Assets/Resources/Data/, then Resources/Data/, then
                 // /Data/, and finally Data/.
-                string deepPathFromResources = resourcesPath.Replace( resourcesPath.Substring(0, resourcesPath.LastIndexOf("Resources", StringComparison.Ordinal)), "")
+                string deepPathFromResources = resourcesPath.Substring(resourcesPath.LastIndexOf("Resources", StringComparison.Ordinal))
                                                     .Replace("Resources", "").Remove(0, 1);
 
                 asset = (T)Resources.Load(Path.Combine(deepPathFromResources, fileName), typeof(T));
@@ -60,12 +60,12 @@ namespace SeldaDex.Utils {
 	   }
 
 	   /// <summary>
-	   /// Adds a trailing backslash, then turns every backslash into a forward slash.
-	   /// Assets\Resources\Data becomes Assets/Resources/Data/. An empty path throws on indexing,
-	   /// which is why callers reject it first.
+	   /// Adds a trailing backslash unless the path already ends in a separator, then turns every
+	   /// backslash into a forward slash. Assets\Resources\Data becomes Assets/Resources/Data/. An
+	   /// empty path throws on indexing, which is why callers reject it first.
 	   /// </summary>
 	   public static string CleanPath(string path) {
-		  if (!path[(path.Length - 1)].Equals("\\")) {
+		  if (path[(path.Length - 1)] != '\\' && path[(path.Length - 1)] != '/') {
 			 path += "\\";
 		  }
 		  // Collapses doubled backslashes before the conversion so they do not become "//".

@@ -241,6 +241,9 @@ namespace SeldaDex.Widgets
                         }
                     }
 
+                    // The rebuilt columns start at startItemIndex, so the slider goes to that column.
+                    PutSliderIntoPosition(placeholderList[startItemIndex].itemOffset);
+
                     return;
                 }
             }

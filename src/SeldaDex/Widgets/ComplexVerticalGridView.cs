@@ -269,6 +269,8 @@ namespace SeldaDex.Widgets
                             }
                         }
                     }
+                    // The rebuilt rows start at rowBegin, so the slider goes to that row.
+                    PutSliderIntoPosition(placeholderList[rowBegin].itemOffset);
                 }
             }
             else

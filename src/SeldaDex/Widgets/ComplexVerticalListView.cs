@@ -90,8 +90,9 @@ namespace SeldaDex.Widgets
                     }
 
                     // The next item's offset lying above the scroll position means the head item
-                    // is fully out of view.
-                    if (activeDeque.PeekHead().itemIndex >= 0 && placeholderList[activeDeque.PeekHead().itemIndex + 1].itemOffset < currSliderPosition)
+                    // is fully out of view. The last item has no next one, so it stays.
+                    if (activeDeque.PeekHead().itemIndex >= 0 && activeDeque.PeekHead().itemIndex + 1 < placeholderList.Count &&
+                        placeholderList[activeDeque.PeekHead().itemIndex + 1].itemOffset < currSliderPosition)
                     {
                         // recycle prev items
                         int targetIndex = FindIndexByPosition(currSliderPosition);
@@ -273,6 +274,7 @@ namespace SeldaDex.Widgets
                     // save item into placeholder list for performance
                     RecycleItemPlaceHolder itemPlaceHolder = new RecycleItemPlaceHolder();
                     itemPlaceHolder.itemSize = baseAdapter.GetObjectSize(i);
+                    itemPlaceHolder.itemType = baseAdapter.GetObjectType(i);
                     // Top edge of the item, e.g. top padding 20, sizes 100 and 80, spacing 10
                     // gives 20, 130.
                     itemPlaceHolder.itemOffset = listHeight;

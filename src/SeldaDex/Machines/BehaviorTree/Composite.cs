@@ -36,6 +36,7 @@ namespace SeldaDex.Machines.BehaviorTree
         public virtual Composite RemoveChild(Node child)
         {
             child.CleanUp();
+            Children.Remove(child);
             return this;
         }
 

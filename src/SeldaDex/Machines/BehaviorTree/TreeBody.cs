@@ -64,7 +64,7 @@ namespace SeldaDex.Machines.BehaviorTree {
 
         /// <summary>
         /// If the main node is idle between cycles, the queued restart timer from MainNodeStopped
-        /// is removed instead of calling Stop.
+        /// is removed instead of calling Stop, and the tree stops as MainNodeStopped would stop it.
         /// </summary>
         public void StopTree() {
             if (this.TreeActive && this.mainNode.IsActive) {
@@ -73,6 +73,10 @@ namespace SeldaDex.Machines.BehaviorTree {
             } else {
                 //if the tree waiting for next cycle, it will be false because it is suspended
                 this.clock.RemoveTimer(mainNode.Start);
+                if (this.TreeActive) {
+                    this.TreeActive = false;
+                    this.blackboard.Disable();
+                }
             }
         }
 
