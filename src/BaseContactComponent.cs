@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using SeldaDex.Basics;
 using SeldaDex.Utils;
@@ -52,7 +53,7 @@ public abstract class BaseContactComponent : BaseStageObjectController, IContact
 		// on text it cannot read.
 		contactCooldownTime = 5.0f;
 		if (objectData.featureData.ContainsKey("CooldownTime"))
-			contactCooldownTime = float.Parse(objectData.featureData["CooldownTime"].dataContent, System.Globalization.CultureInfo.InvariantCulture);
+			contactCooldownTime = float.Parse(objectData.featureData["CooldownTime"].dataContent, CultureInfo.InvariantCulture);
 
 		// Created here rather than in Awake. CanContact reads it without a null check, so contacts
 		// need GenerateStageObject to have run first.

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using SeldaDex.Basics;
 using SeldaDex.Utils;
@@ -50,11 +51,11 @@ public abstract class BaseFieldComponent : BaseStageObjectController, IField
 		// Defaults are radius 1 and cooldown 5 s, overridden by FieldRadius and CooldownTime.
 		fieldCheckRadius = 1.0f;
 		if (objectData.featureData.ContainsKey("FieldRadius"))
-			fieldCheckRadius = float.Parse(objectData.featureData["FieldRadius"].dataContent, System.Globalization.CultureInfo.InvariantCulture);
+			fieldCheckRadius = float.Parse(objectData.featureData["FieldRadius"].dataContent, CultureInfo.InvariantCulture);
 
 		fieldCooldownTime = 5.0f;
 		if (objectData.featureData.ContainsKey("CooldownTime"))
-			fieldCooldownTime = float.Parse(objectData.featureData["CooldownTime"].dataContent, System.Globalization.CultureInfo.InvariantCulture);
+			fieldCooldownTime = float.Parse(objectData.featureData["CooldownTime"].dataContent, CultureInfo.InvariantCulture);
 
 		cooldownTimer = new CommonTimer(fieldCooldownTime, true);
 

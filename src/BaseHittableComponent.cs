@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using SeldaDex.Basics;
 using SeldaDex.Utils;
@@ -48,7 +49,7 @@ public abstract class BaseHittableComponent : BaseStageObjectController, IHittab
 		// The default hit cooldown is 3 s, overridden by CooldownTime in the map data.
 		hitCooldownTime = 3.0f;
 		if (objectData.featureData.ContainsKey("CooldownTime"))
-			hitCooldownTime = float.Parse(objectData.featureData["CooldownTime"].dataContent, System.Globalization.CultureInfo.InvariantCulture);
+			hitCooldownTime = float.Parse(objectData.featureData["CooldownTime"].dataContent, CultureInfo.InvariantCulture);
 
 		// This class never advances or resets the timer itself.
 		cooldownTimer = new CommonTimer(hitCooldownTime, true);

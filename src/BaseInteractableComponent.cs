@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using SeldaDex.Basics;
 using SeldaDex.Utils;
@@ -60,7 +61,7 @@ public abstract class BaseInteractableComponent : BaseStageObjectController, Int
 	{
 		interactCooldownTime = 3.0f;
 		if (objectData.featureData.ContainsKey("CooldownTime"))
-			interactCooldownTime = float.Parse(objectData.featureData["CooldownTime"].dataContent, System.Globalization.CultureInfo.InvariantCulture);
+			interactCooldownTime = float.Parse(objectData.featureData["CooldownTime"].dataContent, CultureInfo.InvariantCulture);
 
 		cooldownTimer = new CommonTimer(interactCooldownTime, true);
 

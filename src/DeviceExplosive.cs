@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Globalization;
 using UnityEngine;
 using SeldaDex.AudioManagement;
 using SeldaDex.Services;
@@ -58,7 +59,7 @@ public class DeviceExplosive : BaseInteractableComponent
 		//炸弹的部署范围，默认是3
 		deployRadius = 3.0f;
 		if (this.objectData.featureData.ContainsKey("DeployRadius"))
-			deployRadius = float.Parse(this.objectData.featureData["DeployRadius"].dataContent, System.Globalization.CultureInfo.InvariantCulture);
+			deployRadius = float.Parse(this.objectData.featureData["DeployRadius"].dataContent, CultureInfo.InvariantCulture);
 
 		//爆炸次数，默认是3
 		explosionCount = 3;
@@ -68,7 +69,7 @@ public class DeviceExplosive : BaseInteractableComponent
 		//爆炸范围，默认是2
 		explosionRange = 2.0f;
 		if (this.objectData.featureData.ContainsKey("DamageRadius"))
-			explosionRange = float.Parse(this.objectData.featureData["DamageRadius"].dataContent, System.Globalization.CultureInfo.InvariantCulture);
+			explosionRange = float.Parse(this.objectData.featureData["DamageRadius"].dataContent, CultureInfo.InvariantCulture);
 
 
 		explosionRes.resPath = $"BombExplosion_{this.explosionElement}";

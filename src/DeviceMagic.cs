@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Globalization;
 using UnityEngine;
 using SeldaDex.Services;
 using SeldaDex.Utils;
@@ -44,7 +45,7 @@ public class DeviceMagic : BaseInteractableComponent
 		//魔法的触发伤害范围，默认是3
 		magicRange = 3.0f;
 		if (this.objectData.featureData.ContainsKey("DamageRadius"))
-			magicRange = float.Parse(this.objectData.featureData["DamageRadius"].dataContent, System.Globalization.CultureInfo.InvariantCulture);
+			magicRange = float.Parse(this.objectData.featureData["DamageRadius"].dataContent, CultureInfo.InvariantCulture);
 
 		// Appends to the prefix set in Awake, so a second GenerateStageObject would append the
 		// element again.

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 using UnityEngine;
 
@@ -64,7 +65,7 @@ public class ElementBomb : BaseHittableComponent
         bombRadius = 3.0f;
         if (objectData.featureData.ContainsKey("DamageRadius"))
         {
-            bombRadius = float.Parse(objectData.featureData["DamageRadius"].dataContent, System.Globalization.CultureInfo.InvariantCulture);
+            bombRadius = float.Parse(objectData.featureData["DamageRadius"].dataContent, CultureInfo.InvariantCulture);
         }
 
         explosionRes.resPath = string.Format("{0}{1}", "BombExplosion_", bombElement);

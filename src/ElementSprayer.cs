@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 using SeldaDex.Services;
@@ -47,7 +48,7 @@ public class ElementSprayer : BaseContactComponent
         sprayerRadius = 3f;
         if(objectData.featureData.ContainsKey("DamageRadius"))
         {
-            sprayerRadius = float.Parse(objectData.featureData["DamageRadius"].dataContent, System.Globalization.CultureInfo.InvariantCulture);
+            sprayerRadius = float.Parse(objectData.featureData["DamageRadius"].dataContent, CultureInfo.InvariantCulture);
         }
 
         spriteUriPrefix = string.Format("{0}{1}", spriteUriPrefix, sprayerElement);

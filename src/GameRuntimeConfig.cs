@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 public static class StageMapObjectConfigs
 {
@@ -146,8 +147,8 @@ public class FeatureData
 			string[] dataList = data.Split(',');
 			// The decimal separator is always "." (the invariant culture), whatever the machine's
 			// locale, as the split on "," needs.
-			float x = float.Parse(dataList[0], System.Globalization.CultureInfo.InvariantCulture);
-			float y = float.Parse(dataList[1], System.Globalization.CultureInfo.InvariantCulture);
+			float x = float.Parse(dataList[0], CultureInfo.InvariantCulture);
+			float y = float.Parse(dataList[1], CultureInfo.InvariantCulture);
 			return new UnityEngine.Vector2(x, y);
 		}
 

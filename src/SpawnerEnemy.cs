@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 using SeldaDex;
@@ -75,7 +76,7 @@ public class SpawnerEnemy : BaseStageObjectController
         spawnTime = 0;
         if (objectData.featureData.ContainsKey("SpawnTime"))
         {
-            spawnTime = float.Parse(objectData.featureData["SpawnTime"].dataContent, System.Globalization.CultureInfo.InvariantCulture);
+            spawnTime = float.Parse(objectData.featureData["SpawnTime"].dataContent, CultureInfo.InvariantCulture);
         }
 
         monsterElement = -1;

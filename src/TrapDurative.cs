@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.Events;
 using SeldaDex.Services;
@@ -39,7 +40,7 @@ public class TrapDurative : BaseFieldComponent
         if (objectData.featureData.ContainsKey("EffectDuration"))
         {
             // float.Parse throws on malformed EffectDuration data; 5 seconds is the default.
-            trapTime = float.Parse(objectData.featureData["EffectDuration"].dataContent, System.Globalization.CultureInfo.InvariantCulture);
+            trapTime = float.Parse(objectData.featureData["EffectDuration"].dataContent, CultureInfo.InvariantCulture);
         }
 
         // Appends the element, e.g. element 3 gives "StageDurativeTrap_3".

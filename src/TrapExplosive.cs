@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.Events;
 using SeldaDex.Services;
@@ -46,7 +47,7 @@ public class TrapExplosive : BaseContactComponent
         trapRadius = 3f;
         if (objectData.featureData.ContainsKey("DamageRadius"))
         {
-            trapRadius = float.Parse(objectData.featureData["DamageRadius"].dataContent, System.Globalization.CultureInfo.InvariantCulture);
+            trapRadius = float.Parse(objectData.featureData["DamageRadius"].dataContent, CultureInfo.InvariantCulture);
         }
         explosionRes.resPath = "BombExplosion_" + trapElement;
 

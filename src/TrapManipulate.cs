@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.Events;
 using SeldaDex.Services;
@@ -49,7 +50,7 @@ public class TrapManipulate : BaseFieldComponent
         trapTime = 5f;
         if (objectData.featureData.ContainsKey("EffectDuration"))
         {
-            trapTime = float.Parse(objectData.featureData["EffectDuration"].dataContent, System.Globalization.CultureInfo.InvariantCulture);
+            trapTime = float.Parse(objectData.featureData["EffectDuration"].dataContent, CultureInfo.InvariantCulture);
         }
 
         SwitchState(isActive);
