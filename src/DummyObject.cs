@@ -50,40 +50,40 @@ public class DummyObject : BaseStageObjectController
         {
             switch (objectType)
             {
-                case 2:
+                case StageMapObjectConfigs.ENUM_OBJECT_TYPE_CONTACT_TRAP:
                     result = "StageContactTrap";
                     break;
-                case 3:
+                case StageMapObjectConfigs.ENUM_OBJECT_TYPE_EXPLOSIVE_TRAP:
                     result = "StageExplosionTrap_ON";
                     break;
-                case 4:
+                case StageMapObjectConfigs.ENUM_OBJECT_TYPE_DURATIVE_TRAP:
                     result = "StageDurativeTrap_5_ON";
                     break;
-                case 5:
+                case StageMapObjectConfigs.ENUM_OBJECT_TYPE_MANIPULATE_TRAP:
                     result = "StageManipulateTrap_ON";
                     break;
-                case 6:
+                case StageMapObjectConfigs.ENUM_OBJECT_TYPE_FALLDOWN_TRAP:
                     result = "StageFalldownTrap_OFF";
                     break;
-                case 7:
+                case StageMapObjectConfigs.ENUM_OBJECT_TYPE_ELEMENT_SPRAYER:
                     result = "StageElementSprayer_5_ON";
                     break;
-                case 8:
+                case StageMapObjectConfigs.ENUM_OBJECT_TYPE_ELEMENT_BOMB:
                     result = "StageElementBomb_5_OFF";
                     break;
-                case 9:
+                case StageMapObjectConfigs.ENUM_OBJECT_TYPE_MAGIC_DEVICE:
                     result = "StageMagicDevice_5_ON";
                     break;
-                case 10:
+                case StageMapObjectConfigs.ENUM_OBJECT_TYPE_EXPLOSIVE_DEVICE:
                     result = "StageExplosionDevice_OFF";
                     break;
-                case 11:
+                case StageMapObjectConfigs.ENUM_OBJECT_TYPE_TELEPORT_DEVICE:
                     result = "StageTeleportDevice_ON";
                     break;
-                case 14:
+                case StageMapObjectConfigs.ENUM_OBJECT_TYPE_STAGE_EXIT:
                     result = "StageExit_ON";
                     break;
-                case 20:
+                case StageMapObjectConfigs.ENUM_OBJECT_TYPE_STAGE_CAMP_FIRE:
                     result = "StageCampFire";
                     break;
 

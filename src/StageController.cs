@@ -264,61 +264,61 @@ public class StageController : BaseObject
         ResourceURI objectRes = null;
         if(mapObject != null){
             switch(mapObject.objectClass){
-                case 0:
+                case StageMapObjectConfigs.ENUM_OBJECT_TYPE_PLAYER_SPAWNER:
                 objectRes = new ResourceURI("PlayerSpawner",ResourceType.Asset_Bundle);
                 break;
-                case 1:
+                case StageMapObjectConfigs.ENUM_OBJECT_TYPE_ENEMY_SPAWNER:
                 objectRes = new ResourceURI("EnemySpawner",ResourceType.Asset_Bundle);
                 break;
-                case 2:
+                case StageMapObjectConfigs.ENUM_OBJECT_TYPE_CONTACT_TRAP:
                 objectRes = new ResourceURI("ContactTrap",ResourceType.Asset_Bundle);
                 break;
-                case 3:
+                case StageMapObjectConfigs.ENUM_OBJECT_TYPE_EXPLOSIVE_TRAP:
                 objectRes = new ResourceURI("ExplosiveTrap",ResourceType.Asset_Bundle);
                 break;
-                case 4:
+                case StageMapObjectConfigs.ENUM_OBJECT_TYPE_DURATIVE_TRAP:
                 objectRes = new ResourceURI("DurativeTrap",ResourceType.Asset_Bundle);
                 break;
-                case 5:
+                case StageMapObjectConfigs.ENUM_OBJECT_TYPE_MANIPULATE_TRAP:
                 objectRes = new ResourceURI("ManipulateTrap",ResourceType.Asset_Bundle);
                 break;
-                case 6:
+                case StageMapObjectConfigs.ENUM_OBJECT_TYPE_FALLDOWN_TRAP:
                 objectRes = new ResourceURI("FalldownTrap",ResourceType.Asset_Bundle);
                 break;
-                case 7:
+                case StageMapObjectConfigs.ENUM_OBJECT_TYPE_ELEMENT_SPRAYER:
                 objectRes = new ResourceURI("ElementSprayer",ResourceType.Asset_Bundle);
                 break;
-                case 8:
+                case StageMapObjectConfigs.ENUM_OBJECT_TYPE_ELEMENT_BOMB:
                 objectRes = new ResourceURI("ElementBomb",ResourceType.Asset_Bundle);
                 break;
-                case 9:
+                case StageMapObjectConfigs.ENUM_OBJECT_TYPE_MAGIC_DEVICE:
                 objectRes = new ResourceURI("MagicDevice",ResourceType.Asset_Bundle);
                 break;
-                case 10:
+                case StageMapObjectConfigs.ENUM_OBJECT_TYPE_EXPLOSIVE_DEVICE:
                 objectRes = new ResourceURI("ExplosiveDevice",ResourceType.Asset_Bundle);
                 break;
-                case 11:
+                case StageMapObjectConfigs.ENUM_OBJECT_TYPE_TELEPORT_DEVICE:
                 objectRes = new ResourceURI("TeleportDevice",ResourceType.Asset_Bundle);
                 break;
-                case 14:
+                case StageMapObjectConfigs.ENUM_OBJECT_TYPE_STAGE_EXIT:
                 objectRes = new ResourceURI("StageExit",ResourceType.Asset_Bundle);
                 break;
-                case 15:
+                case StageMapObjectConfigs.ENUM_OBJECT_TYPE_DUMMY_SPAWNER:
                 objectRes = new ResourceURI("DummySpawner",ResourceType.Asset_Bundle);
                 break;
-                case 16:
+                case StageMapObjectConfigs.ENUM_OBJECT_TYPE_NOTICE_TRIGGER:
                 objectRes = new ResourceURI("NoticeTrigger",ResourceType.Asset_Bundle);
                 break;
-                case 17:
+                case StageMapObjectConfigs.ENUM_OBJECT_TYPE_EVENT_TRIGGER:
                 objectRes = new ResourceURI("EventTrigger",ResourceType.Asset_Bundle);
                 break;
-                case 18:
+                case StageMapObjectConfigs.ENUM_OBJECT_TYPE_DUMMY_OBJECT:
                 objectRes = new ResourceURI("DummyObject",ResourceType.Asset_Bundle);
                 break;
-                case 19:
+                case StageMapObjectConfigs.ENUM_OBJECT_TYPE_STAGE_ICON:
                 objectRes = new ResourceURI("StageIcon",ResourceType.Asset_Bundle);
                 break;
-                case 20:
+                case StageMapObjectConfigs.ENUM_OBJECT_TYPE_STAGE_CAMP_FIRE:
                 objectRes = new ResourceURI("CampFire",ResourceType.Asset_Bundle);
                 break;
             }
@@ -341,7 +341,7 @@ public class StageController : BaseObject
     {
         // Screen input is only set up for input types 2 and 3, and it needs the player character,
         // which exists once the map is shown.
-        if(GameSystem.Instance.gameConfigs.inputType == 2 || GameSystem.Instance.gameConfigs.inputType == 3){
+        if(GameSystem.Instance.gameConfigs.inputType == GlobalConfigs.GAME_INPUT_TYPE_VIRTUAL || GameSystem.Instance.gameConfigs.inputType == GlobalConfigs.GAME_INPUT_TYPE_AUTOLOCK){
             ScreenInput screenInput = new ScreenInput(this.gameCamera);
 
             screenInput.SetupFollowTarget(this.characterManager.PlayerCharacter.transform);
@@ -515,7 +515,7 @@ public class StageController : BaseObject
             if(msg.BroadcastContent == "TeleportToTarget"){
                 string targetName = msg.GetStringExtra("TargetName");
                 if(this.mapObjectNameSearch.ContainsKey(targetName)){
-                    Vector2 targetPosition = (Vector2) this.mapObjectNameSearch[targetName].transform.position;
+                    Vector2 targetPosition = this.mapObjectNameSearch[targetName].transform.position;
 
                     JsonVector2 position = new JsonVector2(targetPosition.x,targetPosition.y);
 

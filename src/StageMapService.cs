@@ -56,66 +56,66 @@ public class StageMapService : EmptyService{
         comTemplate = new Dictionary<int, StageMapObject>();
 
         playerSpawnerTemp = new StageMapObject();
-        playerSpawnerTemp.objectClass = 0;
+        playerSpawnerTemp.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_PLAYER_SPAWNER;
         playerSpawnerTemp.objectName = "PlayerSpawnerTemp";
 
         stageExitTemp = new StageMapObject();
-        stageExitTemp.objectClass = 14;
+        stageExitTemp.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_STAGE_EXIT;
         stageExitTemp.objectName = "StageExitTemp";
 
         StageMapObject contactTrap = new StageMapObject();
-        contactTrap.objectClass = 2;
+        contactTrap.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_CONTACT_TRAP;
         contactTrap.objectName = "ContactTrapTemp";
         comTemplate[contactTrap.objectClass] = contactTrap;
 
         StageMapObject fallDownTrap = new StageMapObject();
-        fallDownTrap.objectClass = 6;
+        fallDownTrap.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_FALLDOWN_TRAP;
         fallDownTrap.objectName = "FalldownTrapTemp";
         comTemplate[fallDownTrap.objectClass] = fallDownTrap;
 
         StageMapObject explosiveTrap = new StageMapObject();
-        explosiveTrap.objectClass = 3;
+        explosiveTrap.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_EXPLOSIVE_TRAP;
         explosiveTrap.objectName = "ExplosiveTrapTemp";
         comTemplate[explosiveTrap.objectClass] = explosiveTrap;
 
         StageMapObject elementSprayer = new StageMapObject();
-        elementSprayer.objectClass = 7;
+        elementSprayer.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_ELEMENT_SPRAYER;
         elementSprayer.objectName = "ElementSprayerTemp";
         comTemplate[elementSprayer.objectClass] = elementSprayer;
 
         StageMapObject elementBomb = new StageMapObject();
-        elementBomb.objectClass = 8;
+        elementBomb.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_ELEMENT_BOMB;
         elementBomb.objectName = "ElementBombTemp";
         comTemplate[elementBomb.objectClass] = elementBomb;
 
         StageMapObject explosiveDevice = new StageMapObject();
-        explosiveDevice.objectClass = 10;
+        explosiveDevice.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_EXPLOSIVE_DEVICE;
         explosiveDevice.objectName = "ExplosiveDeviceTemp";
         comTemplate[explosiveDevice.objectClass] = explosiveDevice;
 
         StageMapObject magicDevice = new StageMapObject();
-        magicDevice.objectClass = 9;
+        magicDevice.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_MAGIC_DEVICE;
         magicDevice.objectName = "MagicDeviceTemp";
         comTemplate[magicDevice.objectClass] = magicDevice;
 
         StageMapObject manipulateTrap = new StageMapObject();
-        manipulateTrap.objectClass = 5;
+        manipulateTrap.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_MANIPULATE_TRAP;
         manipulateTrap.objectName = "ManipulateTrapTemp";
         comTemplate[manipulateTrap.objectClass] = manipulateTrap;
 
         StageMapObject durativeTrap = new StageMapObject();
-        durativeTrap.objectClass = 4;
+        durativeTrap.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_DURATIVE_TRAP;
         durativeTrap.objectName = "DurativeTrapTemp";
         comTemplate[durativeTrap.objectClass] = durativeTrap;
 
         StageMapObject campFire = new StageMapObject();
-        campFire.objectClass = 20;
+        campFire.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_STAGE_CAMP_FIRE;
         campFire.objectName = "CampFireTemp";
         comTemplate[campFire.objectClass] = campFire;
 
         skeletonSpawner = new List<StageMapObject>();
         StageMapObject skeleton1 = new StageMapObject();
-        skeleton1.objectClass = 1;
+        skeleton1.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_ENEMY_SPAWNER;
         skeleton1.objectName = "SkeletonSpawnerTemp";
         // Every spawner variant carries the same six feature keys. Only SpawnMonster and
         // SpawnCount differ between variants.
@@ -139,7 +139,7 @@ public class StageMapService : EmptyService{
         skeleton1.featureData[sdKey15.dataKey] = sdKey15;
         skeletonSpawner.Add(skeleton1);
         StageMapObject skeleton2 = new StageMapObject();
-        skeleton2.objectClass = 1;
+        skeleton2.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_ENEMY_SPAWNER;
         skeleton2.objectName = "SkeletonSpawnerTemp";
         FeatureData sdKey20 = new FeatureData("SpawnMonster");
         sdKey20.dataContent = "1";
@@ -161,7 +161,7 @@ public class StageMapService : EmptyService{
         skeleton2.featureData[sdKey25.dataKey] = sdKey25;
         skeletonSpawner.Add(skeleton2);
         StageMapObject skeleton3 = new StageMapObject();
-        skeleton3.objectClass = 1;
+        skeleton3.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_ENEMY_SPAWNER;
         skeleton3.objectName = "SkeletonSpawnerTemp";
         FeatureData sdKey30 = new FeatureData("SpawnMonster");
         sdKey30.dataContent = "50";
@@ -183,7 +183,7 @@ public class StageMapService : EmptyService{
         skeleton3.featureData[sdKey35.dataKey] = sdKey35;
         skeletonSpawner.Add(skeleton3);
         StageMapObject skeleton4 = new StageMapObject();
-        skeleton4.objectClass = 1;
+        skeleton4.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_ENEMY_SPAWNER;
         skeleton4.objectName = "SkeletonSpawnerTemp";
         FeatureData sdKey40 = new FeatureData("SpawnMonster");
         sdKey40.dataContent = "51";
@@ -205,7 +205,7 @@ public class StageMapService : EmptyService{
         skeleton4.featureData[sdKey45.dataKey] = sdKey45;
         skeletonSpawner.Add(skeleton4);
         StageMapObject skeleton5 = new StageMapObject();
-        skeleton5.objectClass = 1;
+        skeleton5.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_ENEMY_SPAWNER;
         skeleton5.objectName = "SkeletonSpawnerTemp";
         FeatureData sdKey50 = new FeatureData("SpawnMonster");
         sdKey50.dataContent = "3";
@@ -227,7 +227,7 @@ public class StageMapService : EmptyService{
         skeleton5.featureData[sdKey55.dataKey] = sdKey55;
         skeletonSpawner.Add(skeleton5);
         StageMapObject skeleton6 = new StageMapObject();
-        skeleton6.objectClass = 1;
+        skeleton6.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_ENEMY_SPAWNER;
         skeleton6.objectName = "SkeletonSpawnerTemp";
         FeatureData sdKey60 = new FeatureData("SpawnMonster");
         sdKey60.dataContent = "2";
@@ -250,7 +250,7 @@ public class StageMapService : EmptyService{
         skeletonSpawner.Add(skeleton6);
         goblinSpawner = new List<StageMapObject>();
         StageMapObject goblin1 = new StageMapObject();
-        goblin1.objectClass = 1;
+        goblin1.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_ENEMY_SPAWNER;
         goblin1.objectName = "GoblinSpawnerTemp";
         FeatureData gbKey10 = new FeatureData("SpawnMonster");
         gbKey10.dataContent = "6";
@@ -272,7 +272,7 @@ public class StageMapService : EmptyService{
         goblin1.featureData[gbKey15.dataKey] = gbKey15;
         goblinSpawner.Add(goblin1);
         StageMapObject goblin2 = new StageMapObject();
-        goblin2.objectClass = 1;
+        goblin2.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_ENEMY_SPAWNER;
         goblin2.objectName = "GoblinSpawnerTemp";
         FeatureData gbKey20 = new FeatureData("SpawnMonster");
         gbKey20.dataContent = "7";
@@ -294,7 +294,7 @@ public class StageMapService : EmptyService{
         goblin2.featureData[gbKey25.dataKey] = gbKey25;
         goblinSpawner.Add(goblin2);
         StageMapObject goblin3 = new StageMapObject();
-        goblin3.objectClass = 1;
+        goblin3.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_ENEMY_SPAWNER;
         goblin3.objectName = "GoblinSpawnerTemp";
         FeatureData gbKey30 = new FeatureData("SpawnMonster");
         gbKey30.dataContent = "10";
@@ -316,7 +316,7 @@ public class StageMapService : EmptyService{
         goblin3.featureData[gbKey35.dataKey] = gbKey35;
         goblinSpawner.Add(goblin3);
         StageMapObject goblin4 = new StageMapObject();
-        goblin4.objectClass = 1;
+        goblin4.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_ENEMY_SPAWNER;
         goblin4.objectName = "GoblinSpawnerTemp";
         FeatureData gbKey40 = new FeatureData("SpawnMonster");
         gbKey40.dataContent = "11";
@@ -338,7 +338,7 @@ public class StageMapService : EmptyService{
         goblin4.featureData[gbKey45.dataKey] = gbKey45;
         goblinSpawner.Add(goblin4);
         StageMapObject goblin5 = new StageMapObject();
-        goblin5.objectClass = 1;
+        goblin5.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_ENEMY_SPAWNER;
         goblin5.objectName = "GoblinSpawnerTemp";
         FeatureData gbKey50 = new FeatureData("SpawnMonster");
         gbKey50.dataContent = "13";
@@ -360,7 +360,7 @@ public class StageMapService : EmptyService{
         goblin5.featureData[gbKey55.dataKey] = gbKey55;
         goblinSpawner.Add(goblin5);
         StageMapObject goblin6 = new StageMapObject();
-        goblin6.objectClass = 1;
+        goblin6.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_ENEMY_SPAWNER;
         goblin6.objectName = "GoblinSpawnerTemp";
         FeatureData gbKey60 = new FeatureData("SpawnMonster");
         gbKey60.dataContent = "14";
@@ -383,7 +383,7 @@ public class StageMapService : EmptyService{
         goblinSpawner.Add(goblin6);
         ghoulSpawner = new List<StageMapObject>();
         StageMapObject ghoul1 = new StageMapObject();
-        ghoul1.objectClass = 1;
+        ghoul1.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_ENEMY_SPAWNER;
         ghoul1.objectName = "GhoulSpawnerTemp";
         FeatureData ghKey10 = new FeatureData("SpawnMonster");
         ghKey10.dataContent = "16";
@@ -405,7 +405,7 @@ public class StageMapService : EmptyService{
         ghoul1.featureData[ghKey15.dataKey] = ghKey15;
         ghoulSpawner.Add(ghoul1);
         StageMapObject ghoul2 = new StageMapObject();
-        ghoul2.objectClass = 1;
+        ghoul2.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_ENEMY_SPAWNER;
         ghoul2.objectName = "GhoulSpawnerTemp";
         FeatureData ghKey20 = new FeatureData("SpawnMonster");
         ghKey20.dataContent = "17";
@@ -427,7 +427,7 @@ public class StageMapService : EmptyService{
         ghoul2.featureData[ghKey25.dataKey] = ghKey25;
         ghoulSpawner.Add(ghoul2);
         StageMapObject ghoul3 = new StageMapObject();
-        ghoul3.objectClass = 1;
+        ghoul3.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_ENEMY_SPAWNER;
         ghoul3.objectName = "GhoulSpawnerTemp";
         FeatureData ghKey30 = new FeatureData("SpawnMonster");
         ghKey30.dataContent = "18";
@@ -449,7 +449,7 @@ public class StageMapService : EmptyService{
         ghoul3.featureData[ghKey35.dataKey] = ghKey35;
         ghoulSpawner.Add(ghoul3);
         StageMapObject ghoul4 = new StageMapObject();
-        ghoul4.objectClass = 1;
+        ghoul4.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_ENEMY_SPAWNER;
         ghoul4.objectName = "GhoulSpawnerTemp";
         FeatureData ghKey40 = new FeatureData("SpawnMonster");
         ghKey40.dataContent = "19";
@@ -471,7 +471,7 @@ public class StageMapService : EmptyService{
         ghoul4.featureData[ghKey45.dataKey] = ghKey45;
         ghoulSpawner.Add(ghoul4);
         StageMapObject ghoul5 = new StageMapObject();
-        ghoul5.objectClass = 1;
+        ghoul5.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_ENEMY_SPAWNER;
         ghoul5.objectName = "GhoulSpawnerTemp";
         FeatureData ghKey50 = new FeatureData("SpawnMonster");
         ghKey50.dataContent = "52";
@@ -493,7 +493,7 @@ public class StageMapService : EmptyService{
         ghoul5.featureData[ghKey55.dataKey] = ghKey55;
         ghoulSpawner.Add(ghoul5);
         StageMapObject ghoul6 = new StageMapObject();
-        ghoul6.objectClass = 1;
+        ghoul6.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_ENEMY_SPAWNER;
         ghoul6.objectName = "GhoulSpawnerTemp";
         FeatureData ghKey60 = new FeatureData("SpawnMonster");
         ghKey60.dataContent = "20";
@@ -515,7 +515,7 @@ public class StageMapService : EmptyService{
         ghoul6.featureData[ghKey65.dataKey] = ghKey65;
         ghoulSpawner.Add(ghoul6);
         StageMapObject ghoul7 = new StageMapObject();
-        ghoul7.objectClass = 1;
+        ghoul7.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_ENEMY_SPAWNER;
         ghoul7.objectName = "GhoulSpawnerTemp";
         FeatureData ghKey70 = new FeatureData("SpawnMonster");
         ghKey70.dataContent = "21";
@@ -538,7 +538,7 @@ public class StageMapService : EmptyService{
         ghoulSpawner.Add(ghoul7);
         cerberusSpawner = new List<StageMapObject>();
         StageMapObject cerberus1 = new StageMapObject();
-        cerberus1.objectClass = 1;
+        cerberus1.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_ENEMY_SPAWNER;
         cerberus1.objectName = "CerberusSpawnerTemp";
         FeatureData cbKey10 = new FeatureData("SpawnMonster");
         cbKey10.dataContent = "23";
@@ -561,7 +561,7 @@ public class StageMapService : EmptyService{
         cerberusSpawner.Add(cerberus1);
         lichSpawner = new List<StageMapObject>();
         StageMapObject lich1 = new StageMapObject();
-        lich1.objectClass = 1;
+        lich1.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_ENEMY_SPAWNER;
         lich1.objectName = "LichSpawnerTemp";
         FeatureData lichKey10 = new FeatureData("SpawnMonster");
         lichKey10.dataContent = "30";
@@ -583,7 +583,7 @@ public class StageMapService : EmptyService{
         lich1.featureData[lichKey15.dataKey] = lichKey15;
         lichSpawner.Add(lich1);
         StageMapObject lich2 = new StageMapObject();
-        lich2.objectClass = 1;
+        lich2.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_ENEMY_SPAWNER;
         lich2.objectName = "LichSpawnerTemp";
         FeatureData lichKey20 = new FeatureData("SpawnMonster");
         lichKey20.dataContent = "31";
@@ -605,7 +605,7 @@ public class StageMapService : EmptyService{
         lich2.featureData[lichKey25.dataKey] = lichKey25;
         lichSpawner.Add(lich2);
         StageMapObject lich3 = new StageMapObject();
-        lich3.objectClass = 1;
+        lich3.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_ENEMY_SPAWNER;
         lich3.objectName = "LichSpawnerTemp";
         FeatureData lichKey30 = new FeatureData("SpawnMonster");
         lichKey30.dataContent = "32";
@@ -627,7 +627,7 @@ public class StageMapService : EmptyService{
         lich3.featureData[lichKey35.dataKey] = lichKey35;
         lichSpawner.Add(lich3);
         StageMapObject lich4 = new StageMapObject();
-        lich4.objectClass = 1;
+        lich4.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_ENEMY_SPAWNER;
         lich4.objectName = "LichSpawnerTemp";
         FeatureData lichKey40 = new FeatureData("SpawnMonster");
         lichKey40.dataContent = "33";
@@ -650,7 +650,7 @@ public class StageMapService : EmptyService{
         lichSpawner.Add(lich4);
         barlogSpawner = new List<StageMapObject>();
         StageMapObject barlog1 = new StageMapObject();
-        barlog1.objectClass = 1;
+        barlog1.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_ENEMY_SPAWNER;
         barlog1.objectName = "LichSpawnerTemp";
         FeatureData barlog1Key10 = new FeatureData("SpawnMonster");
         barlog1Key10.dataContent = "34";
@@ -673,7 +673,7 @@ public class StageMapService : EmptyService{
         barlogSpawner.Add(barlog1);
         abyssSpawner = new List<StageMapObject>();
         StageMapObject abyss1 = new StageMapObject();
-        abyss1.objectClass = 1;
+        abyss1.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_ENEMY_SPAWNER;
         abyss1.objectName = "AbyssSpawnerTemp";
         FeatureData abyss1key10 = new FeatureData("SpawnMonster");
         abyss1key10.dataContent = "46";
@@ -695,7 +695,7 @@ public class StageMapService : EmptyService{
         abyss1.featureData[abyss1key15.dataKey] = abyss1key15;
         abyssSpawner.Add(abyss1);
         StageMapObject abyss2 = new StageMapObject();
-        abyss2.objectClass = 1;
+        abyss2.objectClass = StageMapObjectConfigs.ENUM_OBJECT_TYPE_ENEMY_SPAWNER;
         abyss2.objectName = "AbyssSpawnerTemp";
         FeatureData abyss2key10 = new FeatureData("SpawnMonster");
         abyss2key10.dataContent = "41";
@@ -1413,25 +1413,25 @@ public class StageMapService : EmptyService{
     /// </summary>
     private float GetProbByCom(int com){
         switch(com){
-            case 2:
+            case StageMapObjectConfigs.ENUM_OBJECT_TYPE_CONTACT_TRAP:
                 return COM_CONTACT;
-            case 6:
+            case StageMapObjectConfigs.ENUM_OBJECT_TYPE_FALLDOWN_TRAP:
                 return COM_FALLDOWN;
-            case 7:
+            case StageMapObjectConfigs.ENUM_OBJECT_TYPE_ELEMENT_SPRAYER:
                 return COM_FALLDOWN;
-            case 3:
+            case StageMapObjectConfigs.ENUM_OBJECT_TYPE_EXPLOSIVE_TRAP:
                 return COM_HIGH_QUALITY;
-            case 8:
+            case StageMapObjectConfigs.ENUM_OBJECT_TYPE_ELEMENT_BOMB:
                 return COM_FALLDOWN;
-            case 4:
+            case StageMapObjectConfigs.ENUM_OBJECT_TYPE_DURATIVE_TRAP:
                 return COM_HIGH_QUALITY;
-            case 5:
+            case StageMapObjectConfigs.ENUM_OBJECT_TYPE_MANIPULATE_TRAP:
                 return COM_HIGH_QUALITY;
-            case 9:
+            case StageMapObjectConfigs.ENUM_OBJECT_TYPE_MAGIC_DEVICE:
                 return COM_FALLDOWN;
-            case 10:
+            case StageMapObjectConfigs.ENUM_OBJECT_TYPE_EXPLOSIVE_DEVICE:
                 return COM_FALLDOWN;
-            case 20:
+            case StageMapObjectConfigs.ENUM_OBJECT_TYPE_STAGE_CAMP_FIRE:
                 return COM_HIGH_QUALITY;
             default:
                 return 0.1f;
@@ -1448,7 +1448,7 @@ public class StageMapService : EmptyService{
         }else{
             for(int i=0;i<comList.Count;i++){
                 float chance = NumberUtils.RandomFloat(1, 0);
-                    if(comList[i] == 1){
+                    if(comList[i] == StageMapObjectConfigs.ENUM_OBJECT_TYPE_ENEMY_SPAWNER){
                         if(enemySpawnerCount < maxSpawnerCount){
                             // The spawner chance starts at 25% and rises by 25 points per failed
                             // roll, reaching 100% after three misses. It resets to 25% after each
@@ -1540,13 +1540,13 @@ public class StageMapService : EmptyService{
             // A cell with 5 or more wall neighbours and walls both above and below (a corridor)
             // allows only class 6.
             if(CheckMapWall(x, y_up) && CheckMapWall(x, y_bot)){
-                omitList.Add(6);
+                omitList.Add(StageMapObjectConfigs.ENUM_OBJECT_TYPE_FALLDOWN_TRAP);
 
             }else{
-                omitList.Add(6);
-                omitList.Add(2);
+                omitList.Add(StageMapObjectConfigs.ENUM_OBJECT_TYPE_FALLDOWN_TRAP);
+                omitList.Add(StageMapObjectConfigs.ENUM_OBJECT_TYPE_CONTACT_TRAP);
                 if(!GlobalConfigs.IsTestVersion()){
-                    omitList.Add(20);
+                    omitList.Add(StageMapObjectConfigs.ENUM_OBJECT_TYPE_STAGE_CAMP_FIRE);
                 }
             }
             
@@ -1559,18 +1559,18 @@ public class StageMapService : EmptyService{
             // because the count is below 5.
             if(!CheckMapWall(x, y_up) || !CheckMapWall(x, y_bot) || !CheckMapWall(x_left, y) || !CheckMapWall(x_right, y)
                 || !CheckMapWall(x_left, y_up) || !CheckMapWall(x_right, y_bot) || !CheckMapWall(x_left, y_bot) || !CheckMapWall(x_right, y_up)){
-                omitList.Add(2);
+                omitList.Add(StageMapObjectConfigs.ENUM_OBJECT_TYPE_CONTACT_TRAP);
             }
             if(!GlobalConfigs.IsTestVersion()){
-                omitList.Add(20);
+                omitList.Add(StageMapObjectConfigs.ENUM_OBJECT_TYPE_STAGE_CAMP_FIRE);
             }
-            omitList.Add(7);
+            omitList.Add(StageMapObjectConfigs.ENUM_OBJECT_TYPE_ELEMENT_SPRAYER);
 
         }else if(weight == 1){
-            omitList.Add(2);
-            omitList.Add(3);
+            omitList.Add(StageMapObjectConfigs.ENUM_OBJECT_TYPE_CONTACT_TRAP);
+            omitList.Add(StageMapObjectConfigs.ENUM_OBJECT_TYPE_EXPLOSIVE_TRAP);
             if(!GlobalConfigs.IsTestVersion()){
-                omitList.Add(8);
+                omitList.Add(StageMapObjectConfigs.ENUM_OBJECT_TYPE_ELEMENT_BOMB);
             }
 
         }else{
@@ -1578,19 +1578,19 @@ public class StageMapService : EmptyService{
             // units away. An empty object list yields float.MaxValue, which passes.
             float minDelta = GetClosestComponentDelta(x, y);
             if(minDelta >= 5){
-                omitList.Add(3);
+                omitList.Add(StageMapObjectConfigs.ENUM_OBJECT_TYPE_EXPLOSIVE_TRAP);
                 // Spawners (class 1) and class 7 additionally require no wall within 3 cells along
                 // the four axes.
                 if(!CheckWallInRange(x, y, 3)){
-                    omitList.Add(7);
-                    omitList.Add(1);
+                    omitList.Add(StageMapObjectConfigs.ENUM_OBJECT_TYPE_ELEMENT_SPRAYER);
+                    omitList.Add(StageMapObjectConfigs.ENUM_OBJECT_TYPE_ENEMY_SPAWNER);
                 }
                 if(!GlobalConfigs.IsTestVersion()){
-                    omitList.Add(8);
-                    omitList.Add(4);
-                    omitList.Add(5);
-                    omitList.Add(9);
-                    omitList.Add(10);
+                    omitList.Add(StageMapObjectConfigs.ENUM_OBJECT_TYPE_ELEMENT_BOMB);
+                    omitList.Add(StageMapObjectConfigs.ENUM_OBJECT_TYPE_DURATIVE_TRAP);
+                    omitList.Add(StageMapObjectConfigs.ENUM_OBJECT_TYPE_MANIPULATE_TRAP);
+                    omitList.Add(StageMapObjectConfigs.ENUM_OBJECT_TYPE_MAGIC_DEVICE);
+                    omitList.Add(StageMapObjectConfigs.ENUM_OBJECT_TYPE_EXPLOSIVE_DEVICE);
                 }
             }
         }
