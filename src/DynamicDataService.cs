@@ -30,18 +30,18 @@ public class DynamicDataService : SeldaDex.Services.EmptyService {
     BaseWeapon CreateWeaponByType(int type, GameObject src) {
 
         switch (type) {
-            case 0: return new WeaponSword(src, WeaponConfig.weaponAttackDelay[type]);
-            case 1: return new WeaponClaymore(src, WeaponConfig.weaponAttackDelay[type]);
-            case 2: return new WeaponPolearm(src, WeaponConfig.weaponAttackDelay[type]);
-            case 3: return new WeaponHammer(src, WeaponConfig.weaponAttackDelay[type]);
-            case 5: return new WeaponSemigun(src, WeaponConfig.weaponAttackDelay[type]);
-            case 4: return new WeaponAutogun(src, WeaponConfig.weaponAttackDelay[type]);
-            case 6: return new WeaponShotgun(src, WeaponConfig.weaponAttackDelay[type]);
-            case 7: return new WeaponGrenade(src, WeaponConfig.weaponAttackDelay[type]);
-            case 8: return new WeaponHandwand(src, WeaponConfig.weaponAttackDelay[type]);
-            case 9: return new WeaponMagewand(src, WeaponConfig.weaponAttackDelay[type]);
-            case 10: return new WeaponStaves(src, WeaponConfig.weaponAttackDelay[type]);
-            case 11: return new WeaponLongwand(src, WeaponConfig.weaponAttackDelay[type]);
+            case WeaponConfig.WEAPON_TYPE_SWORD: return new WeaponSword(src, WeaponConfig.weaponAttackDelay[type]);
+            case WeaponConfig.WEAPON_TYPE_CLAYMORE: return new WeaponClaymore(src, WeaponConfig.weaponAttackDelay[type]);
+            case WeaponConfig.WEAPON_TYPE_POLEARM: return new WeaponPolearm(src, WeaponConfig.weaponAttackDelay[type]);
+            case WeaponConfig.WEAPON_TYPE_HAMMER: return new WeaponHammer(src, WeaponConfig.weaponAttackDelay[type]);
+            case WeaponConfig.WEAPON_TYPE_SEMIGUN: return new WeaponSemigun(src, WeaponConfig.weaponAttackDelay[type]);
+            case WeaponConfig.WEAPON_TYPE_AUTOGUN: return new WeaponAutogun(src, WeaponConfig.weaponAttackDelay[type]);
+            case WeaponConfig.WEAPON_TYPE_SHOTGUN: return new WeaponShotgun(src, WeaponConfig.weaponAttackDelay[type]);
+            case WeaponConfig.WEAPON_TYPE_GRENADE: return new WeaponGrenade(src, WeaponConfig.weaponAttackDelay[type]);
+            case WeaponConfig.WEAPON_TYPE_HANDWAND: return new WeaponHandwand(src, WeaponConfig.weaponAttackDelay[type]);
+            case WeaponConfig.WEAPON_TYPE_MAGICWAND: return new WeaponMagewand(src, WeaponConfig.weaponAttackDelay[type]);
+            case WeaponConfig.WEAPON_TYPE_STAVES: return new WeaponStaves(src, WeaponConfig.weaponAttackDelay[type]);
+            case WeaponConfig.WEAPON_TYPE_LONGWAND: return new WeaponLongwand(src, WeaponConfig.weaponAttackDelay[type]);
 
             default: return null;
         }

@@ -96,7 +96,7 @@ public class ElementBomb : BaseHittableComponent
         fusePlayer = GameSystem.DirectSFX("FuseBurn", transform.position);
 
         AreaIndicator indicator = GameObjectPooler.Instance.PickObject(areaRes, transform.position).GetComponent<AreaIndicator>();
-        indicator.SetupType(0);
+        indicator.SetupType((int)AreaIndicator.IndicatorType.Circle);
         indicator.SetupAreaCallback(IndicatorCallback);
         // The indicator's callback fires the explosion, separate from the countdown loop below.
         indicator.StartIndicator(explosionCountdownTime, bombRadius, true);
@@ -139,7 +139,7 @@ public class ElementBomb : BaseHittableComponent
     {
         fusePlayer.Stop();
 
-        GameObject explosionEffect = GameObjectPooler.Instance.PickObject(explosionRes, (Vector3)pos);
+        GameObject explosionEffect = GameObjectPooler.Instance.PickObject(explosionRes, pos);
         // Effect scale is multiplied by the diameter, e.g. radius 3 makes it 6 times larger.
         explosionEffect.transform.localScale *= bombRadius * 2;
 
@@ -163,9 +163,9 @@ public class ElementBomb : BaseHittableComponent
                 }
                 else
                 {
-                    target.GetComponent<IBody>()?.TakeDamage(bombElement, bombLevel, GetBombDamage(), 2);
+                    target.GetComponent<IBody>()?.TakeDamage(bombElement, bombLevel, GetBombDamage(), GlobalConfigs.ENUM_DAMAGE_SOURCE_STAGE);
                     
-                    Vector2 distance = (Vector2)target.transform.position;
+                    Vector2 distance = target.transform.position;
                     distance = distance - pos;
                     // Knockback falls with distance: 20 at the centre, 5 at 3 units away.
                     float force = 20.0f / (distance.magnitude + 1);

@@ -73,7 +73,7 @@ public class ElementSprayer : BaseContactComponent
     private void SprayElement()
     {
         AreaIndicator indicator = GameObjectPooler.Instance.PickObject(areaRes, transform.position).GetComponent<AreaIndicator>();
-        indicator.SetupType(0);
+        indicator.SetupType((int)AreaIndicator.IndicatorType.Circle);
         indicator.SetupAreaCallback(IndicatorCallback);
         indicator.StartIndicator(explosionCountdownTime, sprayerRadius, true);
 
@@ -83,7 +83,7 @@ public class ElementSprayer : BaseContactComponent
 
     private void IndicatorCallback(Vector2 pos)
     {
-        MagicArea area = GameObjectPooler.Instance.PickObject(magicRes, (Vector3)pos).GetComponent<MagicArea>();
+        MagicArea area = GameObjectPooler.Instance.PickObject(magicRes, pos).GetComponent<MagicArea>();
         area.SetupHitMask(magicMask);
         area.SetupMagic(sprayerRadius, sprayerElement, sprayerLevel, GetSprayerDamage());
 

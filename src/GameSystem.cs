@@ -501,22 +501,22 @@ public class GameSystem
     /// </summary>
     public static bool IsCurrentGamePad()
     {
-        return Instance.gameConfigs.inputType == 1;
+        return Instance.gameConfigs.inputType == GlobalConfigs.GAME_INPUT_TYPE_GAMEPAD;
     }
 
     public static bool IsCurrentKeyboard()
     {
-        return Instance.gameConfigs.inputType == 0;
+        return Instance.gameConfigs.inputType == GlobalConfigs.GAME_INPUT_TYPE_KEYBOARD;
     }
 
     public static bool IsCurrentVirtual()
     {
-        return Instance.gameConfigs.inputType == 2;
+        return Instance.gameConfigs.inputType == GlobalConfigs.GAME_INPUT_TYPE_VIRTUAL;
     }
 
     public static bool IsCurrentAutolock()
     {
-        return Instance.gameConfigs.inputType == 3;
+        return Instance.gameConfigs.inputType == GlobalConfigs.GAME_INPUT_TYPE_AUTOLOCK;
     }
 
     #region 设置修改
@@ -567,7 +567,7 @@ public class GameSystem
         public GameConfiguration()
         {
             // Defaults: virtual input (2), with both volumes and the UI transparency at level 4.
-            inputType = 2;
+            inputType = GlobalConfigs.GAME_INPUT_TYPE_VIRTUAL;
             musicVolume = 4;
             effectVolume = 4;
             uiTrasparent = 4;

@@ -11,15 +11,15 @@ public class ResPickup : BasePickupObject
         // empty.
         switch (pickupType)
         {
-            case 0:
+            case GlobalConfigs.PICKUP_TYPE_HEAL_PACKAGE:
                 pickupUri.resPath = "ResHealPoint";
                 break;
 
-            case 1:
+            case GlobalConfigs.PICKUP_TYPE_MAGIC_ESSENCE:
                 pickupUri.resPath = "ResMagPoint";
                 break;
 
-            case 2:
+            case GlobalConfigs.PICKUP_TYPE_COMMON_MATERIAL:
                 pickupUri.resPath = "ResMatPoint";
                 break;
         }
@@ -39,17 +39,17 @@ public class ResPickup : BasePickupObject
         {
             switch (pickupType)
             {
-                case 0:
+                case GlobalConfigs.PICKUP_TYPE_HEAL_PACKAGE:
                     GameSystem.Instance.dynamicData.PlayerRestoreHealth(pickupValue);
                     break;
 
-                case 1:
+                case GlobalConfigs.PICKUP_TYPE_MAGIC_ESSENCE:
                     // Essence and material are whole numbers, so the value is rounded, e.g. 2.5
                     // becomes 2 by banker's rounding.
                     GameSystem.Instance.dynamicData.ChangePlayerMagicEssence(Mathf.RoundToInt(pickupValue));
                     break;
 
-                case 2:
+                case GlobalConfigs.PICKUP_TYPE_COMMON_MATERIAL:
                     GameSystem.Instance.dynamicData.ChangePlayerCommonMaterial(Mathf.RoundToInt(pickupValue));
                     break;
             }

@@ -59,7 +59,7 @@ public class StageNotice : BaseContactComponent
         popupIconUri = string.Empty;
         switch (popupType)
         {
-            case 0:
+            case GlobalConfigs.ENUM_STAGE_NOTICE_POPUP_TYPE_MOVE:
                 if (GameSystem.IsCurrentKeyboard())
                 {
                     popupIconUri = "DynamicUISprite.desktop_wasd";
@@ -73,7 +73,7 @@ public class StageNotice : BaseContactComponent
                     popupIconUri = "DynamicUISprite.xbox_leftstick";
                 }
                 break;
-            case 1:
+            case GlobalConfigs.ENUM_STAGE_NOTICE_POPUP_TYPE_ATK:
                 if (GameSystem.IsCurrentKeyboard())
                 {
                     popupIconUri = "DynamicUISprite.desktop_mleft";
@@ -87,7 +87,7 @@ public class StageNotice : BaseContactComponent
                     popupIconUri = "DynamicUISprite.xbox_rightstick";
                 }
                 break;
-            case 2:
+            case GlobalConfigs.ENUM_STAGE_NOTICE_POPUP_TYPE_SWAP:
                 if (GameSystem.IsCurrentKeyboard())
                 {
                     // Keys 2 to 5 share one generic key sprite on keyboard; ShowPopup overlays the
@@ -103,7 +103,7 @@ public class StageNotice : BaseContactComponent
                     popupIconUri = "DynamicUISprite.IconWeapon";
                 }
                 break;
-            case 3:
+            case GlobalConfigs.ENUM_STAGE_NOTICE_POPUP_TYPE_DODGE:
                 if (GameSystem.IsCurrentKeyboard())
                 {
                     popupIconUri = "DynamicUISprite.desktop_key";
@@ -117,7 +117,7 @@ public class StageNotice : BaseContactComponent
                     popupIconUri = "DynamicUISprite.IconDodge";
                 }
                 break;
-            case 4:
+            case GlobalConfigs.ENUM_STAGE_NOTICE_POPUP_TYPE_INTERACT:
                 if (GameSystem.IsCurrentKeyboard())
                 {
                     popupIconUri = "DynamicUISprite.desktop_key";
@@ -131,7 +131,7 @@ public class StageNotice : BaseContactComponent
                     popupIconUri = "DynamicUISprite.IconInteract";
                 }
                 break;
-            case 5:
+            case GlobalConfigs.ENUM_STAGE_NOTICE_POPUP_TYPE_MENU:
                 if (GameSystem.IsCurrentKeyboard())
                 {
                     popupIconUri = "DynamicUISprite.desktop_key";
@@ -214,25 +214,25 @@ public class StageNotice : BaseContactComponent
             string textInfo = string.Empty;
             switch (popupType)
             {
-                case 2:
+                case GlobalConfigs.ENUM_STAGE_NOTICE_POPUP_TYPE_SWAP:
                     if (GameSystem.IsCurrentKeyboard())
                     {
                         textInfo = "Q";
                     }
                     break;
-                case 3:
+                case GlobalConfigs.ENUM_STAGE_NOTICE_POPUP_TYPE_DODGE:
                     if (GameSystem.IsCurrentKeyboard())
                     {
                         textInfo = "Sp";
                     }
                     break;
-                case 4:
+                case GlobalConfigs.ENUM_STAGE_NOTICE_POPUP_TYPE_INTERACT:
                     if (GameSystem.IsCurrentKeyboard())
                     {
                         textInfo = "F";
                     }
                     break;
-                case 5:
+                case GlobalConfigs.ENUM_STAGE_NOTICE_POPUP_TYPE_MENU:
                     if (GameSystem.IsCurrentKeyboard())
                     {
                         textInfo = "Esc";

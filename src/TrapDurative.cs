@@ -76,7 +76,7 @@ public class TrapDurative : BaseFieldComponent
     {
         GameObject aoeObject = GameObjectPooler.Instance.PickObject(aoeRes, transform.position);
         currentEffect = aoeObject.GetComponent<AOEPoint>();
-        currentEffect.ReleaseAOE(2, AOEPoint.AOEType.Common_Damage, trapElement, trapLevel, trapRadius, GetTrapDamage(), trapTime);
+        currentEffect.ReleaseAOE(GlobalConfigs.ENUM_DAMAGE_SOURCE_STAGE, AOEPoint.AOEType.Common_Damage, trapElement, trapLevel, trapRadius, GetTrapDamage(), trapTime);
 
         isActive = true;
         SwitchState(isActive);

@@ -138,7 +138,7 @@ public class TrapExplosive : BaseContactComponent
                 }
                 else
                 {
-                    obj.GetComponent<IBody>()?.TakeDamage(trapElement, trapLevel, GetTrapDamage(), 2);
+                    obj.GetComponent<IBody>()?.TakeDamage(trapElement, trapLevel, GetTrapDamage(), GlobalConfigs.ENUM_DAMAGE_SOURCE_STAGE);
                     Vector2 tDir = obj.transform.position;
                     tDir -= pos;
                     // Knockback falls off with distance, e.g. 20 at the centre and 5 at 3 units.

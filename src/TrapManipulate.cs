@@ -39,9 +39,9 @@ public class TrapManipulate : BaseFieldComponent
     {
         trapLevel = GameSystem.Instance.dynamicData.GetCurrentStageLevel();
         // The element is fixed at 0 and the radius equals the detection radius.
-        trapElement = 0;
+        trapElement = ElementConfig.ELEMENT_NONE;
         trapRadius = fieldCheckRadius;
-        manipulateType = 0;
+        manipulateType = ENUM_MANIULATE_TYPE_SLOW;
         if (objectData.featureData.ContainsKey("ManipulateType"))
         {
             // Values outside 0 to 3 fall back to a blast area in Activate.
@@ -88,19 +88,19 @@ public class TrapManipulate : BaseFieldComponent
         switch (manipulateType)
         {
             case ENUM_MANIULATE_TYPE_SLOW:
-                currentEffect.ReleaseAOE(2, AOEPoint.AOEType.Common_Slow, trapElement, trapLevel, trapRadius, GetTrapDamage(), trapTime);
+                currentEffect.ReleaseAOE(GlobalConfigs.ENUM_DAMAGE_SOURCE_STAGE, AOEPoint.AOEType.Common_Slow, trapElement, trapLevel, trapRadius, GetTrapDamage(), trapTime);
                 break;
             case ENUM_MANIULATE_TYPE_DRAG_IN:
-                currentEffect.ReleaseAOE(2, AOEPoint.AOEType.Common_DragIn, trapElement, trapLevel, trapRadius, GetTrapDamage(), trapTime);
+                currentEffect.ReleaseAOE(GlobalConfigs.ENUM_DAMAGE_SOURCE_STAGE, AOEPoint.AOEType.Common_DragIn, trapElement, trapLevel, trapRadius, GetTrapDamage(), trapTime);
                 break;
             case ENUM_MANIULATE_TYPE_PUSH_OUT:
-                currentEffect.ReleaseAOE(2, AOEPoint.AOEType.Common_PushOut, trapElement, trapLevel, trapRadius, GetTrapDamage(), trapTime);
+                currentEffect.ReleaseAOE(GlobalConfigs.ENUM_DAMAGE_SOURCE_STAGE, AOEPoint.AOEType.Common_PushOut, trapElement, trapLevel, trapRadius, GetTrapDamage(), trapTime);
                 break;
             case ENUM_MANIULATE_TYPE_STUN:
-                currentEffect.ReleaseAOE(2, AOEPoint.AOEType.Common_Stun, trapElement, trapLevel, trapRadius, GetTrapDamage(), trapTime);
+                currentEffect.ReleaseAOE(GlobalConfigs.ENUM_DAMAGE_SOURCE_STAGE, AOEPoint.AOEType.Common_Stun, trapElement, trapLevel, trapRadius, GetTrapDamage(), trapTime);
                 break;
             default:
-                currentEffect.ReleaseAOE(2, AOEPoint.AOEType.Common_Blast, trapElement, trapLevel, trapRadius, GetTrapDamage(), trapTime);
+                currentEffect.ReleaseAOE(GlobalConfigs.ENUM_DAMAGE_SOURCE_STAGE, AOEPoint.AOEType.Common_Blast, trapElement, trapLevel, trapRadius, GetTrapDamage(), trapTime);
                 break;
         }
 

@@ -53,7 +53,7 @@ public class TrapSpike : BaseContactComponent
             Vector2 dir = src.transform.position - transform.position;
             if (srcBody != null)
             {
-                srcBody.TakeDamage(0, trapLevel, GetTrapDamage(), 2);
+                srcBody.TakeDamage(ElementConfig.ELEMENT_NONE, trapLevel, GetTrapDamage(), GlobalConfigs.ENUM_DAMAGE_SOURCE_STAGE);
             }
             if (srcPhysics != null)
             {
@@ -61,7 +61,7 @@ public class TrapSpike : BaseContactComponent
             }
             GameSystem.PlaySFX("SpikeContact");
 
-            Vector2 hitPos = (Vector2)src.transform.position;
+            Vector2 hitPos = src.transform.position;
             // Places the effect half a unit further out along the push direction.
             hitPos += dir.normalized * 0.5f;
             ReleaseSpikeHitEffect(hitPos, dir.normalized);
