@@ -32,7 +32,7 @@ public class AudioDispatcher : BaseObject
                 if (position != null)
                     AudioManager.Instance.Play(dbName, aggName, (Vector3)(Vector2)position);
                 else
-                    AudioManager.Instance.Play(dbName, aggName, (Vector3)Vector2.zero);
+                    AudioManager.Instance.Play(dbName, aggName, Vector3.zero);
             }
             else if(msg.BroadcastContent == "AudioFollow")
             {

@@ -198,7 +198,7 @@ public class SpawnerEnemy : BaseStageObjectController
 
                 // 出生点随机偏移
                 Vector2 offset = NumberUtils.RandomVector2();
-                Vector2 finalPos = (Vector2)this.transform.position;
+                Vector2 finalPos = this.transform.position;
                 finalPos += offset;
 
                 // 约束修正
@@ -206,7 +206,7 @@ public class SpawnerEnemy : BaseStageObjectController
                 finalPos = GameSystem.Instance.mapService.ClampPointWithGrid(finalPos, 0.5f);
                 finalPos = GameSystem.Instance.mapService.AvoidStageObject(finalPos, 0.5f);
 
-                enemyInstance.transform.position = (Vector3)finalPos;
+                enemyInstance.transform.position = finalPos;
 
                 // 初始化属性
                 BaseMonsterController monsterCtrl = enemyInstance.GetComponent<BaseMonsterController>();
