@@ -816,7 +816,7 @@ public class StageMapService : EmptyService{
         && y<mapData.stageMapRect.topEdge - 1
         && y>mapData.stageMapRect.botEdge + 1){
             for(int i=0;i<mapData.mapLayers.Count;i++){
-                if(mapData.mapLayers[i].layerType == 1){
+                if(mapData.mapLayers[i].layerType == StageMapLayer.MapLayerType.MapStructureLayer){
                     string cellID = StageMapCell.CompileID(x, y);
                     return mapData.mapLayers[i].layerCells.ContainsKey(cellID);
                 }
@@ -1013,7 +1013,7 @@ public class StageMapService : EmptyService{
     /// </summary>
     private void GenerateStagePhyStructure(int width, int height){
 
-        StageMapLayer layer = mapData.mapLayers[1];
+        StageMapLayer layer = mapData.mapLayers[StageMapLayer.MapLayerType.MapStructureLayer];
         int wRange = width/2;
         int hRange = height/2;
         int leftEdge;
@@ -1153,7 +1153,7 @@ public class StageMapService : EmptyService{
 
     private bool CheckHalfWall(int x, int y){
         string cellID = StageMapCell.CompileID(x, y);
-        if(mapData.mapLayers[1].layerCells.ContainsKey(cellID) && mapData.mapLayers[1].layerCells[cellID].tValue == 5){
+        if(mapData.mapLayers[StageMapLayer.MapLayerType.MapStructureLayer].layerCells.ContainsKey(cellID) && mapData.mapLayers[StageMapLayer.MapLayerType.MapStructureLayer].layerCells[cellID].tValue == 5){
             return true;
         }
         return false;
@@ -1161,7 +1161,7 @@ public class StageMapService : EmptyService{
 
     private bool CheckWholeWall(int x, int y){
         string cellID = StageMapCell.CompileID(x, y);
-        if(mapData.mapLayers[1].layerCells.ContainsKey(cellID) && mapData.mapLayers[1].layerCells[cellID].tValue == 0){
+        if(mapData.mapLayers[StageMapLayer.MapLayerType.MapStructureLayer].layerCells.ContainsKey(cellID) && mapData.mapLayers[StageMapLayer.MapLayerType.MapStructureLayer].layerCells[cellID].tValue == 0){
             return true;
         }
         return false;
@@ -1187,7 +1187,7 @@ public class StageMapService : EmptyService{
 
     private bool CheckMapWall(int x, int y){
         string cellID = StageMapCell.CompileID(x, y);
-        return mapData.mapLayers[1].layerCells.ContainsKey(cellID);
+        return mapData.mapLayers[StageMapLayer.MapLayerType.MapStructureLayer].layerCells.ContainsKey(cellID);
     }
 
     /// <summary>
@@ -1289,14 +1289,14 @@ public class StageMapService : EmptyService{
         if(x-1>=mapData.stageMapRect.leftEdge){
             if(CheckMapWall(x-1, y)){
                 StageMapCell cell = new StageMapCell(x, y, fs);
-                mapData.mapLayers[0].layerCells[cell.GetIndentifier()] = cell;
+                mapData.mapLayers[StageMapLayer.MapLayerType.MapBGLayer].layerCells[cell.GetIndentifier()] = cell;
             }else{
                 StageMapCell cell = new StageMapCell(x, y, fb);
                 if(NumberUtils.RandomFloat(1, 0) <= p){
                     int backChoice = NumberUtils.RandomInteger(fv.Length-1, 0);
                     cell.tValue = fv[backChoice];
                 }
-                mapData.mapLayers[0].layerCells[cell.GetIndentifier()] = cell;
+                mapData.mapLayers[StageMapLayer.MapLayerType.MapBGLayer].layerCells[cell.GetIndentifier()] = cell;
             }
         }
     }
@@ -1304,16 +1304,16 @@ public class StageMapService : EmptyService{
     private void PutWallTile(int x, int y, int wb, int wd, int[] wv, float p){
         // Assumes (x, y) is in layer 1, which the caller guarantees through CheckMapWall. Full
         // walls get wb or a random variant; half walls always get wd.
-        if(mapData.mapLayers[1].layerCells[StageMapCell.CompileID(x, y)].tValue == 0){
+        if(mapData.mapLayers[StageMapLayer.MapLayerType.MapStructureLayer].layerCells[StageMapCell.CompileID(x, y)].tValue == 0){
             StageMapCell cell = new StageMapCell(x, y, wb);
             if(NumberUtils.RandomFloat(1, 0) <= p){
                 int backChoice = NumberUtils.RandomInteger(wv.Length-1, 0);
                 cell.tValue = wv[backChoice];
             }
-            mapData.mapLayers[2].layerCells[cell.GetIndentifier()] = cell;
+            mapData.mapLayers[StageMapLayer.MapLayerType.MapObjectLayer].layerCells[cell.GetIndentifier()] = cell;
         }else{
             StageMapCell cell = new StageMapCell(x, y, wd);
-            mapData.mapLayers[2].layerCells[cell.GetIndentifier()] = cell;
+            mapData.mapLayers[StageMapLayer.MapLayerType.MapObjectLayer].layerCells[cell.GetIndentifier()] = cell;
         }
     }
 
