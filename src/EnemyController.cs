@@ -45,11 +45,11 @@ public class EnemyController : BaseMonsterController
 
                 // Each close weapon type scales its slash effect by its own factor, so effect size
                 // follows the weapon.
-                if (weaponType == 1)
+                if (weaponType == WeaponConfig.WEAPON_TYPE_CLAYMORE)
                     slash.transform.localScale *= 2.4f;
-                if (weaponType == 2)
+                if (weaponType == WeaponConfig.WEAPON_TYPE_POLEARM)
                     slash.transform.localScale *= 3.2f;
-                if (weaponType == 3)
+                if (weaponType == WeaponConfig.WEAPON_TYPE_HAMMER)
                     slash.transform.localScale *= 2.4f;
 
                 slashCtrl = slash.GetComponent<ParticleController>();
@@ -150,7 +150,7 @@ public class EnemyController : BaseMonsterController
         int weaponType = GetWeaponType();
 
         // Weapon type 6 fires a five-line spread and every other gun shows a single line.
-        int lineNum = weaponType == 6 ? 5 : 1;
+        int lineNum = weaponType == WeaponConfig.WEAPON_TYPE_SHOTGUN ? 5 : 1;
 
         shotIndicator.SetupCallback(RangeFireCallback);
         shotIndicator.StartIndicator(point, characterFaceDir, GetWeaponIndicatorDelay(weaponType), lineNum, 2f);

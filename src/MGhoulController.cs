@@ -215,7 +215,7 @@ public class MGhoulController : BaseMonsterController, IRaidAttack
         }
 
         areaIndicator.SetupAreaCallback(BladeSwingCallback);
-        areaIndicator.SetupType(1);
+        areaIndicator.SetupType(AreaIndicator.TYPE_BOX);
 
         int weaponType = GetWeaponType();
         float delay = GetWeaponIndicatorDelay(weaponType);
@@ -235,7 +235,7 @@ public class MGhoulController : BaseMonsterController, IRaidAttack
     {
         int weaponType = GetWeaponType();
         // Weapon type 6 is telegraphed as 5 shots and every other gun as 1.
-        int shots = (weaponType == 6) ? 5 : 1;
+        int shots = (weaponType == WEAPON_TYPE_SHOTGUN) ? 5 : 1;
 
         shotIndicator.SetupCallback(RangeFireCallback);
         shotIndicator.StartIndicator(point, characterFaceDir, GetWeaponIndicatorDelay(weaponType), shots, 2.0f);

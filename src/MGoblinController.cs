@@ -144,7 +144,7 @@ public class MGoblinController : BaseMonsterController
         }
 
         areaIndicator.SetupAreaCallback(BladeSwingCallback);
-        areaIndicator.SetupType(1);
+        areaIndicator.SetupType(AreaIndicator.TYPE_BOX);
 
         int weaponType = GetWeaponType();
         float delay = GetWeaponIndicatorDelay(weaponType);
@@ -163,7 +163,7 @@ public class MGoblinController : BaseMonsterController
     private void RangeFire(Vector2 point)
     {
         int weaponType = GetWeaponType();
-        int shots = (weaponType == 6) ? 5 : 1;
+        int shots = (weaponType == WEAPON_TYPE_SHOTGUN) ? 5 : 1;
 
         shotIndicator.SetupCallback(RangeFireCallback);
         shotIndicator.StartIndicator(point, characterFaceDir, GetWeaponIndicatorDelay(weaponType), shots, 2.0f);
@@ -234,7 +234,7 @@ public class MGoblinController : BaseMonsterController
         areaIndicator.transform.position = point;
 
         areaIndicator.SetupAreaCallback(MagicReleaseCallback);
-        areaIndicator.SetupType(0);
+        areaIndicator.SetupType(AreaIndicator.TYPE_CIRCLE);
         areaIndicator.StartIndicator(delay, radius, false);
     }
 

@@ -160,7 +160,7 @@ public class MSkeletonController : BaseMonsterController
             areaIndicator = areaIndiInst.GetComponent<AreaIndicator>();
         }
         areaIndicator.SetupAreaCallback(BladeSwingCallback);
-        areaIndicator.SetupType(1);
+        areaIndicator.SetupType(AreaIndicator.TYPE_BOX);
         int weaponType = GetWeaponType();
         areaIndicator.StartIndicator(
             GetWeaponIndicatorDelay(weaponType),
@@ -177,7 +177,7 @@ public class MSkeletonController : BaseMonsterController
     {
         int weaponType = GetWeaponType();
         // Only weapon type 6 shows an indicator of depth 5; every other gun shows depth 1.
-        int depth      = weaponType == 6 ? 5 : 1;
+        int depth      = weaponType == WeaponConfig.WEAPON_TYPE_SHOTGUN ? 5 : 1;
         shotIndicator.SetupCallback(RangeFireCallback);
         shotIndicator.StartIndicator(
             point,
@@ -243,7 +243,7 @@ public class MSkeletonController : BaseMonsterController
         // Each spell moves the reused indicator to its own point.
         areaIndicator.transform.position = point;
         areaIndicator.SetupAreaCallback(MagicReleaseCallback);
-        areaIndicator.SetupType(0);
+        areaIndicator.SetupType(AreaIndicator.TYPE_CIRCLE);
         areaIndicator.StartIndicator(
             delay,
             radius,

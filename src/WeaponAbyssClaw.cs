@@ -8,7 +8,7 @@ public class WeaponAbyssClaw : BaseMagicWeapon
     {
         // Shares weaponType 10 with WeaponStaves, so both read the same name, damage and mana cost
         // entries.
-        weaponType = 10;
+        weaponType = WeaponConfig.WEAPON_TYPE_STAVES;
         magicPhyEffect = (int)MagicArea.PhyMagicEffect.Restrain;
         weaponName = WeaponConfig.weaponNameList[weaponType];
         magicAreaRes = new ResourceURI("MagicArea", ResourceType.Asset_Bundle);

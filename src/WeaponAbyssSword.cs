@@ -8,7 +8,7 @@ public class WeaponAbyssSword : BaseCloseWeapon
     Vector2 waveAreaSize;
     public WeaponAbyssSword(GameObject owner, float delay) : base(owner, delay)
     {
-        weaponType = 15;
+        weaponType = WeaponConfig.WEAPON_TYPE_ABYSS_SWORD;
         weaponName = "深渊巨剑";
         weaponRange = 3.2f;
         weaponAngle = 150;

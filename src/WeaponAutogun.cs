@@ -6,7 +6,7 @@ public class WeaponAutogun : BaseRangeWeapon
 {
     public WeaponAutogun(GameObject owner, float delay) : base(owner, delay)
     {
-        weaponType = 4;
+        weaponType = WeaponConfig.WEAPON_TYPE_AUTOGUN;
         weaponName = WeaponConfig.weaponNameList[weaponType];
         bulletRes = new ResourceURI("GunBullet", ResourceType.Asset_Bundle);
         // One bullet straight along dir. The autogun and the semigun differ here only in

@@ -8,7 +8,7 @@ public class WeaponBarlogArm : BaseCloseWeapon
     float shockRadius;
     public WeaponBarlogArm(GameObject owner, float delay) : base(owner, delay)
     {
-        weaponType = 13;
+        weaponType = WeaponConfig.WEAPON_TYPE_BARLOG_ARM;
         // The name is fixed here instead of read from WeaponConfig, but weaponType 13 still
         // indexes the damage and mana tables.
         weaponName = "岩柱";
@@ -57,7 +57,7 @@ public class WeaponBarlogArm : BaseCloseWeapon
         {
             // Knockback points away from the owner with strength 2. A target at the owner's
             // position gives a zero vector, and normalized stays zero.
-            Vector2 dir = (Vector2)(target.transform.position - weaponOwner.transform.position);
+            Vector2 dir = target.transform.position - weaponOwner.transform.position;
             target.GetComponent<IPhysics>()?.ImposeForce(dir.normalized, 2);
             IBody body = target.GetComponent<IBody>();
             body?.TakeHit(weaponType, weaponElement, true);
@@ -74,7 +74,7 @@ public class WeaponBarlogArm : BaseCloseWeapon
     {
         if (GlobalConfigs.CheckPlayerTag(target.tag) || GlobalConfigs.CheckMonsterTag(target.tag))
         {
-            Vector2 dir = (Vector2)(target.transform.position - weaponOwner.transform.position);
+            Vector2 dir = target.transform.position - weaponOwner.transform.position;
             target.GetComponent<IPhysics>()?.ImposeForce(dir.normalized, 2);
             IBody body = target.GetComponent<IBody>();
             body?.TakeHit(weaponType, weaponElement, false);

@@ -6,7 +6,7 @@ public class WeaponCerberusClaw : BaseCloseWeapon
 {
     public WeaponCerberusClaw(GameObject owner, float delay) : base(owner, delay)
     {
-        weaponType = 12;
+        weaponType = WeaponConfig.WEAPON_TYPE_CERBERUS_CLAW;
         weaponName = "爪子";
         // Range 1 is the shortest reach of the close weapons. With no follow-up effect, each
         // target is hit at most once per attack.

@@ -8,7 +8,7 @@ public class WeaponClaymore : BaseCloseWeapon
     Vector2 waveAreaSize;
     public WeaponClaymore(GameObject owner, float delay) : base(owner, delay)
     {
-        weaponType = 1;
+        weaponType = WeaponConfig.WEAPON_TYPE_CLAYMORE;
         weaponName = WeaponConfig.weaponNameList[weaponType];
         weaponRange = 2.4f;
         weaponAngle = 150;

@@ -6,7 +6,7 @@ public class WeaponGrenade : BaseRangeWeapon
 {
     public WeaponGrenade(GameObject owner, float delay) : base(owner, delay)
     {
-        weaponType = 7;
+        weaponType = WeaponConfig.WEAPON_TYPE_GRENADE;
         weaponName = WeaponConfig.weaponNameList[weaponType];
         bulletRes = new ResourceURI("GrenadeBullet", ResourceType.Asset_Bundle);
         bulletCountPerShot = 1;

@@ -8,7 +8,7 @@ public class WeaponHammer : BaseCloseWeapon
     float shockRadius;
     public WeaponHammer(GameObject owner, float delay) : base(owner, delay)
     {
-        weaponType = 3;
+        weaponType = WeaponConfig.WEAPON_TYPE_HAMMER;
         weaponName = WeaponConfig.weaponNameList[weaponType];
         weaponRange = 2.4f;
         weaponAngle = 150;
@@ -62,7 +62,7 @@ public class WeaponHammer : BaseCloseWeapon
         {
             // Knockback points away from the owner with strength 2. A target exactly on the owner
             // gets a zero direction.
-            Vector2 dir = (Vector2)(target.transform.position - weaponOwner.transform.position);
+            Vector2 dir = target.transform.position - weaponOwner.transform.position;
             target.GetComponent<IPhysics>()?.ImposeForce(dir.normalized, 2);
             // The stun is applied on both hits, so a target caught in the cone receives it twice.
             target.GetComponent<IPhysics>()?.ImposeStatus(PhysicsStateConfigs.P_STAT_KNOCKDOWN);
@@ -80,7 +80,7 @@ public class WeaponHammer : BaseCloseWeapon
         }
         else
         {
-            Vector2 dir = (Vector2)(target.transform.position - weaponOwner.transform.position);
+            Vector2 dir = target.transform.position - weaponOwner.transform.position;
             target.GetComponent<IPhysics>()?.ImposeForce(dir.normalized, 2);
             target.GetComponent<IPhysics>()?.ImposeStatus(PhysicsStateConfigs.P_STAT_KNOCKDOWN);
             IBody body = target.GetComponent<IBody>();

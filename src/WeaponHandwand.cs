@@ -6,7 +6,7 @@ public class WeaponHandwand : BaseRangeWeapon
 {
     public WeaponHandwand(GameObject owner, float delay) : base(owner, delay)
     {
-        weaponType = 8;
+        weaponType = WeaponConfig.WEAPON_TYPE_HANDWAND;
         weaponName = WeaponConfig.weaponNameList[weaponType];
         bulletRes = new ResourceURI("MagicBullet", ResourceType.Asset_Bundle);
         bulletCountPerShot = 1;

@@ -6,7 +6,7 @@ public class WeaponLongwand : BaseMagicWeapon
 {
     public WeaponLongwand(GameObject owner, float delay) : base(owner, delay)
     {
-        weaponType = 11;
+        weaponType = WeaponConfig.WEAPON_TYPE_LONGWAND;
         weaponName = WeaponConfig.weaponNameList[weaponType];
         magicPhyEffect = (int)MagicArea.PhyMagicEffect.Stun;
         magicAreaRes = new ResourceURI("MagicArea", ResourceType.Asset_Bundle);

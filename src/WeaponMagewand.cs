@@ -6,7 +6,7 @@ public class WeaponMagewand : BaseRangeWeapon
 {
     public WeaponMagewand(GameObject owner, float delay) : base(owner, delay)
     {
-        weaponType = 9;
+        weaponType = WeaponConfig.WEAPON_TYPE_MAGICWAND;
         weaponName = WeaponConfig.weaponNameList[weaponType];
         // Same speed and count as the hand wand; only the bullet resource and weaponType differ.
         bulletRes = new ResourceURI("TraceBullet", ResourceType.Asset_Bundle);

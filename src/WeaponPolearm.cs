@@ -8,7 +8,7 @@ public class WeaponPolearm : BaseCloseWeapon
     float spinRadius;
     public WeaponPolearm(GameObject owner, float delay) : base(owner, delay)
     {
-        weaponType = 2;
+        weaponType = WeaponConfig.WEAPON_TYPE_POLEARM;
         weaponName = WeaponConfig.weaponNameList[weaponType];
         // The cone reaches 3.2 but the spin only 1.6, so the follow-up re-hits just the targets
         // within half the cone range, in any direction.

@@ -6,7 +6,7 @@ public class WeaponSemigun : BaseRangeWeapon
 {
     public WeaponSemigun(GameObject owner, float delay) : base(owner, delay)
     {
-        weaponType = 5;
+        weaponType = WeaponConfig.WEAPON_TYPE_SEMIGUN;
         weaponName = WeaponConfig.weaponNameList[weaponType];
         bulletRes = new ResourceURI("GunBullet", ResourceType.Asset_Bundle);
         // Same bullet, speed and count as the autogun. weaponType 5 selects its own name, damage

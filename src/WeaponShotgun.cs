@@ -6,7 +6,7 @@ public class WeaponShotgun : BaseRangeWeapon
 {
     public WeaponShotgun(GameObject owner, float delay) : base(owner, delay)
     {
-        weaponType = 6;
+        weaponType = WeaponConfig.WEAPON_TYPE_SHOTGUN;
         weaponName = WeaponConfig.weaponNameList[weaponType];
         bulletRes = new ResourceURI("GunBullet", ResourceType.Asset_Bundle);
         // Five pellets 2 degrees apart span -4 to +4 degrees, and each pellet carries the full

@@ -8,7 +8,7 @@ public class WeaponStaves : BaseMagicWeapon
     {
         // Same weaponType 10 as the abyss claw, so the two share table entries. Radius 3 is
         // smaller than the claw's 4.
-        weaponType = 10;
+        weaponType = WeaponConfig.WEAPON_TYPE_STAVES;
         magicPhyEffect = (int)MagicArea.PhyMagicEffect.Restrain;
         weaponName = WeaponConfig.weaponNameList[weaponType];
         magicAreaRes = new ResourceURI("MagicArea", ResourceType.Asset_Bundle);
