@@ -257,7 +257,7 @@ public class AOEPoint : MonoBehaviour
                 if (CheckTypeSlowdown())
                 {
                     // Slowdown types only apply status 1 and no force.
-                    target.ImposeStatus(1);
+                    target.ImposeStatus(PhysicsStateConfigs.P_STAT_SLOW);
                     continue;
                 }
                 else if (CheckTypeDragIn() || CheckTypeShrink())
@@ -294,7 +294,7 @@ public class AOEPoint : MonoBehaviour
                 }
                 else if (CheckTypeStun())
                 {
-                    target.ImposeStatus(2);
+                    target.ImposeStatus(PhysicsStateConfigs.P_STAT_KNOCKDOWN);
                     continue;
                 }
             }

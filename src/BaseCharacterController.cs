@@ -362,13 +362,13 @@ public abstract class BaseCharacterController : HierarchyStateMachine, IBody, IC
             case 1: {
                 retStatus = 0;
                 raObj.TakeReaction(source, transform, enhance);
-                physicStatus.ImposeStatus(3);
+                physicStatus.ImposeStatus(PhysicsStateConfigs.P_STAT_FREEZE);
                 break;
             }
             case 2: {
                 retStatus = 4;
                 raObj.TakeReaction(source, transform, enhance);
-                physicStatus.ImposeStatus(1);
+                physicStatus.ImposeStatus(PhysicsStateConfigs.P_STAT_SLOW);
                 break;
             }
             case 3: {
@@ -379,16 +379,16 @@ public abstract class BaseCharacterController : HierarchyStateMachine, IBody, IC
                 // back through TakeDamage, so the alive and CanGetDamage checks and the shield
                 // rules still apply.
                 float dmg = 10f * ElementConfig.GetReactionMultiplier(enhance);
-                TakeDamage(ElementConfig.ELEMENT_NONE, enhance, dmg, 3);
+                TakeDamage(ElementConfig.ELEMENT_NONE, enhance, dmg, GlobalConfigs.ENUM_DAMAGE_SOURCE_REACTION);
                 
-                physicStatus.ImposeStatus(5);
+                physicStatus.ImposeStatus(PhysicsStateConfigs.P_STAT_ROOTED);
                 break;
             }
             // ========================================================
             case 4: {
                 retStatus = 0;
                 raObj.TakeReaction(source, transform, enhance);
-                physicStatus.ImposeStatus(4);
+                physicStatus.ImposeStatus(PhysicsStateConfigs.P_STAT_WEAKNESS);
                 break;
             }
             case 8: {
@@ -398,9 +398,9 @@ public abstract class BaseCharacterController : HierarchyStateMachine, IBody, IC
                 float dmg = 25f * ElementConfig.GetReactionMultiplier(enhance);
                 // Element 5 is passed, so this damage goes through the magic path and can add an
                 // element again through ApplyMagicElement.
-                TakeDamage(5, enhance, dmg, 3);
+                TakeDamage(5, enhance, dmg, GlobalConfigs.ENUM_DAMAGE_SOURCE_REACTION);
                 
-                physicStatus.ImposeStatus(0);
+                physicStatus.ImposeStatus(PhysicsStateConfigs.P_STAT_DEFENDLESS);
                 break;
             }
             // ========================================================
@@ -411,9 +411,9 @@ public abstract class BaseCharacterController : HierarchyStateMachine, IBody, IC
                 float dmg = 50f * ElementConfig.GetReactionMultiplier(enhance);
                 // Status 3 is removed after the damage is applied, which also runs
                 // FinishPhysicStatus(3) and can restore animation speed.
-                TakeDamage(2, enhance, dmg, 3);
+                TakeDamage(2, enhance, dmg, GlobalConfigs.ENUM_DAMAGE_SOURCE_REACTION);
                 
-                physicStatus.RemoveStatus(3);
+                physicStatus.RemoveStatus(PhysicsStateConfigs.P_STAT_FREEZE);
                 break;
             }
             // ========================================================
@@ -422,16 +422,16 @@ public abstract class BaseCharacterController : HierarchyStateMachine, IBody, IC
                 raObj.TakeReaction(source, transform, enhance);
                 
                 float dmg = 25f * ElementConfig.GetReactionMultiplier(enhance);
-                TakeDamage(ElementConfig.ELEMENT_NONE, enhance, dmg, 3);
+                TakeDamage(ElementConfig.ELEMENT_NONE, enhance, dmg, GlobalConfigs.ENUM_DAMAGE_SOURCE_REACTION);
                 
-                physicStatus.ImposeStatus(0);
+                physicStatus.ImposeStatus(PhysicsStateConfigs.P_STAT_DEFENDLESS);
                 break;
             }
             // ========================================================
             case 12: {
                 retStatus = 4;
                 raObj.TakeReaction(source, transform, enhance);
-                physicStatus.ImposeStatus(6);
+                physicStatus.ImposeStatus(PhysicsStateConfigs.P_STAT_FIXED);
                 break;
             }
             // ========================================================

@@ -436,7 +436,7 @@ public abstract class BaseMonsterRobot : BaseRobotController, IWarnActivate
 	/// </summary>
 	public override void SetupRobotFeature(Dictionary<string, FeatureData> robotFeature)
 	{
-		this.monsterStrategy = 0;
+		this.monsterStrategy = GlobalConfigs.ENUM_ROBOT_STRATEGY_IDLE;
 		
 		if(robotFeature.ContainsKey("MonsterStrategy"))
 		{
@@ -450,7 +450,7 @@ public abstract class BaseMonsterRobot : BaseRobotController, IWarnActivate
 			this.isActive = activeNum > 0;
 		}
 		
-		if(this.monsterStrategy == 2 && 
+		if(this.monsterStrategy == GlobalConfigs.ENUM_ROBOT_STRATEGY_PATROL && 
 			robotFeature.ContainsKey("PatrolStart") && 
 			robotFeature.ContainsKey("PatrolFinish"))
 		{
@@ -467,7 +467,7 @@ public abstract class BaseMonsterRobot : BaseRobotController, IWarnActivate
 	
 	protected void UpdateRobotStrategy()
 	{
-		if(this.monsterStrategy == 2)
+		if(this.monsterStrategy == GlobalConfigs.ENUM_ROBOT_STRATEGY_PATROL)
 		{
 			if(this.canPatrol)
 			{
@@ -478,7 +478,7 @@ public abstract class BaseMonsterRobot : BaseRobotController, IWarnActivate
 				this.ChangeState(RobotState.Wander);
 			}
 		}
-		else if(this.monsterStrategy == 1)
+		else if(this.monsterStrategy == GlobalConfigs.ENUM_ROBOT_STRATEGY_WANDER)
 		{
 			this.ChangeState(RobotState.Wander);
 		}

@@ -169,7 +169,7 @@ public class DummyController : BaseCharacterController
 			case 3:
 				// Type 3 goes back through TakeDamage with the DOT amount, so the normal damage
 				// path handles it instead of this switch.
-				this.TakeDamage(0, 0, dmg, 6);
+				this.TakeDamage(0, 0, dmg, GlobalConfigs.ENUM_DAMAGE_SOURCE_DOT_BUFF);
 				break;
 		}
 	}

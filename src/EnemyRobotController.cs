@@ -298,8 +298,8 @@ public class EnemyRobotController : BaseRobotController
         {
             if (retreatTimer.Done)
             {
-                Vector2 robotPos = (Vector2)transform.position;
-                Vector2 enemyPos = (Vector2)characterManager.PlayerCharacter.transform.position;
+                Vector2 robotPos = transform.position;
+                Vector2 enemyPos = characterManager.PlayerCharacter.transform.position;
 
                 retreatDirection = (robotPos - enemyPos).normalized;
                 retreatDirection = FindRetreatDirection(retreatDirection);

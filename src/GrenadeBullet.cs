@@ -121,7 +121,7 @@ public class GrenadeBullet : BaseBullet
 
                     IPhysics target = hitCollider.GetComponent<IPhysics>();
                     target?.ImposeForce(moveVector.normalized, power);
-                    target?.ImposeStatus(2);
+                    target?.ImposeStatus(PhysicsStateConfigs.P_STAT_KNOCKDOWN);
                 }
             }
 

@@ -318,7 +318,7 @@ public class MAbyssController : BaseMonsterController
             GameObject target = lastPressureTargetList[i];
             // Distance is measured from the transform, while the overlap uses the rigidbody
             // position.
-            Vector2 dist = (Vector2)(target.transform.position - this.transform.position);
+            Vector2 dist = target.transform.position - this.transform.position;
 
             IBody body = target.GetComponent<IBody>();
             if(dist.magnitude <= range)

@@ -94,7 +94,7 @@ public class MCerberusController : BaseMonsterController
         }
 
         // Weapon type 12 also gates Attack, so only this weapon is used for close attacks.
-        if(weaponType == 12)
+        if(weaponType == WeaponConfig.WEAPON_TYPE_CERBERUS_CLAW)
         {
             weaponController.weaponFX.RegisterEvent(0.05f, SlashCallback);
         }
@@ -217,7 +217,7 @@ public class MCerberusController : BaseMonsterController
 
     public override void Attack(Vector2 target)
     {
-        if (weapon.weaponType == 12)
+        if (weapon.weaponType == WeaponConfig.WEAPON_TYPE_CERBERUS_CLAW)
         {
             CloseAttack((target - characterRigid.position).normalized);
         }
@@ -232,7 +232,7 @@ public class MCerberusController : BaseMonsterController
 
         if(body != null)
         {
-            body.TakeDamage(StatusType.HP,0, 25f, 1);
+            body.TakeDamage(StatusType.HP,0, 25f, GlobalConfigs.ENUM_DAMAGE_SOURCE_MONSTER);
         }
     }
 

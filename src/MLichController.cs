@@ -171,7 +171,7 @@ public class MLichController : BaseMonsterController, ISoulBreaker
         areaIndicator.transform.position = point;
 
         areaIndicator.SetupAreaCallback(MagicReleaseCallback);
-        areaIndicator.SetupType(0);
+        areaIndicator.SetupType(AreaIndicator.TYPE_CIRCLE);
         areaIndicator.StartIndicator(delay, radius, false);
     }
 

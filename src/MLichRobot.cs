@@ -54,7 +54,7 @@ public class MLichRobot : BaseMonsterRobot
         {
             if (operateInterface.CanOperate() && TargetInRange() && operateInterface.CanAttack())
             {
-                operateInterface.Attack((Vector2)characterManager.PlayerCharacter.transform.position);
+                operateInterface.Attack(characterManager.PlayerCharacter.transform.position);
             }
         }
     }
