@@ -341,30 +341,30 @@ public class PlayerController : BaseCharacterController, IOverwhelming
         int type = isLeftHand ? dynamicData.GetPlayerLeftWeaponType() : dynamicData.GetPlayerRightWeaponType();
         switch (type)
         {
-            case 0://SINGLE_SWORD
+            case WeaponConfig.WEAPON_TYPE_SWORD:
                 r = 1.6f;
                 break;
-            case 1://BIG_SWORD
+            case WeaponConfig.WEAPON_TYPE_CLAYMORE:
                 r = 2.4f;
                 break;
-            case 2://TWIN_SLASH
+            case WeaponConfig.WEAPON_TYPE_POLEARM:
                 r = 3.2f;
                 break;
-            case 3://SPEAR_SLASH
+            case WeaponConfig.WEAPON_TYPE_HAMMER:
                 r = 2.4f;
                 break;
-            case 4://PISTOL
-            case 5://RIFLE
-            case 6://HAND_CANNON
-            case 7://MACHINE_GUN
-            case 8://SHOTTY_GUN
-            case 9://SNIPER_RIFLE
+            case WeaponConfig.WEAPON_TYPE_AUTOGUN:
+            case WeaponConfig.WEAPON_TYPE_SEMIGUN:
+            case WeaponConfig.WEAPON_TYPE_SHOTGUN:
+            case WeaponConfig.WEAPON_TYPE_GRENADE:
+            case WeaponConfig.WEAPON_TYPE_HANDWAND:
+            case WeaponConfig.WEAPON_TYPE_MAGICWAND:
                 r = 6f;
                 break;
-            case 10://DRILL_BADSE
+            case WeaponConfig.WEAPON_TYPE_STAVES:
                 r = 4f;
                 break;
-            case 11://FLAME_SPRAY
+            case WeaponConfig.WEAPON_TYPE_LONGWAND:
                 r = 5f;
                 break;
             default:
@@ -594,7 +594,7 @@ public class PlayerController : BaseCharacterController, IOverwhelming
                     if (dynamicData.CheckPlayerMana(manaCost))
                     {
                         leftWeaponController.DoAttack();
-                        if (leftWeaponElement != 0)
+                        if (leftWeaponElement != ElementConfig.ELEMENT_NONE)
                         {
                             dynamicData.PlayerConsumeMana(manaCost);
                         }
@@ -692,7 +692,7 @@ public class PlayerController : BaseCharacterController, IOverwhelming
                     if (dynamicData.CheckPlayerMana(manaCost))
                     {
                         rightWeaponController.DoAttack();
-                        if (rightWeaponElement != 0)
+                        if (rightWeaponElement != ElementConfig.ELEMENT_NONE)
                         {
                             dynamicData.PlayerConsumeMana(manaCost);
                         }
