@@ -710,13 +710,13 @@ public abstract class BaseMonsterController : BaseCharacterController, IOperate,
         var magicCount = monster.monsterResource.magicEssenceCount;
         if (magicCount > 0)
         {
-            DropResource(1, magicCount);
+            DropResource(GlobalConfigs.PICKUP_TYPE_MAGIC_ESSENCE, magicCount);
         }
 
         var commonCount = monster.monsterResource.commonMaterialCount;
         if (commonCount > 0)
         {
-            DropResource(2, commonCount);
+            DropResource(GlobalConfigs.PICKUP_TYPE_COMMON_MATERIAL, commonCount);
         }
         gameObject.SetActive(false);
     }

@@ -65,15 +65,15 @@ public class ElementBuffer : MonoBehaviour {
         elementReactTimer.UpdateTimer(Time.deltaTime);
         elementUnionTimer.UpdateTimer(Time.deltaTime);
         // The element code 0 means none, so expiry just clears the code and hides the icon.
-        if (elementLastTimer.Done && currentElement.element != 0) {
-            currentElement.element = 0;
+        if (elementLastTimer.Done && currentElement.element != ElementConfig.ELEMENT_NONE) {
+            currentElement.element = ElementConfig.ELEMENT_NONE;
             originElement.gameObject.SetActive(false);
         }
     }
 
     public void ImposeElement(int element, int enhance, int source) {
         if (!canImpose) return;
-        if (element == 0) return;
+        if (element == ElementConfig.ELEMENT_NONE) return;
         // Reapplying the same element is throttled by the union timer; a different one always goes
         // through.
         if (currentElement.element == element) {
@@ -91,7 +91,7 @@ public class ElementBuffer : MonoBehaviour {
         //can't impose anymore
         elementUnionTimer.ResetTimer();
 
-        if (currentElement.element != 0) {
+        if (currentElement.element != ElementConfig.ELEMENT_NONE) {
             
             if (CheckReaction(currentElement.element, element)) {
             // if reaction, enhance
@@ -142,7 +142,7 @@ public class ElementBuffer : MonoBehaviour {
         // A reactionCallback must be subscribed before any reaction, or this call throws.
         currentElement.element = reactionCallback(reaction, enhance, source);
 
-        if (currentElement.element == 0) {
+        if (currentElement.element == ElementConfig.ELEMENT_NONE) {
             originElement.gameObject.SetActive(false);
             // Finishing the timer marks the element expired immediately rather than waiting out 5
             // s.

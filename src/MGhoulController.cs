@@ -360,7 +360,7 @@ public class MGhoulController : BaseMonsterController, IRaidAttack
         }
 
         // Without a magic shield, element 0 does 0.8× damage and every other element does 2×.
-        return (element == 0 ? 0.8f : 2.0f) * base.MagicDamageMultiplier(element, dmg);
+        return (element == ElementConfig.ELEMENT_NONE ? 0.8f : 2.0f) * base.MagicDamageMultiplier(element, dmg);
     }
 
     protected override float PhysicDamageMultiplier(float dmg)

@@ -312,7 +312,7 @@ public class MSkeletonController : BaseMonsterController
         {
             // Without a magic shield, element 0 does double damage and every other element does
             // 0.8 of the base amount.
-            if (element == 0)
+            if (element == ElementConfig.ELEMENT_NONE)
             {
                 return 2f * base.MagicDamageMultiplier(element, dmg);
             }

@@ -43,7 +43,7 @@ public class TrapExplosive : BaseContactComponent
     {
         trapLevel = GameSystem.Instance.dynamicData.GetCurrentStageLevel();
         // The element is fixed at 0, so the explosion prefab is always "BombExplosion_0".
-        trapElement = 0;
+        trapElement = ElementConfig.ELEMENT_NONE;
         trapRadius = 3f;
         if (objectData.featureData.ContainsKey("DamageRadius"))
         {
