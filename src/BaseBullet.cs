@@ -491,17 +491,17 @@ public abstract class BaseBullet : MonoBehaviour
         if (sourceShooter != null)
         {
 
-            // A player shooter maps to 0 and a monster shooter to 1, reusing the hit-type values.
+            // A player shooter maps to the player source and a monster shooter to the monster source.
             if (GlobalConfigs.CheckPlayerTag(sourceShooter.tag))
             {
 
-                return ENUM_BULLET_HIT_TYPE_BODY;
+                return GlobalConfigs.ENUM_DAMAGE_SOURCE_PLAYER;
 
             }
             else if (GlobalConfigs.CheckMonsterTag(sourceShooter.tag))
             {
 
-                return ENUM_BULLET_HIT_TYPE_SHIELD_MAGIC;
+                return GlobalConfigs.ENUM_DAMAGE_SOURCE_MONSTER;
 
             }
 

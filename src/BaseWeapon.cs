@@ -109,11 +109,11 @@ public abstract class BaseWeapon : IWeapon
         {
             if (GlobalConfigs.CheckPlayerTag(weaponOwner.tag))
             {
-                return 0;
+                return GlobalConfigs.ENUM_DAMAGE_SOURCE_PLAYER;
             }
             else if (GlobalConfigs.CheckMonsterTag(weaponOwner.tag))
             {
-                return 1;
+                return GlobalConfigs.ENUM_DAMAGE_SOURCE_MONSTER;
             }
         }
         return -1;

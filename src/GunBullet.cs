@@ -72,7 +72,7 @@ public class GunBullet : BaseBullet
         {
             hit.collider.GetComponent<IHittable>()?.TakeHit(sourceShooter);
             GameSystem.PlaySFX("BulletHitRock");
-            DoHit(hit.point, 3);
+            DoHit(hit.point, ENUM_BULLET_HIT_TYPE_STRUCTURE);
             return true;
         }
 
@@ -100,21 +100,21 @@ public class GunBullet : BaseBullet
             // before physical shield.
             if (shield.CheckMagicShield())
             {
-                DoHit(hit.point, 1);
+                DoHit(hit.point, ENUM_BULLET_HIT_TYPE_SHIELD_MAGIC);
             }
             else if (shield.CheckPhysicShield())
             {
-                DoHit(hit.point, 2);
+                DoHit(hit.point, ENUM_BULLET_HIT_TYPE_SHIELD_PHYSIC);
             }
             else
             {
-                DoHit(hit.point, 0);
+                DoHit(hit.point, ENUM_BULLET_HIT_TYPE_BODY);
             }
         }
         else
         {
             GameSystem.PlaySFX("BulletHitRock");
-            DoHit(hit.point, 3);
+            DoHit(hit.point, ENUM_BULLET_HIT_TYPE_STRUCTURE);
         }
 
         return true;
@@ -127,16 +127,16 @@ public class GunBullet : BaseBullet
     {
         GameObject spark;
 
-        if (hitType == 0)
+        if (hitType == ENUM_BULLET_HIT_TYPE_BODY)
         {
             spark = GameObjectPooler.Instance.PickObject(bodySparkRes, hitPoint);
         }
-        else if (hitType == 1)
+        else if (hitType == ENUM_BULLET_HIT_TYPE_SHIELD_MAGIC)
         {
             spark = GameObjectPooler.Instance.PickObject(bodySparkRes, hitPoint);
         }
 
-        else if (hitType == 2)
+        else if (hitType == ENUM_BULLET_HIT_TYPE_SHIELD_PHYSIC)
         {
             spark = GameObjectPooler.Instance.PickObject(wallSparkRes, hitPoint);
         }

@@ -174,12 +174,12 @@ public class MagicArea : MonoBehaviour {
     protected virtual int GetDamageSource() {
         if (magicSource != null) {
             if (GlobalConfigs.CheckPlayerTag(magicSource.tag)) {
-                return 0;
+                return GlobalConfigs.ENUM_DAMAGE_SOURCE_PLAYER;
             }
             else if (GlobalConfigs.CheckMonsterTag(magicSource.tag)) {
-                return 1;
+                return GlobalConfigs.ENUM_DAMAGE_SOURCE_MONSTER;
             }
-            else return 2;
+            else return GlobalConfigs.ENUM_DAMAGE_SOURCE_STAGE;
         }
         else {
             return -1;

@@ -84,7 +84,7 @@ public class MagicBullet : BaseBullet
         if (GlobalConfigs.CheckHittable(hit.collider.tag))
         {
             hit.collider.GetComponent<IHittable>()?.TakeHit(sourceShooter);
-            DoHit(hit.point, 3);
+            DoHit(hit.point, ENUM_BULLET_HIT_TYPE_STRUCTURE);
             return true;
         }
 
@@ -98,21 +98,21 @@ public class MagicBullet : BaseBullet
             // The shield result is passed as hitType, but every hit type releases the same effect.
             if (shield.CheckMagicShield())
             {
-                DoHit(hit.point, 1);
+                DoHit(hit.point, ENUM_BULLET_HIT_TYPE_SHIELD_MAGIC);
             }
             else if (shield.CheckPhysicShield())
             {
-                DoHit(hit.point, 2);
+                DoHit(hit.point, ENUM_BULLET_HIT_TYPE_SHIELD_PHYSIC);
             }
             else
             {
-                DoHit(hit.point, 0);
+                DoHit(hit.point, ENUM_BULLET_HIT_TYPE_BODY);
             }
         }
         else
         {
             GameSystem.PlaySFX("MagicHit");
-            DoHit(hit.point, 3);
+            DoHit(hit.point, ENUM_BULLET_HIT_TYPE_STRUCTURE);
         }
 
         return true;
