@@ -53,12 +53,12 @@ public class HorizontalScrollerSelector : BaseWidget
         if (scroller.content != null)
         {
             viewportSize = scroller.viewport.rect.width;
-            HorizontalLayoutGroup component = scroller.content.GetComponent<HorizontalLayoutGroup>();
-            if (component != null)
+            HorizontalLayoutGroup layoutGroup = scroller.content.GetComponent<HorizontalLayoutGroup>();
+            if (layoutGroup != null)
             {
-                itemSpace = component.spacing;
-                leftPadding = component.padding.left;
-                rightPadding = component.padding.right;
+                itemSpace = layoutGroup.spacing;
+                leftPadding = layoutGroup.padding.left;
+                rightPadding = layoutGroup.padding.right;
             }
             else
             {
@@ -118,20 +118,20 @@ public class HorizontalScrollerSelector : BaseWidget
 
     public void MoveNext()
     {
-        int num = currentSelectIndex + 1;
+        int nextIndex = currentSelectIndex + 1;
         // Moves are ignored while an animation runs and at either end of the list.
-        if (!isAnimate && num >= 0 && num < itemDataList.Count)
+        if (!isAnimate && nextIndex >= 0 && nextIndex < itemDataList.Count)
         {
-            StartCoroutine(UpdateSelectAnimate(num));
+            StartCoroutine(UpdateSelectAnimate(nextIndex));
         }
     }
 
     public void MovePrev()
     {
-        int num = currentSelectIndex - 1;
-        if (!isAnimate && num >= 0 && num < itemDataList.Count)
+        int prevIndex = currentSelectIndex - 1;
+        if (!isAnimate && prevIndex >= 0 && prevIndex < itemDataList.Count)
         {
-            StartCoroutine(UpdateSelectAnimate(num));
+            StartCoroutine(UpdateSelectAnimate(prevIndex));
         }
     }
 
@@ -142,7 +142,7 @@ public class HorizontalScrollerSelector : BaseWidget
         float startPos = anchorPos.x;
         // For example, item width 100 and spacing 10 put index 3 at x = -330. Left padding is not
         // included here, unlike in GetIndexByPosition.
-        float targetPos = (float)(-target) * (itemSize + itemSpace);
+        float targetPos = -target * (itemSize + itemSpace);
         float timer = 0f;
         while (timer < 1f)
         {
@@ -168,12 +168,12 @@ public class HorizontalScrollerSelector : BaseWidget
     {
         if (scroller.content != null && selectItemList.Count > 0)
         {
-            float num = 0f - scroller.content.anchoredPosition.x;
+            float scrollOffset = -scroller.content.anchoredPosition.x;
             // Positions scrolled past the left edge are ignored, so the selection there does not
             // change.
-            if (!(num < 0f))
+            if (scrollOffset >= 0f)
             {
-                OnItemSelectChange(GetIndexByPosition(num + viewportSize / 2f));
+                OnItemSelectChange(GetIndexByPosition(scrollOffset + viewportSize / 2f));
             }
         }
     }
@@ -188,10 +188,9 @@ public class HorizontalScrollerSelector : BaseWidget
 
     private void ChangePositionByIndex(int index)
     {
-        float num = 0f;
-        num += (float)index * (itemSize + itemSpace);
+        float scrollOffset = index * (itemSize + itemSpace);
         Vector2 anchoredPosition = scroller.content.anchoredPosition;
-        anchoredPosition.x = 0f - num;
+        anchoredPosition.x = -scrollOffset;
         scroller.content.anchoredPosition = anchoredPosition;
     }
 
