@@ -63,17 +63,17 @@ public class BtnstickControl : MonoBehaviour, IPointerDownHandler, IEventSystemH
 
     public GameObject GetRootObject()
     {
-        return base.transform.parent.gameObject;
+        return transform.parent.gameObject;
     }
 
     public Transform GetRootTransform()
     {
-        return base.transform.parent;
+        return transform.parent;
     }
 
     public RectTransform GetRootRect()
     {
-        return base.transform.parent.GetComponent<RectTransform>();
+        return transform.parent.GetComponent<RectTransform>();
     }
 
     public void OnPointerDown(PointerEventData eventData)

@@ -143,7 +143,7 @@ public class ReactionArea : MonoBehaviour
         reactionSource = source;
         reactionTarget = null;
         elementEnhance = enhance;
-        base.transform.position = position;
+        transform.position = position;
         StartCoroutine(UpdateReactionAnimation());
     }
 
@@ -155,8 +155,8 @@ public class ReactionArea : MonoBehaviour
         reactionSource = source;
         reactionTarget = target.gameObject;
         elementEnhance = enhance;
-        base.transform.SetParent(target);
-        base.transform.localPosition = Vector3.zero;
+        transform.SetParent(target);
+        transform.localPosition = Vector3.zero;
         StartCoroutine(UpdateReactionAnimation());
     }
 
@@ -174,7 +174,7 @@ public class ReactionArea : MonoBehaviour
         }
         else
         {
-            obj.transform.position = base.transform.position;
+            obj.transform.position = transform.position;
         }
         reactionCtrl = obj.GetComponent<ParticleController>();
         // The visual cleans itself up, so this object does not track it after the delay.
@@ -189,31 +189,31 @@ public class ReactionArea : MonoBehaviour
         // so it lines up with the visual.
         if (reaction == 0)
         {
-            GameObjectPooler.Instance.PickObject(aoePointRes, base.transform.position).GetComponent<AOEPoint>().ReleaseAOE(reactionSource, AOEPoint.AOEType.Wind_Expansion, 1, elementEnhance, 2f, 10f, 5f);
+            GameObjectPooler.Instance.PickObject(aoePointRes, transform.position).GetComponent<AOEPoint>().ReleaseAOE(reactionSource, AOEPoint.AOEType.Wind_Expansion, 1, elementEnhance, 2f, 10f, 5f);
         }
         else if (reaction == 6)
         {
-            GameObjectPooler.Instance.PickObject(aoePointRes, base.transform.position).GetComponent<AOEPoint>().ReleaseAOE(reactionSource, AOEPoint.AOEType.Swamp_Slowdown, 4, elementEnhance, 2f, 10f, 5f);
+            GameObjectPooler.Instance.PickObject(aoePointRes, transform.position).GetComponent<AOEPoint>().ReleaseAOE(reactionSource, AOEPoint.AOEType.Swamp_Slowdown, 4, elementEnhance, 2f, 10f, 5f);
         }
         else if (reaction == 5)
         {
-            GameObjectPooler.Instance.PickObject(aoePointRes, base.transform.position).GetComponent<AOEPoint>().ReleaseAOE(reactionSource, AOEPoint.AOEType.Tide_PushOut, 2, elementEnhance, 2f, 20f, 5f);
+            GameObjectPooler.Instance.PickObject(aoePointRes, transform.position).GetComponent<AOEPoint>().ReleaseAOE(reactionSource, AOEPoint.AOEType.Tide_PushOut, 2, elementEnhance, 2f, 20f, 5f);
         }
         else if (reaction == 7)
         {
-            GameObjectPooler.Instance.PickObject(aoePointRes, base.transform.position).GetComponent<AOEPoint>().ReleaseAOE(reactionSource, AOEPoint.AOEType.Smoulder_Burn, 3, elementEnhance, 2f, 25f, 5f);
+            GameObjectPooler.Instance.PickObject(aoePointRes, transform.position).GetComponent<AOEPoint>().ReleaseAOE(reactionSource, AOEPoint.AOEType.Smoulder_Burn, 3, elementEnhance, 2f, 25f, 5f);
         }
         else if (reaction == 13)
         {
-            GameObjectPooler.Instance.PickObject(aoePointRes, base.transform.position).GetComponent<AOEPoint>().ReleaseAOE(reactionSource, AOEPoint.AOEType.Deflagrate_Blast, 3, elementEnhance, 2f, 40f, 5f);
+            GameObjectPooler.Instance.PickObject(aoePointRes, transform.position).GetComponent<AOEPoint>().ReleaseAOE(reactionSource, AOEPoint.AOEType.Deflagrate_Blast, 3, elementEnhance, 2f, 40f, 5f);
         }
         else if (reaction == 9)
         {
-            GameObjectPooler.Instance.PickObject(aoePointRes, base.transform.position).GetComponent<AOEPoint>().ReleaseAOE(reactionSource, AOEPoint.AOEType.Turbo_DragIn, 1, elementEnhance, 2f, 10f, 5f);
+            GameObjectPooler.Instance.PickObject(aoePointRes, transform.position).GetComponent<AOEPoint>().ReleaseAOE(reactionSource, AOEPoint.AOEType.Turbo_DragIn, 1, elementEnhance, 2f, 10f, 5f);
         }
         yield return effectDelayTimer;
         // Cached after a second delay rather than destroyed, so a pooled instance can be set up
         // again; a parented instance is still under its target at this point.
-        GameObjectPooler.Instance.CacheObject(base.gameObject);
+        GameObjectPooler.Instance.CacheObject(gameObject);
     }
 }

@@ -61,7 +61,7 @@ public class SparkEffect : MonoBehaviour
             }
             if (deleteAfterAnimation)
             {
-                GameObjectPooler.Instance.CacheObject(base.gameObject);
+                GameObjectPooler.Instance.CacheObject(gameObject);
             }
         }
         isIdle = true;
