@@ -122,27 +122,27 @@ public class UpgradeBox : BaseWidget
         int result = 0;
         switch (type)
         {
-            case 0: result = dynamicData.GetHealthUpgrade();
+            case GlobalConfigs.ENUM_PLAYER_UPGRADE_TYPE_HEALTH: result = dynamicData.GetHealthUpgrade();
                 break;
-            case 1: result = dynamicData.GetManaUpgrade();
+            case GlobalConfigs.ENUM_PLAYER_UPGRADE_TYPE_MAGIC_REGEN: result = dynamicData.GetManaUpgrade();
                 break;
-            case 2: result = dynamicData.GetPhysicShieldUpgrade();
+            case GlobalConfigs.ENUM_PLAYER_UPGRADE_TYPE_PHY_SHIELD: result = dynamicData.GetPhysicShieldUpgrade();
                 break;
-            case 3: result = dynamicData.GetMagicShieldUpgrade();
+            case GlobalConfigs.ENUM_PLAYER_UPGRADE_TYPE_MAG_SHIELD: result = dynamicData.GetMagicShieldUpgrade();
                 break;
-            case 4: result = dynamicData.GetPhysicResistUpgrade();
+            case GlobalConfigs.ENUM_PLAYER_UPGRADE_TYPE_PHY_RESIST: result = dynamicData.GetPhysicResistUpgrade();
                 break;
-            case 5: result = dynamicData.GetMagicResistUpgrade();
+            case GlobalConfigs.ENUM_PLAYER_UPGRADE_TYPE_MAG_RESIST: result = dynamicData.GetMagicResistUpgrade();
                 break;
-            case 6: result = dynamicData.GetMagicEnhance();
+            case GlobalConfigs.ENUM_PLAYER_UPGRADE_TYPE_REACT_LEVEL: result = dynamicData.GetMagicEnhance();
                 break;
-            case 7: result = dynamicData.GetMoveSpeedUpgrade();
+            case GlobalConfigs.ENUM_PLAYER_UPGRADE_TYPE_MOVE_SPEED: result = dynamicData.GetMoveSpeedUpgrade();
                 break;
-            case 8: result = dynamicData.GetDamageUpgrade();
+            case GlobalConfigs.ENUM_PLAYER_UPGRADE_TYPE_DAMAGE: result = dynamicData.GetDamageUpgrade();
                 break;
-            case 9: result = dynamicData.GetDodgeCooldownUpgrade();
+            case GlobalConfigs.ENUM_PLAYER_UPGRADE_TYPE_DODGE_COOLDOWN: result = dynamicData.GetDodgeCooldownUpgrade();
                 break;
-            case 10: result = dynamicData.GetHitHealthUpgrade();
+            case GlobalConfigs.ENUM_PLAYER_UPGRADE_TYPE_HIT_HEALTH: result = dynamicData.GetHitHealthUpgrade();
                 break;
         }
         return result;
@@ -157,47 +157,47 @@ public class UpgradeBox : BaseWidget
             switch (type)
             {
                 // Each case takes the materials before applying its upgrade.
-                case 0:
+                case GlobalConfigs.ENUM_PLAYER_UPGRADE_TYPE_HEALTH:
                     dynamicData.ChangePlayerCommonMaterial(-cost);
                     dynamicData.UpgradePlayerHealth();
                     break;
-                case 1:
+                case GlobalConfigs.ENUM_PLAYER_UPGRADE_TYPE_MAGIC_REGEN:
                     dynamicData.ChangePlayerCommonMaterial(-cost);
                     dynamicData.UpgradePlayerMana();
                     break;
-                case 2:
+                case GlobalConfigs.ENUM_PLAYER_UPGRADE_TYPE_PHY_SHIELD:
                     dynamicData.ChangePlayerCommonMaterial(-cost);
                     dynamicData.UpgradePhysicShield();
                     break;
-                case 3:
+                case GlobalConfigs.ENUM_PLAYER_UPGRADE_TYPE_MAG_SHIELD:
                     dynamicData.ChangePlayerCommonMaterial(-cost);
                     dynamicData.UpgradeMagicShield();
                     break;
-                case 4:
+                case GlobalConfigs.ENUM_PLAYER_UPGRADE_TYPE_PHY_RESIST:
                     dynamicData.ChangePlayerCommonMaterial(-cost);
                     dynamicData.UpgradePhysicResist();
                     break;
-                case 5:
+                case GlobalConfigs.ENUM_PLAYER_UPGRADE_TYPE_MAG_RESIST:
                     dynamicData.ChangePlayerCommonMaterial(-cost);
                     dynamicData.UpgradeMagicResist();
                     break;
-                case 6:
+                case GlobalConfigs.ENUM_PLAYER_UPGRADE_TYPE_REACT_LEVEL:
                     dynamicData.ChangePlayerCommonMaterial(-cost);
                     dynamicData.UpgradeMagicEnhance();
                     break;
-                case 7:
+                case GlobalConfigs.ENUM_PLAYER_UPGRADE_TYPE_MOVE_SPEED:
                     dynamicData.ChangePlayerCommonMaterial(-cost);
                     dynamicData.UpgradeMoveSpeed();
                     break;
-                case 8:
+                case GlobalConfigs.ENUM_PLAYER_UPGRADE_TYPE_DAMAGE:
                     dynamicData.ChangePlayerCommonMaterial(-cost);
                     dynamicData.UpgradeDamage();
                     break;
-                case 9:
+                case GlobalConfigs.ENUM_PLAYER_UPGRADE_TYPE_DODGE_COOLDOWN:
                     dynamicData.ChangePlayerCommonMaterial(-cost);
                     dynamicData.UpgradeDodgeCooldown();
                     break;
-                case 10:
+                case GlobalConfigs.ENUM_PLAYER_UPGRADE_TYPE_HIT_HEALTH:
                     dynamicData.ChangePlayerCommonMaterial(-cost);
                     dynamicData.UpgradeHitHealth();
                     break;
