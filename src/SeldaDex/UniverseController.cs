@@ -33,7 +33,7 @@ namespace SeldaDex
 
                 // Interface scale against a 1920-wide reference, e.g. a 1280-pixel-wide screen
                 // gives 0.667.
-                CommonConfigs.GUI_ANCHORED_RATIO = (float)UnityEngine.Screen.width / 1920f;
+                CommonConfigs.GUI_ANCHORED_RATIO = UnityEngine.Screen.width / 1920f;
 
                 // Set before LuaMachine is created, so a nested call during its startup returns
                 // without registering services twice.
