@@ -57,7 +57,7 @@ namespace Game.Tests
         [Fact]
         public void OptionsForceASavedKeyboardSettingToTheVirtualStick()
         {
-            GameSystem.Instance.ChangeInputType(0);
+            GameSystem.Instance.ChangeInputType(GlobalConfigs.GAME_INPUT_TYPE_KEYBOARD);
             GameSystem.Instance.UpdateGameConfiguration();
             Play.ToMenu();
             Play.Do("click SetupGameButton");

@@ -55,7 +55,7 @@ namespace Game.Tests
         public static void ToGuideStage()
         {
             ToMenu();
-            GameSystem.Instance.ChangeInputType(2);
+            GameSystem.Instance.ChangeInputType(GlobalConfigs.GAME_INPUT_TYPE_VIRTUAL);
             Do("click StartGuideButton");
             RunUntil(() => EngineHost.ActiveSceneName == "StageScene", 10);
             Wait(3);
@@ -66,7 +66,7 @@ namespace Game.Tests
         public static void ToTinyStage(int leftWeapon, int skeletons = 2)
         {
             ToMenu();
-            GameSystem.Instance.ChangeInputType(3);
+            GameSystem.Instance.ChangeInputType(GlobalConfigs.GAME_INPUT_TYPE_AUTOLOCK);
             GameSystem.Instance.dynamicData.ResetPlayerData();
             GameSystem.Instance.dynamicData.ChangeLeftWeapon(leftWeapon);
             GameSystem.Instance.PutSceneLoadExtra("ForwardScene", "StageScene");

@@ -46,7 +46,7 @@ namespace Game.Tests
         public void ExplosiveDeviceBlastsWhatIsInRangeOnly()
         {
             Vector2 device = Stage() - new Vector2(0.5f, 0);
-            Play.PlaceObject("ExplosiveDevice", 10, device, ("DeployRadius", "0"), ("ExplodeCount", "1"));
+            Play.PlaceObject("ExplosiveDevice", StageMapObjectConfigs.ENUM_OBJECT_TYPE_EXPLOSIVE_DEVICE, device, ("DeployRadius", "0"), ("ExplodeCount", "1"));
             int near = Play.Target(device + new Vector2(0, 1.5f));
             int far = Play.Target(device + new Vector2(0, 5.5f));
             var hits = Play.WatchDamage();
@@ -62,7 +62,7 @@ namespace Game.Tests
         {
             Vector2 spike = Stage() - new Vector2(0.2f, 0);
             float health = Data.GetPlayerHealth();
-            Play.PlaceObject("ContactTrap", 2, spike, ("CooldownTime", "3"));
+            Play.PlaceObject("ContactTrap", StageMapObjectConfigs.ENUM_OBJECT_TYPE_CONTACT_TRAP, spike, ("CooldownTime", "3"));
             Play.Wait(0.5f);
             float afterFirst = Data.GetPlayerHealth();
             Assert.True(afterFirst < health);
@@ -77,7 +77,7 @@ namespace Game.Tests
         {
             Vector2 pit = Stage() - new Vector2(0.2f, 0);
             PlayerController player = Play.Player();
-            Play.PlaceObject("FalldownTrap", 6, pit);
+            Play.PlaceObject("FalldownTrap", StageMapObjectConfigs.ENUM_OBJECT_TYPE_FALLDOWN_TRAP, pit);
             Play.Wait(0.5f);
             Assert.False(player && player.GetAlive());
         }
@@ -86,7 +86,7 @@ namespace Game.Tests
         public void BombHitExplodesWithItsElement()
         {
             Vector2 at = Stage();
-            Play.PlaceObject("ElementBomb", 8, at + new Vector2(1.5f, 0));
+            Play.PlaceObject("ElementBomb", StageMapObjectConfigs.ENUM_OBJECT_TYPE_ELEMENT_BOMB, at + new Vector2(1.5f, 0));
             int near = Play.Target(at + new Vector2(2.5f, 1));
             var hits = Play.WatchDamage();
             Play.Attack(Vector2.right, 0.2f);
@@ -111,7 +111,7 @@ namespace Game.Tests
         {
             Vector2 at = Stage();
             PlayerController player = Play.Player();
-            Play.PlaceObject("CampFire", 20, at - new Vector2(0.5f, 0));
+            Play.PlaceObject("CampFire", StageMapObjectConfigs.ENUM_OBJECT_TYPE_STAGE_CAMP_FIRE, at - new Vector2(0.5f, 0));
             player.TakeDamage(0, 0, 60, GlobalConfigs.ENUM_DAMAGE_SOURCE_MONSTER);
             float hurt = Data.GetPlayerHealth();
             Play.Press("InteractButton", 0.1f);
@@ -127,7 +127,7 @@ namespace Game.Tests
         public void MagicDeviceCastsOnTheMonstersAroundIt()
         {
             Vector2 device = Stage() - new Vector2(0.5f, 0);
-            Play.PlaceObject("MagicDevice", 9, device, ("DeployRadius", "0"));
+            Play.PlaceObject("MagicDevice", StageMapObjectConfigs.ENUM_OBJECT_TYPE_MAGIC_DEVICE, device, ("DeployRadius", "0"));
             int monster = Play.Target(device + new Vector2(0, 1));
             var hits = Play.WatchDamage();
             Play.Press("InteractButton", 0.1f);
@@ -140,7 +140,7 @@ namespace Game.Tests
         public void ExplosiveTrapBlastsWhenStepped()
         {
             Vector2 trap = Stage() + new Vector2(2, 0);
-            Play.PlaceObject("ExplosiveTrap", 3, trap);
+            Play.PlaceObject("ExplosiveTrap", StageMapObjectConfigs.ENUM_OBJECT_TYPE_EXPLOSIVE_TRAP, trap);
             int monster = Play.Target(trap + new Vector2(0, 1.2f));
             var hits = Play.WatchDamage();
             Play.Walk(Vector2.right, 2 / Data.GetPlayerMoveSpeed());
@@ -154,7 +154,7 @@ namespace Game.Tests
         {
             Vector2 at = Stage();
             float health = Data.GetPlayerHealth();
-            Play.PlaceObject("DurativeTrap", 4, at - new Vector2(0.3f, 0));
+            Play.PlaceObject("DurativeTrap", StageMapObjectConfigs.ENUM_OBJECT_TYPE_DURATIVE_TRAP, at - new Vector2(0.3f, 0));
             Play.Wait(4);
             Assert.True(Data.GetPlayerHealth() < health);
         }
@@ -163,7 +163,7 @@ namespace Game.Tests
         public void SprayerHitsWithAnElement()
         {
             Vector2 sprayer = Stage() + new Vector2(2, 0);
-            Play.PlaceObject("ElementSprayer", 7, sprayer);
+            Play.PlaceObject("ElementSprayer", StageMapObjectConfigs.ENUM_OBJECT_TYPE_ELEMENT_SPRAYER, sprayer);
             int monster = Play.Target(sprayer + new Vector2(0, 1));
             var hits = Play.WatchDamage();
             Play.Walk(Vector2.right, 2 / Data.GetPlayerMoveSpeed());

@@ -135,7 +135,7 @@ namespace Game.Tests
         public void RandomStageIsGeneratedAndPlayable()
         {
             Play.ToMenu();
-            GameSystem.Instance.ChangeInputType(2);
+            GameSystem.Instance.ChangeInputType(GlobalConfigs.GAME_INPUT_TYPE_VIRTUAL);
             GameSystem.Instance.PutSceneLoadExtra("ForwardScene", "StageScene");
             GameSystem.Instance.PutSceneLoadExtra("StageLoadType", "Random");
             SeldaDex.SceneManagement.SceneLoader.Instance.SwitchScene("LoadingScene", null, true);
